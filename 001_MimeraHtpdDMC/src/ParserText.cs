@@ -149,7 +149,7 @@ namespace Mimera.Htpd.DMC
             // Splitting on each newline character separately turns CRLF into an empty piece
             // between the two characters; empty pieces are dropped, so blank lines disappear as
             // well.
-            string[] linesInFile = data.Split(Environment.NewLine.ToCharArray());
+            string[] linesInFile = data.Split('\r', '\n');
             var final = new List<string[]>();
             foreach (string line in linesInFile)
             {

@@ -10,7 +10,10 @@ namespace Mimera.Htpd.Gui.Component
         /// </summary>
         Solid = 0,
         Gradient,
-        Sunken
+        Sunken,
+        ThreeDimensional = Sunken,
+        GRADIENT = Sunken,
+        CUSTOM_GRADIENT = Gradient
     }
 
     /// <summary>

@@ -8,6 +8,129 @@ namespace Mimera.Htpd.MLC
     using Mimera.Htpd.XSerializer;
 
     /// <summary>
+    /// A rows by columns matrix of plate data; a null matrix holds no data at all.
+    /// </summary>
+    public class DataMatrix
+    {
+        private float[][] data;
+
+        public DataMatrix()
+        {
+        }
+
+        public DataMatrix(int rows, int columns, float value)
+        {
+            data = new float[rows][];
+            for (int r = 0; r < rows; r++)
+            {
+                data[r] = new float[columns];
+                for (int c = 0; c < columns; c++)
+                    data[r][c] = value;
+            }
+        }
+
+        public int Rows
+        {
+            get { return data == null ? 0 : data.Length; }
+        }
+
+        public int Columns
+        {
+            get { return Rows == 0 ? 0 : data[0].Length; }
+        }
+
+        public bool IsNullMatrix
+        {
+            get { return data == null; }
+        }
+
+        public float GetDataPoint(int row, int column)
+        {
+            return data[row][column];
+        }
+
+        public void SetDataPoint(int row, int column, float value)
+        {
+            data[row][column] = value;
+        }
+
+        /// <summary>
+        /// Gets a copy of the data points, or null for a null matrix.
+        /// </summary>
+        public float[][] GetDataPoints()
+        {
+            return Copy(data);
+        }
+
+        /// <summary>
+        /// Stores a copy of the given data points; null makes this a null matrix.
+        /// </summary>
+        public void SetDataPoints(float[][] points)
+        {
+            data = Copy(points);
+        }
+
+        /// <summary>
+        /// Creates a matrix with every point NaN.
+        /// </summary>
+        public static float[][] CreateEmptyMatrix(int rows, int columns)
+        {
+            return new DataMatrix(rows, columns, float.NaN).data;
+        }
+
+        private static float[][] Copy(float[][] points)
+        {
+            if (points == null)
+                return null;
+            float[][] copy = new float[points.Length][];
+            for (int r = 0; r < points.Length; r++)
+                copy[r] = (float[])points[r].Clone();
+            return copy;
+        }
+
+        /// <summary>
+        /// Writes one "matrix" element, with one "row" child of space separated values per row.
+        /// </summary>
+        public void Serialize(XSerializeWriter writer)
+        {
+            writer.CurrentNode = writer.CreateElement("matrix");
+            if (data != null)
+            {
+                writer.CreateAttribute("rows").Value = Rows.ToString(CultureInfo.InvariantCulture);
+                writer.CreateAttribute("columns").Value = Columns.ToString(CultureInfo.InvariantCulture);
+                foreach (float[] row in data)
+                {
+                    string[] values = new string[row.Length];
+                    for (int c = 0; c < row.Length; c++)
+                        values[c] = row[c].ToString("R", CultureInfo.InvariantCulture);
+                    writer.CreateElement("row").InnerText = string.Join(" ", values);
+                }
+            }
+            writer.SetPreviousNode();
+        }
+
+        /// <summary>
+        /// Reads the "matrix" element that is the current node; the reader is not moved.
+        /// </summary>
+        public void Deserialize(XSerializeReader reader)
+        {
+            if (!reader.CurrentNode.Name.Equals("matrix"))
+                throw new XmlException("Wrong type of node");
+            data = null;
+            if (reader.CurrentNode.Attributes["rows"] == null)
+                return;
+            data = CreateEmptyMatrix(reader.ReadAttributeInt32("rows"), reader.ReadAttributeInt32("columns"));
+            XmlNodeList rows = reader.CurrentNode.SelectNodes("row");
+            for (int r = 0; r < rows.Count; r++)
+            {
+                string[] values = rows[r].InnerText.Split(' ');
+                for (int c = 0; c < values.Length; c++)
+                    data[r][c] = float.Parse(values[c], CultureInfo.InvariantCulture);
+            }
+        }
+    }
+
+    /// <summary>
     /// Blank data matrix.
     /// </summary>
     public class BlankDataMatrix : DataMatrix, IXSerializable

@@ -26,10 +26,10 @@ namespace Mimera.Htpd.PDC
                 {
                     using (var massTable = massTableService.CreateMassTable(true))
                     {
-                        aiDatasets[HtpdMLC.AIDataSet.Type.RetentionGraph]
-                            = GenerateDataSet(HtpdMLC.AIDataSet.Type.RetentionGraph, massTable, conditionMap);
-                        aiDatasets[HtpdMLC.AIDataSet.Type.ElutionGraph]
-                            = GenerateDataSet(HtpdMLC.AIDataSet.Type.ElutionGraph, massTable, conditionMap);
+                        aiDatasets[HtpdMLC.AIDataSet.Type.Flowthrough]
+                            = GenerateDataSet(HtpdMLC.AIDataSet.Type.Flowthrough, massTable, conditionMap);
+                        aiDatasets[HtpdMLC.AIDataSet.Type.Eluate]
+                            = GenerateDataSet(HtpdMLC.AIDataSet.Type.Eluate, massTable, conditionMap);
                     }
                 }
             }
@@ -118,7 +118,7 @@ namespace Mimera.Htpd.PDC
 
                     switch (aiSet.DataType)
                     {
-                        case HtpdMLC.AIDataSet.Type.RetentionGraph:
+                        case HtpdMLC.AIDataSet.Type.Flowthrough:
                             // The retention value is flow-through plus retained mass, e.g. 120 +
                             // 30 = 150 µg. A row is skipped unless both columns exist and hold
                             // values.
@@ -134,7 +134,7 @@ namespace Mimera.Htpd.PDC
                             }
                             break;
 
-                        case HtpdMLC.AIDataSet.Type.ElutionGraph:
+                        case HtpdMLC.AIDataSet.Type.Eluate:
                             // Rows without an elution total are skipped.
                             if (massTable.Columns.Contains("Elution total (µg)") &&
                                 !row.IsNull("Elution total (µg)"))

@@ -83,7 +83,7 @@ namespace Mimera.Htpd.PDC
             {
                 switch (this.dataset.DataType)
                 {
-                    case MLC.AIDataSet.Type.FlowThrough:
+                    case MLC.AIDataSet.Type.Flowthrough:
                         double sum = 0.0;
                         for (int i = 0; i < this.dataset.MeasurementsCount; i++)
                         {
@@ -95,7 +95,7 @@ namespace Mimera.Htpd.PDC
                         // Sum of squared mass residuals; the count of measurements is constant for
                         // a dataset, so leaving it out does not move the minimum.
                         return sum; // not divided by # of measurements because it's a constant in the context of the following use cases
-                    case MLC.AIDataSet.Type.Elution:
+                    case MLC.AIDataSet.Type.Eluate:
                         double result = 0.0;
                         for (int i = 0; i < this.dataset.MeasurementsCount; i++)
                         {
@@ -203,14 +203,14 @@ namespace Mimera.Htpd.PDC
                 double c, q;
                 switch (dataSet.DataType)
                 {
-                    case MLC.AIDataSet.Type.FlowThrough:
+                    case MLC.AIDataSet.Type.Flowthrough:
                         c = dataSet.FlowthroughMass(i) / accessibleLiquidVolume; 
                         // Mass balance: whatever left the liquid is bound, spread over the gel
                         // volume; e.g. initial 100, free 60, gel 20 gives q = 2.
                         q = 0.0 + (accessibleLiquidVolume / dataSet.GelVolume(i)) * (dataSet.InitialMass / accessibleLiquidVolume - c);
 
                         break;
-                    case MLC.AIDataSet.Type.Elution:
+                    case MLC.AIDataSet.Type.Eluate:
                         // A gel volume of zero gives Infinity or NaN here, which the filter below
                         // lets through or drops depending on the sign.
                         q = dataSet.ElutedMass(i) / dataSet.GelVolume(i);
@@ -262,7 +262,7 @@ namespace Mimera.Htpd.PDC
                         // Only Double fields get a float column; Integer fields still get a string
                         // column, so the float parsed for them below is stored into a string
                         // column.
-                        if (propertyField.DataType == MLC.PropertyDataType.Double)
+                        if (propertyField.DataType == MLC.PropertyDataType.Numerical)
                             columnType = typeof(float);
 
                         dt.Columns.Add(columnName, columnType);
@@ -305,7 +305,7 @@ namespace Mimera.Htpd.PDC
                             if (factorLevelIndex != null)
                             {
                                 string value = flevelService.GetValue(factor, j, factorLevelIndex.Value, ValueFormat.None);
-                                if (factor.Type.Fields[j].DataType == MLC.PropertyDataType.Double || factor.Type.Fields[j].DataType == MLC.PropertyDataType.Integer)
+                                if (factor.Type.Fields[j].DataType == MLC.PropertyDataType.Numerical || factor.Type.Fields[j].DataType == MLC.PropertyDataType.SampleLoading)
                                 {
                                     // Empty numeric values stay DBNull instead of failing to
                                     // parse.

@@ -39,7 +39,7 @@ namespace Mimera.Htpd.PDC
 				// Mass and derived data already hold the final values, so they are returned
 				// without conversion.
 				case DataType.Mass:
-				case DataType.Derived:
+				case DataType.Generic:
 					return GetCollectionData(dataType, step);
 
 				default:
@@ -149,12 +149,12 @@ namespace Mimera.Htpd.PDC
 										continue;
 									}
 
-									volumeStr = flService.GetValue(volumeFactor, 0, rowRootFactorLevelIndex.Value, volumeFactorLevelIndex.Value);
+									volumeStr = flService.GetValue(volumeFactor, 0, rowRootFactorLevelIndex.Value, volumeFactorLevelIndex.Value, ValueFormat.None);
 								}
 								else if (flService.HasRootFactor && flService.HasHICRootFactor)
 								{
 									// HIC.
-									if (workspace.ExperimentalDesign.RequiredPlateType == PhysicalPlateTypes.EightYByTwelve)
+									if (workspace.ExperimentalDesign.RequiredPlateType == PhysicalPlateTypes.ResinScreening)
 									{
 										Int32? rowRootFactorLevelIndex = conditionMap.GetFactorLevelByCondition(flService.RootFactor, conditionTag);
 										Int32? columnRootFactorLevelIndex = conditionMap.GetFactorLevelByCondition(flService.RootFactorInHicDesign, conditionTag);
@@ -173,12 +173,12 @@ namespace Mimera.Htpd.PDC
 											continue;
 										}
 
-										volumeStr = flService.GetValue(volumeFactor, 0, firstBlockRootFactorLevelIndex.Value, volumeFactorLevelIndex.Value);
+										volumeStr = flService.GetValue(volumeFactor, 0, firstBlockRootFactorLevelIndex.Value, volumeFactorLevelIndex.Value, ValueFormat.None);
 									}
 								}
 								else
 								{
-									volumeStr = flService.GetValue(volumeFactor, 0, volumeFactorLevelIndex.Value);
+									volumeStr = flService.GetValue(volumeFactor, 0, volumeFactorLevelIndex.Value, ValueFormat.None);
 								}
 
 								if (volumeStr == null)
@@ -227,7 +227,7 @@ namespace Mimera.Htpd.PDC
 				// A StringMap value that starts with the memento prefix holds one volume per
 				// loading condition. Any other value is one volume applied to every well. The
 				// ordinal comparison keeps the prefix match independent of culture.
-				if (volumeProperty.PrincipalDataType == PropertyDataType.StringMap && volumeProperty.Value.StartsWith(ExpConditionMap.MementoPrefix, StringComparison.Ordinal))
+				if (volumeProperty.PrincipalDataType == PropertyDataType.SampleLoading && volumeProperty.Value.StartsWith(ExpConditionMap.MementoPrefix, StringComparison.Ordinal))
 				{
 					// Load conditions string.
 					using (ExpConditionMap loadingConditions = ExpConditionMap.CreateLoadingConditionsMap(workspace.ExperimentalDesign))
@@ -274,13 +274,13 @@ namespace Mimera.Htpd.PDC
 			{
 				case ExpProtocolStepTypes.Loading:
 					return FactorNames.SampleVolume;
-				case ExpProtocolStepTypes.IntermediateWash:
+				case ExpProtocolStepTypes.Wash:
 					return FactorNames.WashVolume;
 				case ExpProtocolStepTypes.Elution:
 					return FactorNames.ElutionVolume;
-				case ExpProtocolStepTypes.StripPad:
+				case ExpProtocolStepTypes.Strip:
 					return FactorNames.StripVolume;
-				case ExpProtocolStepTypes.FinalWash:
+				case ExpProtocolStepTypes.IntWash:
 					return FactorNames.IntWashVolume;
 				default:
 					throw new ArgumentException("Invalid step type", "stepType");
@@ -395,12 +395,12 @@ namespace Mimera.Htpd.PDC
 									{
 										continue;
 									}
-									sampleName = flService.GetValue(sample, 0, rowRootFactorLevelIndex.Value, factorLevelIndex.Value);
+									sampleName = flService.GetValue(sample, 0, rowRootFactorLevelIndex.Value, factorLevelIndex.Value, ValueFormat.None);
 								}
 								else if (flService.HasRootFactor && flService.HasHICRootFactor)
 								{
 									// HIC.
-									if (workspace.ExperimentalDesign.RequiredPlateType == PhysicalPlateTypes.EightYByTwelve)
+									if (workspace.ExperimentalDesign.RequiredPlateType == PhysicalPlateTypes.ResinScreening)
 									{
 										Int32? rowRootFactorLevelIndex = conditionMap.GetFactorLevelByCondition(flService.RootFactor, conditionTag);
 										Int32? columnRootFactorLevelIndex = conditionMap.GetFactorLevelByCondition(flService.RootFactorInHicDesign, conditionTag);
@@ -417,12 +417,12 @@ namespace Mimera.Htpd.PDC
 										{
 											continue;
 										}
-										sampleName = flService.GetValue(sample, 0, firstBlockRootFactorLevelIndex.Value, factorLevelIndex.Value);
+										sampleName = flService.GetValue(sample, 0, firstBlockRootFactorLevelIndex.Value, factorLevelIndex.Value, ValueFormat.None);
 									}
 								}
 								else
 								{
-									sampleName = flService.GetValue(sample, 0, factorLevelIndex.Value);
+									sampleName = flService.GetValue(sample, 0, factorLevelIndex.Value, ValueFormat.None);
 								}
 
 								// A condition with a sample level must resolve to a sample name,

@@ -140,7 +140,7 @@ namespace Mimera.Htpd.PDC
 
             att = dom.CreateAttribute("type");
             // The template is always marked as an open plate type and not preferred.
-            att.Value = PhysicalPlateTypes.Open.ToString();
+            att.Value = PhysicalPlateTypes.Generic.ToString();
             designElement.Attributes.Append(att);
 
             att = dom.CreateAttribute("preferred");
@@ -283,7 +283,7 @@ namespace Mimera.Htpd.PDC
 
             // Splitting on each newline character separately makes CR LF produce empty rows, which
             // are skipped below.
-            String[] rows = fileContent.Split(NewLine.ToCharArray());
+            String[] rows = fileContent.Split('\r', '\n');
             // Rows may have different numbers of cells, so a jagged array is built.
             var allRowEntries = new List<string[]>(); // Allow for dynamic sizing to accomodate all rows in file being different length
             foreach (String row in rows)

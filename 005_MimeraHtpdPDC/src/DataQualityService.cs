@@ -180,7 +180,7 @@ namespace Mimera.Htpd.PDC
 				{
 					var fieldName = MassTableService.GetColumnName(factor, field);
 					var fieldType = typeof(string);
-					if (field.DataType == PropertyDataType.Float)
+					if (field.DataType == PropertyDataType.Numerical)
 					{
 						fieldType = typeof(float);
 					}
@@ -239,7 +239,7 @@ namespace Mimera.Htpd.PDC
 					{
 						// The HIC root level is used only on HIC plates; on other plates the
 						// root-factor-only lookup applies.
-						if (workspace.ExperimentalDesign.RequiredPlateType == PhysicalPlateTypes.HorizontalIntensificationChromatography)
+						if (workspace.ExperimentalDesign.RequiredPlateType == PhysicalPlateTypes.ResinScreening)
 						{
 							if (rootFactorLevel.HasValue && level.HasValue && hicLevel.HasValue)
 							{
@@ -263,7 +263,7 @@ namespace Mimera.Htpd.PDC
 					}
 
 					// Numeric fields hold either a float or DBNull, never an empty string.
-					if (factor.Type.Fields[j].DataType == PropertyDataType.Float || factor.Type.Fields[j].DataType == PropertyDataType.QuantitySpecification)
+					if (factor.Type.Fields[j].DataType == PropertyDataType.Numerical || factor.Type.Fields[j].DataType == PropertyDataType.SampleLoading)
 					{
 						if (!string.IsNullOrEmpty(displayValue))
 						{

@@ -318,7 +318,7 @@ namespace Mimera.Htpd.PDC
                 bool loadingFactor = false;
 
                 // 1)
-                if ((ExpProtocolService.ConvertStepTypeFromCombined(f.VariedInStep) & MLC.StepType.Loading) == MLC.StepType.Loading)
+                if ((ExpProtocolService.ConvertStepTypeFromCombined(f.VariedInStep) & MLC.ExpProtocolStepTypes.Loading) == MLC.ExpProtocolStepTypes.Loading)
                     loadingFactor = true;
 
                 // HasRootFactorInDesign only counts a root factor that is not hidden, so this
@@ -341,7 +341,7 @@ namespace Mimera.Htpd.PDC
                     {
                         foreach (MLC.Factor factorDesc in expDesign.Factors)
                         {
-                            if (!factorDesc.IsRoot && ((ExpProtocolService.ConvertStepTypeFromCombined(factorDesc.VariedInStep) & MLC.StepType.Loading) == MLC.StepType.Loading))
+                            if (!factorDesc.IsRoot && ((ExpProtocolService.ConvertStepTypeFromCombined(factorDesc.VariedInStep) & MLC.ExpProtocolStepTypes.Loading) == MLC.ExpProtocolStepTypes.Loading))
                             {
                                 loadingFactor = true;
                                 break;

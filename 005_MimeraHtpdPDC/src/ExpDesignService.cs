@@ -100,12 +100,12 @@ namespace Mimera.Htpd.PDC
             if (null != plateType.Factor
                 && !isQualitativePresent 
                 || (null != plateType.Factor 
-                    && plateType.Type == PhysicalPlateTypes.HIC2HCL96misc)
+                    && plateType.Type == PhysicalPlateTypes.ResinScreening)
                 || (null != plateType.Factor && factors.Length <= 1))
             {
                 // LabFactorial plates nest the other factors under each plate level, while other
                 // plates list them side by side.
-                bool LabFMXFactorsPresent = plateType.Type == PhysicalPlateTypes.LabFactorial;
+                bool LabFMXFactorsPresent = plateType.Type == PhysicalPlateTypes.AI;
 
                 // Initial values in case the loop doesn't find the matching pattern (throws)
                 plateLayout = -1;
@@ -249,8 +249,8 @@ namespace Mimera.Htpd.PDC
              * The check thus also supports the single factor screening when the root factor is a
              * string
              */
-            return ((null == selectedFactor) || (selectedFactor.PrincipalDataType == PropertyDataType.String) ||
-                 selectedFactor.PrincipalDataType == PropertyDataType.Number);
+            return ((null == selectedFactor) || (selectedFactor.PrincipalDataType == PropertyDataType.Numerical) ||
+                 selectedFactor.PrincipalDataType == PropertyDataType.SampleLoading);
         }
 
         /// <summary>
@@ -333,11 +333,11 @@ namespace Mimera.Htpd.PDC
             for (int level = 1; level <= numberOfLevels; ++level)
             {   
                 string factorValue = string.Empty;
-                if (theRootFactor.PrincipalDataType == PropertyDataType.Category)
+                if (theRootFactor.PrincipalDataType == PropertyDataType.Textual)
                 {
                     factorValue = theRootFactor.Name + " " + level.ToString();
                 }
-                if (theRootFactor.PrincipalDataType == PropertyDataType.String)
+                if (theRootFactor.PrincipalDataType == PropertyDataType.Numerical)
                 {
                     factorValue = level.ToString();
                 }
@@ -719,11 +719,11 @@ namespace Mimera.Htpd.PDC
                     // Category levels are labelled with the factor name and a number, as in
                     // "Medium 2"; String levels get just the number; any other type keeps empty
                     // values.
-                    if (theRootFactor.PrincipalDataType == PropertyDataType.Category)
+                    if (theRootFactor.PrincipalDataType == PropertyDataType.Textual)
                     {
                         factorValue = theRootFactor.Name + " " + level.ToString();
                     }
-                    if (theRootFactor.PrincipalDataType == PropertyDataType.String)
+                    if (theRootFactor.PrincipalDataType == PropertyDataType.Numerical)
                     {
                         factorValue = level.ToString();
                     }

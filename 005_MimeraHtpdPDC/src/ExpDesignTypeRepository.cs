@@ -54,8 +54,8 @@ namespace Mimera.Htpd.PDC
             string patternType = workspace.PlateType.Pattern;
             // These plate types occupy one template placeholder for the plate folder, so a
             // template needs one more placeholder than there are root factors.
-            if (plateType == PhysicalPlateTypes.HIC2HCL96misc
-                || plateType == PhysicalPlateTypes.LabFactorial)
+            if (plateType == PhysicalPlateTypes.ResinScreening
+                || plateType == PhysicalPlateTypes.AI)
             {
                 ++numberOfFactors; // Plate folder will be root factor
             }

@@ -12,7 +12,7 @@ namespace Mimera.Htpd.PDC
 		/// <summary>
 		/// The protocol step types that can be disabled from data collection
 		/// </summary>
-		private const ExpProtocolStepTypes DataCollectionDisabledForStepType = ExpProtocolStepTypes.Information | ExpProtocolStepTypes.LoadSample | ExpProtocolStepTypes.EqLoadWash;
+		private const ExpProtocolStepTypes DataCollectionDisabledForStepType = ExpProtocolStepTypes.General | ExpProtocolStepTypes.Equilibration | ExpProtocolStepTypes.EqLoadWash;
 
 		/// <summary>
 		/// All protocol step types
@@ -22,27 +22,27 @@ namespace Mimera.Htpd.PDC
 		/// <summary>
 		/// The protocol step types that cannot be removed by the operator in an experimental protocol
 		/// </summary>
-		private const ExpProtocolStepTypes ReadonlyStepTypes = ExpProtocolStepTypes.Information;
+		private const ExpProtocolStepTypes ReadonlyStepTypes = ExpProtocolStepTypes.General;
 
 		/// <summary>
 		/// The combined protocol step types to use for factor variation
 		/// </summary>
-		private const ExpProtocolStepTypes EqLoadWash = ExpProtocolStepTypes.EquilibrateColumn | ExpProtocolStepTypes.LoadSample | ExpProtocolStepTypes.WashColumn;
+		private const ExpProtocolStepTypes EqLoadWash = ExpProtocolStepTypes.Equilibration | ExpProtocolStepTypes.Loading | ExpProtocolStepTypes.Wash;
 
 		/// <summary>
 		/// The combined protocol step types to use for factor variation
 		/// </summary>
-		private const ExpProtocolStepTypes EqLoad = ExpProtocolStepTypes.EquilibrateColumn | ExpProtocolStepTypes.LoadSample;
+		private const ExpProtocolStepTypes EqLoad = ExpProtocolStepTypes.Equilibration | ExpProtocolStepTypes.Loading;
 
 		/// <summary>
 		/// The combined protocol step types to use for factor variation
 		/// </summary>
-		private const ExpProtocolStepTypes EqLoadWashElution = ExpProtocolStepTypes.EquilibrateColumn | ExpProtocolStepTypes.LoadSample | ExpProtocolStepTypes.WashColumn | ExpProtocolStepTypes.Elution;
+		private const ExpProtocolStepTypes EqLoadWashElution = ExpProtocolStepTypes.Equilibration | ExpProtocolStepTypes.Loading | ExpProtocolStepTypes.Wash | ExpProtocolStepTypes.Elution;
 
 		/// <summary>
 		/// The combined protocol step types to use for factor variation
 		/// </summary>
-		private const ExpProtocolStepTypes EqLoadWashIntWashElution = ExpProtocolStepTypes.EquilibrateColumn | ExpProtocolStepTypes.LoadSample | ExpProtocolStepTypes.WashColumn | ExpProtocolStepTypes.IntermediateWash | ExpProtocolStepTypes.Elution;
+		private const ExpProtocolStepTypes EqLoadWashIntWashElution = ExpProtocolStepTypes.Equilibration | ExpProtocolStepTypes.Loading | ExpProtocolStepTypes.Wash | ExpProtocolStepTypes.IntWash | ExpProtocolStepTypes.Elution;
 
 		/// <summary>
 		/// The protocol step properties
@@ -61,7 +61,7 @@ namespace Mimera.Htpd.PDC
 			ExpProtocol expProtocol = new ExpProtocol();
 			// Every default protocol starts with a single product concentration data type, and
 			// each added step collects it.
-			var collectionDataType = new CollectionDataType(DataType.ProductConc, "Product conc");
+			var collectionDataType = new CollectionDataType(DataType.Concentration, "Product conc");
 			expProtocol.AddCollectionDataType(collectionDataType);
 			for (int i = 0; i < array.Length; i++)
 			{
@@ -104,7 +104,7 @@ namespace Mimera.Htpd.PDC
 							expDataFromStep.AddDataItem(collectionDataType.Name);
 							// The first data type that is not Volume becomes the data type for
 							// analysis; Volume is never picked by default.
-							if (string.IsNullOrEmpty(expDataFromStep.DataTypeForAnalysis) && collectionDataType.Type != DataType.Volume)
+							if (string.IsNullOrEmpty(expDataFromStep.DataTypeForAnalysis) && collectionDataType.Type != DataType.Empty)
 							{
 								expDataFromStep.DataTypeForAnalysis = collectionDataType.Name;
 							}
@@ -130,7 +130,7 @@ namespace Mimera.Htpd.PDC
 			// are left for the operator to add.
 			foreach (StepPropertyMap stepPropertyMap in StepPropertyMaps(phase))
 			{
-				if (stepPropertyMap.BindingType == PropertyPhaseBindingType.Mandatory)
+				if (stepPropertyMap.BindingType == PropertyPhaseBindingType.Default)
 				{
 					var property = PropertyTypeRepository.CreateProperty(stepPropertyMap.Name);
 					expProtocolStep.Properties.Add(property);
@@ -183,25 +183,25 @@ namespace Mimera.Htpd.PDC
 			switch (stepType)
 			{
 				case ExpProtocolStepTypes.EqLoadWash:
-					result = ExpProtocolStepTypes.LoadSample;
-					result |= ExpProtocolStepTypes.WashColumn;
-					result |= ExpProtocolStepTypes.EquilibrateColumn;
+					result = ExpProtocolStepTypes.Loading;
+					result |= ExpProtocolStepTypes.Wash;
+					result |= ExpProtocolStepTypes.Equilibration;
 					break;
 				case ExpProtocolStepTypes.EqLoad:
-					result = ExpProtocolStepTypes.LoadSample;
-					result |= ExpProtocolStepTypes.EquilibrateColumn;
+					result = ExpProtocolStepTypes.Loading;
+					result |= ExpProtocolStepTypes.Equilibration;
 					break;
 				case ExpProtocolStepTypes.EqLoadWashElution:
-					result = ExpProtocolStepTypes.LoadSample;
-					result |= ExpProtocolStepTypes.WashColumn;
-					result |= ExpProtocolStepTypes.EquilibrateColumn;
+					result = ExpProtocolStepTypes.Loading;
+					result |= ExpProtocolStepTypes.Wash;
+					result |= ExpProtocolStepTypes.Equilibration;
 					result |= ExpProtocolStepTypes.Elution;
 					break;
 				case ExpProtocolStepTypes.EqLoadWashIntWashElution:
-					result = ExpProtocolStepTypes.LoadSample;
-					result |= ExpProtocolStepTypes.WashColumn;
-					result |= ExpProtocolStepTypes.IntermediateWash;
-					result |= ExpProtocolStepTypes.EquilibrateColumn;
+					result = ExpProtocolStepTypes.Loading;
+					result |= ExpProtocolStepTypes.Wash;
+					result |= ExpProtocolStepTypes.IntWash;
+					result |= ExpProtocolStepTypes.Equilibration;
 					result |= ExpProtocolStepTypes.Elution;
 					break;
 			}
@@ -237,31 +237,31 @@ namespace Mimera.Htpd.PDC
 		/// <returns>The values for combined steps</returns>
 		public static ExpProtocolStepTypes[] SplitStepType(ExpProtocolStepTypes stepType)
 		{
-			// A combined type expands to its parts in a fixed order, LoadSample first; a plain
+			// A combined type expands to its parts in a fixed order, Loading first; a plain
 			// type gives a one-element array.
 			List<ExpProtocolStepTypes> splittedStepTypes = new List<ExpProtocolStepTypes>();
 			switch (stepType)
 			{
 				case ExpProtocolStepTypes.EqLoadWash:
-					splittedStepTypes.Add(ExpProtocolStepTypes.LoadSample);
-					splittedStepTypes.Add(ExpProtocolStepTypes.WashColumn);
-					splittedStepTypes.Add(ExpProtocolStepTypes.EquilibrateColumn);
+					splittedStepTypes.Add(ExpProtocolStepTypes.Loading);
+					splittedStepTypes.Add(ExpProtocolStepTypes.Wash);
+					splittedStepTypes.Add(ExpProtocolStepTypes.Equilibration);
 					break;
 				case ExpProtocolStepTypes.EqLoad:
-					splittedStepTypes.Add(ExpProtocolStepTypes.LoadSample);
-					splittedStepTypes.Add(ExpProtocolStepTypes.EquilibrateColumn);
+					splittedStepTypes.Add(ExpProtocolStepTypes.Loading);
+					splittedStepTypes.Add(ExpProtocolStepTypes.Equilibration);
 					break;
 				case ExpProtocolStepTypes.EqLoadWashElution:
-					splittedStepTypes.Add(ExpProtocolStepTypes.LoadSample);
-					splittedStepTypes.Add(ExpProtocolStepTypes.WashColumn);
-					splittedStepTypes.Add(ExpProtocolStepTypes.EquilibrateColumn);
+					splittedStepTypes.Add(ExpProtocolStepTypes.Loading);
+					splittedStepTypes.Add(ExpProtocolStepTypes.Wash);
+					splittedStepTypes.Add(ExpProtocolStepTypes.Equilibration);
 					splittedStepTypes.Add(ExpProtocolStepTypes.Elution);
 					break;
 				case ExpProtocolStepTypes.EqLoadWashIntWashElution:
-					splittedStepTypes.Add(ExpProtocolStepTypes.LoadSample);
-					splittedStepTypes.Add(ExpProtocolStepTypes.WashColumn);
-					splittedStepTypes.Add(ExpProtocolStepTypes.IntermediateWash);
-					splittedStepTypes.Add(ExpProtocolStepTypes.EquilibrateColumn);
+					splittedStepTypes.Add(ExpProtocolStepTypes.Loading);
+					splittedStepTypes.Add(ExpProtocolStepTypes.Wash);
+					splittedStepTypes.Add(ExpProtocolStepTypes.IntWash);
+					splittedStepTypes.Add(ExpProtocolStepTypes.Equilibration);
 					splittedStepTypes.Add(ExpProtocolStepTypes.Elution);
 					break;
 				default:
@@ -278,7 +278,7 @@ namespace Mimera.Htpd.PDC
 			//To handle name change from intermediate wash --> IN buffer for PC 7.
 			if (stepType.Equals("intermediate wash", StringComparison.OrdinalIgnoreCase))
 			{
-				return ExpProtocolStepTypes.IntermediateWash;
+				return ExpProtocolStepTypes.IntWash;
 			}
 
 			return (ExpProtocolStepTypes)Enum.Parse(typeof(ExpProtocolStepTypes), stepType);
@@ -311,7 +311,7 @@ namespace Mimera.Htpd.PDC
 			foreach (ExpProtocolStep step in protocolSteps)
 			{
 				step.Name = ExpProtocolStepTypeNames.GetProtocolDisplayValue(step.Type);
-				if (step.Type == ExpProtocolStepTypes.Information)
+				if (step.Type == ExpProtocolStepTypes.General)
 				{
 					step.Name = ExpProtocolStepTypeNames.GetProtocolDisplayValue(step.Type) + " information";
 				}
@@ -388,7 +388,7 @@ namespace Mimera.Htpd.PDC
 			{
 					//Add new step and get the step and number of steps.
 					int index = ExpProtocolService.AddStepToProtocol(workspace, stepType);
-					ExpProtocolStep expProtocolStep =  workspace.ExperimentalProtocol.GetStep(stepType, index);
+					ExpProtocolStep expProtocolStep =  workspace.ExperimentalProtocol.Steps[index];
 					// Collection is enabled only for the protocol's first data type.
 					// AddStepToProtocol has already added every data type when collection is
 					// possible, so this repeats that for the first one.
@@ -530,7 +530,7 @@ namespace Mimera.Htpd.PDC
 							// remaining item that is not Volume takes its place. This requires
 							// every remaining item to still exist in the protocol's collection
 							// data types.
-							if (workspace.ExperimentalProtocol.GetCollectionDataType(dataItem.DataType).Type != DataType.Volume)
+							if (workspace.ExperimentalProtocol.GetCollectionDataType(dataItem.DataType).Type != DataType.Empty)
 							{
 								expDataFromStep.DataTypeForAnalysis = dataItem.DataType;
 								found = true;
@@ -582,7 +582,7 @@ namespace Mimera.Htpd.PDC
 				{
 					expDataFromStep.AddDataItem(dataType.Name);
 					// If the current default data type for analysis does not exist, set it to this data type
-					if (string.IsNullOrEmpty(expDataFromStep.DataTypeForAnalysis) && dataType.Type != DataType.Volume)
+					if (string.IsNullOrEmpty(expDataFromStep.DataTypeForAnalysis) && dataType.Type != DataType.Empty)
 					{
 						expDataFromStep.DataTypeForAnalysis = dataType.Name;
 					}
@@ -674,7 +674,7 @@ namespace Mimera.Htpd.PDC
 				{
 					foreach (PropertyFieldType fieldType in property.Type.Fields)
 					{
-						if (fieldType.DataType == PropertyDataType.LoadingCondition)
+						if (fieldType.DataType == PropertyDataType.SampleLoading)
 						{
 							string value = property.GetValue(fieldType.Name);
 							if (!string.IsNullOrEmpty(value) && value.StartsWith(ExpConditionMap.MementoPrefix, StringComparison.Ordinal))
@@ -696,7 +696,7 @@ namespace Mimera.Htpd.PDC
 		/// <returns>
 		/// All the protocol step phase maps for a specific protocol phase type.
 		/// </returns>
-		private static StepPropertyMap[] StepPropertyMaps(ExpProtocolStepTypes stepType)
+		internal static StepPropertyMap[] StepPropertyMaps(ExpProtocolStepTypes stepType)
 		{
 			var list = new List<StepPropertyMap>();
 			foreach (StepPropertyMap stepPropertyMap in StepPropertyMaps())

@@ -264,7 +264,7 @@ namespace Mimera.Htpd.PDC
       }
       else if (this.HasRootFactor && this.HasHICRootFactor)
       {
-        if (this.design.RequiredPlateType == PhysicalPlateTypes.Screening96)
+        if (this.design.RequiredPlateType == PhysicalPlateTypes.ResinScreening)
         {
 
           GetAllValuesTwoRootFactor(placeholderId, valueFormat, addUnit, factor, values);
@@ -867,7 +867,7 @@ namespace Mimera.Htpd.PDC
     /// <returns>True, if the design is based on the screening type plate. False, otherwise</returns>
     public bool WhetherPlateTypeIsScreening()
     {
-      if (this.design.RequiredPlateType == PhysicalPlateTypes.Screening96)
+      if (this.design.RequiredPlateType == PhysicalPlateTypes.ResinScreening)
       {
         return true;
       }
@@ -886,16 +886,16 @@ namespace Mimera.Htpd.PDC
 
       switch (dataType)
       {
-        case PropertyDataType.Float:
+        case PropertyDataType.Numerical:
           {
             return FormatNumericalValue(value, format);
           }
-        case PropertyDataType.String:
-        case PropertyDataType.Boolean:
+        case PropertyDataType.Textual:
+        case PropertyDataType.Selection:
           {
             return value;
           }
-        case PropertyDataType.MemoList:
+        case PropertyDataType.SampleLoading:
           {
             // Values with the memento prefix are not numbers and cannot be formatted.
             if (value.StartsWith(ExpConditionMap.MementoPrefix, StringComparison.Ordinal))
@@ -1187,7 +1187,7 @@ namespace Mimera.Htpd.PDC
           // On Screening96 the hidden root is the outer root and the visible one hangs below it.
           // Elsewhere the first root in Factors order is returned. Null is returned when there is
           // none.
-          if (this.design.RequiredPlateType == PhysicalPlateTypes.Screening96)
+          if (this.design.RequiredPlateType == PhysicalPlateTypes.ResinScreening)
           {
             //return the dilution factor and not the sample volume fisrt.
             foreach (Factor factor in this.design.Factors)

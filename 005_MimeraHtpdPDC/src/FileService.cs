@@ -95,13 +95,13 @@ namespace Mimera.Htpd.PDC
 
             foreach (object obj in Enum.GetValues(typeof(ExpProtocolStepTypes)))
             {
-                // Parsing the name back gives a typed flag value; None and Combined are excluded
-                // below because they are not single steps to export.
+                // Parsing the name back gives a typed flag value; None is excluded
+                // below because it is not a single step to export.
                 ExpProtocolStepTypes stepType = (ExpProtocolStepTypes)Enum.Parse(typeof(ExpProtocolStepTypes), obj.ToString());
 
                 // Only step types that are fully contained in the collected flags are exported,
                 // each once per matching protocol step.
-                if (stepType != ExpProtocolStepTypes.None && stepType != ExpProtocolStepTypes.Combined && (stepTypeCombined & stepType) == stepType)
+                if (stepType != ExpProtocolStepTypes.None && (stepTypeCombined & stepType) == stepType)
                 {
                     foreach (ExpProtocolStep step in workspace.ExperimentalProtocol.GetSteps(stepType))
                     {
@@ -214,7 +214,7 @@ namespace Mimera.Htpd.PDC
 
                                 // MC12 plates need a second root level from the HIC design, so all
                                 // three levels must be present before a value is produced.
-                                if (workspace.ExperimentalDesign.RequiredPlateType == PhysicalPlateTypes.MC12)
+                                if (workspace.ExperimentalDesign.RequiredPlateType == PhysicalPlateTypes.ResinScreening)
                                 {
                                     int? rootFactorLevelIndex = design.SelectedPlateLayout.GetLevel(factorLevelService.RootFactor.PlaceholderId, rowIndex, columnIndex);
                                     int? rootFactorLevelIndex2 = design.SelectedPlateLayout.GetLevel(factorLevelService.RootFactorInHicDesign.PlaceholderId, rowIndex, columnIndex);

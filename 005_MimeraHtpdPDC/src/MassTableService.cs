@@ -161,7 +161,7 @@ namespace Mimera.Htpd.PDC
         /// </summary>
         private static readonly ExpProtocolStepTypes[] stepTypesWhereMassDataMayBeLoaded = { ExpProtocolStepTypes.Loading,
                                                                                            ExpProtocolStepTypes.Wash,
-                                                                                           ExpProtocolStepTypes.IntermediateWash,
+                                                                                           ExpProtocolStepTypes.IntWash,
                                                                                            ExpProtocolStepTypes.Elution,
                                                                                            ExpProtocolStepTypes.Strip
                                                                                          };
@@ -298,7 +298,7 @@ namespace Mimera.Htpd.PDC
                     foreach (ExpDataItem dataItem in stepData.DataItems)
                     {
                         CollectionDataType dataType = workspace.ExperimentalProtocol.GetCollectionDataType(dataItem.DataType);
-                        if (dataType.Type == DataType.GenericResponse)
+                        if (dataType.Type == DataType.Generic)
                         {
                             genericResponseColumns.Add(GetColumnNameForGenericResponse(stepData, dataType));
                         }
@@ -487,9 +487,9 @@ namespace Mimera.Htpd.PDC
 
                     if (intWashTotalColumn != null)
                     {
-                        if (!float.IsNaN(this.totalMassByStepType[ExpProtocolStepTypes.IntermediateWash].GetDataPoint(rowIndex, colIndex - 1)))
+                        if (!float.IsNaN(this.totalMassByStepType[ExpProtocolStepTypes.IntWash].GetDataPoint(rowIndex, colIndex - 1)))
                         {
-                            row[intWashTotalColumn] = this.totalMassByStepType[ExpProtocolStepTypes.IntermediateWash].GetDataPoint(rowIndex, colIndex - 1);
+                            row[intWashTotalColumn] = this.totalMassByStepType[ExpProtocolStepTypes.IntWash].GetDataPoint(rowIndex, colIndex - 1);
                         }
                     }
 
@@ -526,7 +526,7 @@ namespace Mimera.Htpd.PDC
 
                     if (intWashTotalColumn != null)
                     {
-                        recoveredMass += this.totalMassByStepType[ExpProtocolStepTypes.IntermediateWash].GetDataPoint(rowIndex, colIndex - 1);
+                        recoveredMass += this.totalMassByStepType[ExpProtocolStepTypes.IntWash].GetDataPoint(rowIndex, colIndex - 1);
                     }
 
                     if (elutionTotalColumn != null)
@@ -735,33 +735,33 @@ namespace Mimera.Htpd.PDC
                 case ExpProtocolStepTypes.Strip:
                     columnName += " - " + factor.VariedInStep;
                     break;
-                case ExpProtocolStepTypes.IntermediateWash:
+                case ExpProtocolStepTypes.IntWash:
                     columnName += " - Int. Wash";
                     break;
                 // Combined flag values share the suffix of the matching composite member. Any
                 // combination not listed here throws.
                 case ExpProtocolStepTypes.Equilibration | ExpProtocolStepTypes.Loading:
-                case ExpProtocolStepTypes.Load:
+                case ExpProtocolStepTypes.EqLoad:
                     columnName += " - Eq./Loading";
                     break;
                 case ExpProtocolStepTypes.Equilibration | ExpProtocolStepTypes.Loading | ExpProtocolStepTypes.Wash:
-                case ExpProtocolStepTypes.Chromatography:
+                case ExpProtocolStepTypes.EqLoadWash:
                     columnName += " - Eq./Loading/Wash";
                     break;
                 case ExpProtocolStepTypes.Equilibration | ExpProtocolStepTypes.Loading | ExpProtocolStepTypes.Wash |
                      ExpProtocolStepTypes.Elution:
-                case ExpProtocolStepTypes.Experiment:
+                case ExpProtocolStepTypes.EqLoadWashElution:
                     columnName += " - Eq./Loading/Wash/Elution";
                     break;
                 case
                     ExpProtocolStepTypes
-                        .Equilibration | ExpProtocolStepTypes.Loading | ExpProtocolStepTypes.Wash | ExpProtocolStepTypes.IntermediateWash |
+                        .Equilibration | ExpProtocolStepTypes.Loading | ExpProtocolStepTypes.Wash | ExpProtocolStepTypes.IntWash |
                     ExpProtocolStepTypes.Elution:
-                case ExpProtocolStepTypes.AllSteps:
+                case ExpProtocolStepTypes.EqLoadWashIntWashElution:
                     columnName += " - Eq./Loading/Wash/Int Wash/Elution";
                     break;
-                case ExpProtocolStepTypes.AnyStep:
-                case ExpProtocolStepTypes.Factor:
+                case ExpProtocolStepTypes.None:
+                case ExpProtocolStepTypes.General:
                     break;
                 default:
                     throw new NotImplementedException();
@@ -839,7 +839,7 @@ namespace Mimera.Htpd.PDC
                     Type columnType = typeof(string);
                     // Numeric factor fields are stored as float so they sort and compute as
                     // numbers. All other fields are stored as text.
-                    if (field.DataType == PropertyDataType.Double || field.DataType == PropertyDataType.Int)
+                    if (field.DataType == PropertyDataType.Numerical || field.DataType == PropertyDataType.SampleLoading)
                     {
                         columnType = typeof(float);
                     }
@@ -878,7 +878,7 @@ namespace Mimera.Htpd.PDC
             this.massColumnNameByStep = new Dictionary<Step, string>();
             // This collects the step types that have mass data. The total, yield and
             // binding-capacity columns below are added only for the types found here.
-            ExpProtocolStepTypes foundStepBits = ExpProtocolStepTypes.AnyStep;
+            ExpProtocolStepTypes foundStepBits = ExpProtocolStepTypes.None;
             this.genericResponseValuesByColumnName = new Dictionary<string, CollectionDataMatrix>();
 
             foreach (ExpDataFromStep stepData in this.workspace.ExperimentalData)
@@ -925,7 +925,7 @@ namespace Mimera.Htpd.PDC
                 {
                     CollectionDataType dataType = this.workspace.ExperimentalProtocol.GetCollectionDataType(
                         dataItem.DataType);
-                    if (dataType.Type == DataType.GenericResponse)
+                    if (dataType.Type == DataType.Generic)
                     {
                         string genericResponseColumnName = GetColumnNameForGenericResponse(stepData, dataType);
                         massTable.Columns.Add(genericResponseColumnName, typeof(float));
@@ -947,7 +947,7 @@ namespace Mimera.Htpd.PDC
                     massTable.Columns.Add(COLNAME_WASH_TOTAL_PERCENT, typeof(float));
                 } // total wash mass
 
-                if ((foundStepBits & ExpProtocolStepTypes.IntermediateWash) != 0)
+                if ((foundStepBits & ExpProtocolStepTypes.IntWash) != 0)
                 {
                     massTable.Columns.Add(COLNAME_INTWASH_TOTAL_PERCENT, typeof(float));
                 } // total int. wash mass
@@ -974,7 +974,7 @@ namespace Mimera.Htpd.PDC
                     massTable.Columns.Add(COLNAME_WASH_TOTAL, typeof(float));
                 } // total wash mass
 
-                if ((foundStepBits & ExpProtocolStepTypes.IntermediateWash) != 0)
+                if ((foundStepBits & ExpProtocolStepTypes.IntWash) != 0)
                 {
                     massTable.Columns.Add(COLNAME_INTWASH_TOTAL, typeof(float));
                 } // total int. wash mass
@@ -1155,7 +1155,7 @@ namespace Mimera.Htpd.PDC
                         else if (this.factorLevelService.HasRootFactor && this.factorLevelService.HasHICRootFactor)
                         {
                             // this is a design with two root factors (hic design)
-                            if (this.workspace.ExperimentalDesign.RequiredPlateType == PhysicalPlateTypes.PreDictorPrePackedHTPD)
+                            if (this.workspace.ExperimentalDesign.RequiredPlateType == PhysicalPlateTypes.ResinScreening)
                             {
                                 // In PreDictor plates they use the root factor in the hic design (ie the HIC root factor)
                                 value = this.factorLevelService.GetValue(factor, i, rootFactorLevelIndex.Value, factorLevelByCondition.Value, ValueFormat.None, rootFactorLevelIndexInHicDesign.Value);
@@ -1172,7 +1172,7 @@ namespace Mimera.Htpd.PDC
                             value = this.factorLevelService.GetValue(factor, i, factorLevelByCondition.Value, ValueFormat.None);
                         }
 
-                        if (factor.Type.Fields[i].DataType == PropertyDataType.Double || factor.Type.Fields[i].DataType == PropertyDataType.Int)
+                        if (factor.Type.Fields[i].DataType == PropertyDataType.Numerical || factor.Type.Fields[i].DataType == PropertyDataType.SampleLoading)
                         {
                             // try to populate row with number
                             if (!string.IsNullOrEmpty(value))
@@ -1363,7 +1363,7 @@ namespace Mimera.Htpd.PDC
                 else if (this.factorLevelService.HasRootFactor && this.factorLevelService.HasHICRootFactor)
                 {
                     // this is a design with two root factors (hic design)
-                    if (this.workspace.ExperimentalDesign.RequiredPlateType == PhysicalPlateTypes.PreDictorPrePackedHTPD)
+                    if (this.workspace.ExperimentalDesign.RequiredPlateType == PhysicalPlateTypes.ResinScreening)
                     {
                         // In PreDictor plates they use the root factor in the hic design (ie the HIC root factor)
                         if (rootFactorLevelIndex.HasValue && factorLevelByWell.HasValue && rootFactorLevelIndexInHicDesign.HasValue)
@@ -1429,7 +1429,7 @@ namespace Mimera.Htpd.PDC
 
             // A memento value holds per-condition values. It is unpacked for this well's condition
             // tag from the loading-conditions map.
-            if (property.PrincipalDataType == PropertyDataType.Memento &&
+            if (property.PrincipalDataType == PropertyDataType.SampleLoading &&
                 property.Value.StartsWith(ExpConditionMap.MementoPrefix, StringComparison.Ordinal))
             {
                 string conditionTag = this.GetLoadingConditionsMap().GetConditionTagByWell(well);

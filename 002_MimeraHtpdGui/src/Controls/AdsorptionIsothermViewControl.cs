@@ -3,13 +3,10 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Windows.Forms;
-using Mimera.Htpd.Api.PDC.EventArgs;
-using Mimera.Htpd.Gui.AdsorptionIsotherm;
 using Mimera.Htpd.Gui.Component;
 using Mimera.Htpd.Gui.DataProviders;
 using Mimera.Htpd.Gui.Forms;
 using Mimera.Htpd.Gui.Resources;
-using Mimera.Htpd.Resources;
 using NPlot;
 
 namespace Mimera.Htpd.Gui.Controls

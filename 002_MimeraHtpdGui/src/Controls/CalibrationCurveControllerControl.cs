@@ -195,7 +195,7 @@ namespace Mimera.Htpd.Gui.Controls
             this.line4.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
             |System.Windows.Forms.AnchorStyles.Right)));
             this.line4.Flip = true;
-            this.line4.LineType = Mimera.Htpd.Gui.Component.LineType.ThreeDimensional;
+            this.line4.LineType = Mimera.Htpd.Gui.Component.LineType.Sunken;
             this.line4.Location = new System.Drawing.Point(1, 0);
             this.line4.Name = "line4";
             this.line4.Size = new System.Drawing.Size(541, 4);
@@ -208,7 +208,7 @@ namespace Mimera.Htpd.Gui.Controls
             |System.Windows.Forms.AnchorStyles.Right)));
             this.line5.Direction = Mimera.Htpd.Gui.Component.LineDirection.Vertical;
             this.line5.Flip = true;
-            this.line5.LineType = Mimera.Htpd.Gui.Component.LineType.ThreeDimensional;
+            this.line5.LineType = Mimera.Htpd.Gui.Component.LineType.Sunken;
             this.line5.Location = new System.Drawing.Point(541, 0);
             this.line5.Name = "line5";
             this.line5.Size = new System.Drawing.Size(4, 26);
@@ -218,7 +218,7 @@ namespace Mimera.Htpd.Gui.Controls
             // line3
             // 
             this.line3.Direction = Mimera.Htpd.Gui.Component.LineDirection.Vertical;
-            this.line3.LineType = Mimera.Htpd.Gui.Component.LineType.ThreeDimensional;
+            this.line3.LineType = Mimera.Htpd.Gui.Component.LineType.Sunken;
             this.line3.Location = new System.Drawing.Point(307, 4);
             this.line3.Name = "line3";
             this.line3.Size = new System.Drawing.Size(4, 21);
@@ -230,7 +230,7 @@ namespace Mimera.Htpd.Gui.Controls
             this.line2.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             |System.Windows.Forms.AnchorStyles.Left)));
             this.line2.Direction = Mimera.Htpd.Gui.Component.LineDirection.Vertical;
-            this.line2.LineType = Mimera.Htpd.Gui.Component.LineType.ThreeDimensional;
+            this.line2.LineType = Mimera.Htpd.Gui.Component.LineType.Sunken;
             this.line2.Location = new System.Drawing.Point(0, 0);
             this.line2.Name = "line2";
             this.line2.Size = new System.Drawing.Size(4, 26);
@@ -240,7 +240,7 @@ namespace Mimera.Htpd.Gui.Controls
             // line1
             // 
             this.line1.Direction = Mimera.Htpd.Gui.Component.LineDirection.Vertical;
-            this.line1.LineType = Mimera.Htpd.Gui.Component.LineType.ThreeDimensional;
+            this.line1.LineType = Mimera.Htpd.Gui.Component.LineType.Sunken;
             this.line1.Location = new System.Drawing.Point(117, 3);
             this.line1.Name = "line1";
             this.line1.Size = new System.Drawing.Size(4, 21);

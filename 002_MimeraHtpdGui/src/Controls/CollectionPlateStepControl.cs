@@ -58,11 +58,11 @@ namespace Mimera.Htpd.Gui.Controls
                     case DataTypeItemStatus.Disabled:
                         ctrl.Enabled = false;
                         break;
-                    case DataTypeItemStatus.Incomplete:
-                        ctrl.PlateGridDrawMode = PlateGridMode.ForegroundIncomplete;
+                    case DataTypeItemStatus.NotValid:
+                        ctrl.PlateGridDrawMode = PlateGridMode.Empty;
                         break;
-                    case DataTypeItemStatus.Complete:
-                        ctrl.PlateGridDrawMode = PlateGridMode.Background;
+                    case DataTypeItemStatus.Valid:
+                        ctrl.PlateGridDrawMode = PlateGridMode.Full;
                         break;
                 }
                 Controls.Add(ctrl);

@@ -76,7 +76,7 @@ namespace Mimera.Htpd.Gui.Controls
 			this.line6.GradientColorFrom = System.Drawing.Color.DarkGray;
 			this.line6.GradientColorTo = System.Drawing.SystemColors.Control;
 			this.line6.GradientMode = System.Drawing.Drawing2D.LinearGradientMode.Vertical;
-			this.line6.LineType = Mimera.Htpd.Gui.Component.LineType.CUSTOM_GRADIENT;
+			this.line6.LineType = Mimera.Htpd.Gui.Component.LineType.Gradient;
 			this.line6.Location = new System.Drawing.Point(1, 20);
 			this.line6.Name = "line6";
 			this.line6.Size = new System.Drawing.Size(368, 7);
@@ -86,7 +86,7 @@ namespace Mimera.Htpd.Gui.Controls
 			// firstLine
 			// 
 			this.firstLine.Direction = Mimera.Htpd.Gui.Component.LineDirection.Vertical;
-			this.firstLine.LineType = Mimera.Htpd.Gui.Component.LineType.GRADIENT;
+			this.firstLine.LineType = Mimera.Htpd.Gui.Component.LineType.Sunken;
 			this.firstLine.Location = new System.Drawing.Point(110, 3);
 			this.firstLine.Name = "firstLine";
 			this.firstLine.Size = new System.Drawing.Size(5, 21);
@@ -97,7 +97,7 @@ namespace Mimera.Htpd.Gui.Controls
 			// 
 			this.line4.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
 			this.line4.Flip = true;
-			this.line4.LineType = Mimera.Htpd.Gui.Component.LineType.GRADIENT;
+			this.line4.LineType = Mimera.Htpd.Gui.Component.LineType.Sunken;
 			this.line4.Location = new System.Drawing.Point(1, 0);
 			this.line4.Name = "line4";
 			this.line4.Size = new System.Drawing.Size(368, 3);
@@ -109,7 +109,7 @@ namespace Mimera.Htpd.Gui.Controls
 			this.line1.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) | System.Windows.Forms.AnchorStyles.Right)));
 			this.line1.Direction = Mimera.Htpd.Gui.Component.LineDirection.Vertical;
 			this.line1.Flip = true;
-			this.line1.LineType = Mimera.Htpd.Gui.Component.LineType.GRADIENT;
+			this.line1.LineType = Mimera.Htpd.Gui.Component.LineType.Sunken;
 			this.line1.Location = new System.Drawing.Point(368, 0);
 			this.line1.Name = "line1";
 			this.line1.Size = new System.Drawing.Size(3, 26);
@@ -120,7 +120,7 @@ namespace Mimera.Htpd.Gui.Controls
 			// 
 			this.line2.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) | System.Windows.Forms.AnchorStyles.Left)));
 			this.line2.Direction = Mimera.Htpd.Gui.Component.LineDirection.Vertical;
-			this.line2.LineType = Mimera.Htpd.Gui.Component.LineType.GRADIENT;
+			this.line2.LineType = Mimera.Htpd.Gui.Component.LineType.Sunken;
 			this.line2.Location = new System.Drawing.Point(0, 0);
 			this.line2.Name = "line2";
 			this.line2.Size = new System.Drawing.Size(5, 26);

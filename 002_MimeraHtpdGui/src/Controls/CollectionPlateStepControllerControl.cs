@@ -97,7 +97,7 @@ namespace Mimera.Htpd.Gui.Controls
 
 				Line line = new Line();
 				line.Direction = LineDirection.Vertical;
-				line.LineType = LineType.GRADIENT;
+				line.LineType = LineType.Sunken;
 				line.Size = new System.Drawing.Size(5, 21);
 				line.Location = new System.Drawing.Point(leftTick, 3);
 				headerPanel.Controls.Add(line);

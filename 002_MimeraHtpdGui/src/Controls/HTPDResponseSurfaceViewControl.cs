@@ -8,16 +8,10 @@ using System.Windows.Forms;
 using NPlot;
 using NPlot.Windows;
 using System.IO;
-using Mimera.Htpd.Data;
-using Mimera.Htpd.Data.PDC;
-using Mimera.Htpd.Mathematics.Stat;
-using Mimera.Htpd.Mathematics.Classes;
 using Mimera.Htpd.Gui.Forms;
 using Mimera.Htpd.Gui.Component;
 using Mimera.Htpd.Gui.DataProviders;
 using System.Drawing.Imaging;
-using Mimera.Htpd.Mathematics.Analyze;
-using Mimera.Htpd.Mathematics.Algorithm;
 using Mimera.Htpd.Gui.Printing;
 using Mimera.Htpd.Surface3D;
 

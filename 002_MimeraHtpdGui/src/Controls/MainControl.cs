@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using Mimera.Htpd.Gui.DataProviders;
 using Mimera.Htpd.Gui.Component;
-using Mimera.Htpd.Gui.Interface;
 
 
 namespace Mimera.Htpd.Gui.Controls

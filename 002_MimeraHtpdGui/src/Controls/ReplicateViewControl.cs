@@ -750,7 +750,7 @@ namespace Mimera.Htpd.Gui.Controls
 
                 // Show legend
                 this.plotSurface.Legend = new NPlot.Legend();
-                this.plotSurface.Legend.Font = new Font(this.plotSurface.Legend.Font.FontFamily.ToString(), 10);
+                this.plotSurface.Legend.Font = new Font(this.plotSurface.Legend.Font.FontFamily.Name, 10);
                 this.plotSurface.Legend.BorderStyle = LegendBase.BorderType.Line;
 
                 // Widens the x range so every labelled condition is visible even if it has no

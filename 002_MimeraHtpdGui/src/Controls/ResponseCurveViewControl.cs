@@ -323,7 +323,7 @@ namespace Mimera.Htpd.Gui.Controls
                     }
                 }
                 Legend lgnd = new Legend();
-                lgnd.AttachTo(PlotSurface2D.XAxisPosition.Top, PlotSurface2D.YAxisPosition.Left);
+                lgnd.AttachTo(NPlot.Windows.PlotSurface2D.XAxisPosition.Top, NPlot.Windows.PlotSurface2D.YAxisPosition.Left);
                 // This sets rows per legend column using integer halving. For example, 5 items
                 // give 2 rows and 3 columns, and 0 or 1 item gives 1 row.
                 lgnd.NumberItemsVertically = legendItemCount < 2 ? 1 : legendItemCount / 2;

@@ -108,7 +108,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                 case CalibrationType.StandardCurve:
                     if (calibration.AbsorbanceSignal == null || calibration.ConcentrationSeries == null) return false;
                     break;
-                case CalibrationType.DirectCalibrationValue:
+                case CalibrationType.SpecifiedFactor:
                     if (calibration.CalibrationFactor == 0 || Double.IsNaN(calibration.CalibrationFactor)) return false;
                     break;
                 default: throw new InvalidOperationException();

@@ -140,7 +140,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                         case CustomDesignDisplayType.Conditions:
                             result.Add(CONDITION);
                             break;
-                        case CustomDesignDisplayType.PlateLayout:
+                        case CustomDesignDisplayType.Overview:
                             result.Add(OVERVIEW);
                             break;
                         default: throw new InvalidOperationException();
@@ -227,7 +227,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                 return result.ToArray();
             }
             DisplayItem displayItem;
-            displayItem = new DisplayItem(CustomDesignDisplayType.PlateLayout);
+            displayItem = new DisplayItem(CustomDesignDisplayType.Overview);
             displayItems.Add(displayItem);
             displayItem = new DisplayItem(CustomDesignDisplayType.Conditions);
             displayItems.Add(displayItem);
@@ -371,7 +371,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                 case CustomDesignDisplayType.Conditions:
                     GenerateConditionsTable();
                     break;
-                case CustomDesignDisplayType.PlateLayout:
+                case CustomDesignDisplayType.Overview:
                     GenerateOverviewTable();
                     break;
                 default: throw new InvalidOperationException();

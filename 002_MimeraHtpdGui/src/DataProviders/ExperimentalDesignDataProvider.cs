@@ -1,7 +1,6 @@
 namespace Mimera.Htpd.Gui.DataProviders
 {
 	using System;
-	using Mimera.Htpd.HtpdGui.Components.ExperimentalDesign;
 	using Mimera.Htpd.MLC;
 
 	/// <summary>

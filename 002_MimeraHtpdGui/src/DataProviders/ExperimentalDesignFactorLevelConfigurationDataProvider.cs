@@ -338,7 +338,7 @@ namespace Mimera.Htpd.Gui.DataProviders {
                 throw new ArgumentOutOfRangeException("Root Level in HIC Design");
             }
             set {
-                if (value >= 0 && value <= RootLevelsInHICDesign.Length) {
+                if (value >= 0 && value < RootLevelsInHICDesign.Length) {
                     selectedHicRootLevel = RootLevelsInHICDesign[value].Index;
                     PerformViewChanged();
                     PerformRefresh();

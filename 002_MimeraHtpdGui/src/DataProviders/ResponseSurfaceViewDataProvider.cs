@@ -1,4 +1,3 @@
-using Mimera.Htpd.Gui.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Data;

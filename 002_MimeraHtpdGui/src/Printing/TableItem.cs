@@ -61,7 +61,7 @@ namespace Mimera.Htpd.Gui.Printing
             set { border = value; }
         }
 
-        public void AddRow(IPrintableItem[] items)
+        public void AddRow(params IPrintableItem[] items)
         {
             // A null array fails on Length before this check is reached.
             if (items.Length != columns)

@@ -48,7 +48,7 @@ namespace Mimera.Htpd.Gui.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to An error occurred while trying to save {0}, make sure another application isn&apos;t already accessing this file and try again.
+        ///   Looks up a localized string similar to An error occurred while trying to save the file, make sure another application isn&apos;t already accessing this file and try again.
         /// </summary>
         internal static string strErrorSaveFile {
             get {
@@ -57,7 +57,7 @@ namespace Mimera.Htpd.Gui.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to An error occurred while trying to save {0}, this may be because the file is read-only, try changing the attributes of this file and try again.
+        ///   Looks up a localized string similar to An error occurred while trying to save the file, this may be because the file is read-only, try changing the attributes of this file and try again.
         /// </summary>
         internal static string strErrorSaveFileReadOnly {
             get {
@@ -66,7 +66,7 @@ namespace Mimera.Htpd.Gui.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to PreDictor™.
+        ///   Looks up a localized string similar to Assist.
         /// </summary>
         internal static string strProductName {
             get {

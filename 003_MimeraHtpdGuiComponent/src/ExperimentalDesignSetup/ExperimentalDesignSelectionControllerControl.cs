@@ -307,15 +307,15 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
 
 		#region Windows Form Designer generated code
 		private System.ComponentModel.IContainer components;
-		private Mimera.Htpd.Gui.Component.ExperimentalDesignSetup.Line line1;
-		private Mimera.Htpd.Gui.Component.ExperimentalDesignSetup.Line line2;
-		private Mimera.Htpd.Gui.Component.ExperimentalDesignSetup.Line line3;
-		private Mimera.Htpd.Gui.Component.ExperimentalDesignSetup.Line lineBottom;
+		private Mimera.Htpd.Gui.Component.Line line1;
+		private Mimera.Htpd.Gui.Component.Line line2;
+		private Mimera.Htpd.Gui.Component.Line line3;
+		private Mimera.Htpd.Gui.Component.Line lineBottom;
 		private System.Windows.Forms.Label lblDesign;
-		private Mimera.Htpd.Gui.Component.ExperimentalDesignSetup.Line lineDesign;
+		private Mimera.Htpd.Gui.Component.Line lineDesign;
 		private System.Windows.Forms.Label lblReplicates;
-		private Mimera.Htpd.Gui.Component.ExperimentalDesignSetup.DoubleBufferedFlowPanel fpControls;
-		private Mimera.Htpd.Gui.Component.ExperimentalDesignSetup.HelpButton helpButton1;
+		private Mimera.Htpd.Gui.Component.DoubleBufferedFlowPanel fpControls;
+		private Mimera.Htpd.Gui.Component.HelpButton helpButton1;
 		private Button btnImport;
 		private Label lblDescription;
 		private Label label1;

@@ -79,9 +79,9 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
             // two are kept as a pair.
             mSelectedStartColor = LightLight(mSelectedEndColor);
             mTextSelected = SystemColors.ActiveCaptionText;
-            if (mViewSelection == SelectMode.BorderRect)
+            if (mViewSelection == SelectMode.Outline)
             {
-                // In BorderRect mode the fill stays in the deselected colours, so selected text is
+                // In Outline mode the fill stays in the deselected colours, so selected text is
                 // black to stay readable on the light fill.
                 mTextSelected = Color.Black;
             }
@@ -173,7 +173,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
             // Selected colors
             mSelectedEndColor = SystemColors.ActiveCaption;
             mSelectedStartColor = LightLight(mSelectedEndColor);
-            if (selectMode == SelectMode.BorderRect)
+            if (selectMode == SelectMode.Outline)
             {
                 mTextSelected = Color.Black;
             }
@@ -265,7 +265,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
                             graphic.FillPath(brush, path);
                             graphic.DrawPath(pen, path);
                             // Draw dotted inner border when selected in border mode
-                            if (Selected && mViewSelection == SelectMode.BorderRect)
+                            if (Selected && mViewSelection == SelectMode.Outline)
                             {
                                 Rectangle c = a;
                                 c.Inflate(-1, -1);
@@ -345,7 +345,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
                                     graphic.FillPath(textBrush, textPath);
                                     if (ShowErrorIcon)
                                     {
-                                        Bitmap errorIcon = Resources.warning;
+                                        Bitmap errorIcon = Properties.Resources.warning;
                                         Size errorIconSize;
                                         // Buttons taller than 45 px get a 24 px icon, smaller ones
                                         // a 16 px icon.
@@ -370,7 +370,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
         } // end of DrawButton
 
         /// <summary>
-        /// Selected colours are used only in Color mode. BorderRect mode always fills with the
+        /// Selected colours are used only in Color mode. Outline mode always fills with the
         /// deselected pair. This method also clears the whole surface before any drawing.
         /// </summary>
         private void GetColors(Graphics g, out Color startColor, out Color endColor, out Color shadowColor, bool transparent)

@@ -24,6 +24,8 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
         Outline = 0,
 
         /// Highlight Mode
-        Color = 1
+        Color = 1,
+
+        Box = Outline
     }
 }

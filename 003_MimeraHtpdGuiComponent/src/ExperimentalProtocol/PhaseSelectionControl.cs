@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using Mimera.Htpd.Gui.Component.Controls;
 
 
 namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
@@ -151,8 +150,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
 
 		/// <summary>
 		/// Converts the clicked control into a step index that counts PhaseControls only, because
-		/// arrows are interleaved in pnlTop. Steps are matched by their text, so two steps with the
-		/// same text both resolve to the first one.
+		/// arrows are interleaved in pnlTop.
 		/// </summary>
 		private void OnPhaseClicked(object sender, MouseEventArgs e)
 		{
@@ -164,7 +162,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
 				PhaseControl pc = control as PhaseControl;
 				if (pc != null)
 				{
-					if (pc.ControlText == clickedPhase.ControlText)
+					if (pc == clickedPhase)
 					{
 						break;
 					}
@@ -265,7 +263,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
 			this.imageList1 = new System.Windows.Forms.ImageList(this.components);
 			this.cmnuPhase = new System.Windows.Forms.ContextMenuStrip(this.components);
 			this.pnlBottom = new System.Windows.Forms.Panel();
-			this.helpButton1 = new Mimera.Htpd.Gui.Component.Controls.HelpButton();
+			this.helpButton1 = new Mimera.Htpd.Gui.Component.HelpButton();
 			this.btnDelete = new System.Windows.Forms.Button();
 			this.btnInsert = new System.Windows.Forms.Button();
 			this.pnlTop = new Mimera.Htpd.Gui.Component.DoubleBufferedPanel();

@@ -370,8 +370,17 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
 
                 case PropertyControlType.NumberOrTable:
                     // The value is read from the item, which the table editor updates; an empty
-                    // value fails here even when the item is optional.
-                    item.SetValid(0, IsValidNumber(item.Value));
+                    // value fails here even when the item is optional. In table mode every
+                    // loading condition needs a number in the table's last column instead.
+                    bool validValue = item.UseTable ? item.Table.Rows.Count > 0 : IsValidNumber(item.Value);
+                    if (item.UseTable)
+                    {
+                        foreach (System.Data.DataRow row in item.Table.Rows)
+                        {
+                            validValue &= IsValidNumber(row[item.Table.Columns.Count - 1] as string);
+                        }
+                    }
+                    item.SetValid(0, validValue);
                     break;
 
                 default:

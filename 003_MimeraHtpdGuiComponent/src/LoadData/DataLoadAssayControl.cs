@@ -1,4 +1,3 @@
-using Mimera.Htpd.Gui.Controller;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

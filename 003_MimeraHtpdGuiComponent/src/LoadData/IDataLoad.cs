@@ -20,7 +20,14 @@ namespace Mimera.Htpd.Gui.Component.LoadData
         /// <summary>
         /// Use Selected Region median for blank value
         /// </summary> 
-        SelectedRegion
+        SelectedRegion,
+
+        None = ReplicateGroupMedian,
+        BlankData = Predetermined,
+        AverageOfSelectedCells = SelectedRegion,
+        WholePlateBlank = ReplicateGroupMedian,
+        PredeterminedBlank = Predetermined,
+        AssignedBlank = SelectedRegion
     };
 
     /// <summary>
@@ -37,6 +44,9 @@ namespace Mimera.Htpd.Gui.Component.LoadData
         /// Show the empty plate.
         /// </summary>
         Empty,
+
+        ForegroundIncomplete = Empty,
+        Background = Full,
     };
 
     /// <summary>

@@ -1,4 +1,3 @@
-using Mimera.Htpd.Gui.Controller;
 using NPlot;
 using NPlot.Windows;
 using System.Drawing;
@@ -109,8 +108,8 @@ namespace Mimera.Htpd.Gui.Component.LoadData
             plotSurface.Add(line1);
 
             PointPlot point = new PointPlot(new Marker(Marker.MarkerType.Square, 2, new Pen(Color.Blue, 2)));
-            point.OrdinateData = xValues;
-            point.AbscissaData = yValues;
+            point.OrdinateData = yValues;
+            point.AbscissaData = xValues;
             point.Label = "UV absorbance (AU)";
             plotSurface.Add(point);
 

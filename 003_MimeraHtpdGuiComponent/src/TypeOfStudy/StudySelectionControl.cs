@@ -160,12 +160,12 @@ namespace Mimera.Htpd.Gui.Component.TypeOfStudy
 		/// </summary>
 		private System.ComponentModel.IContainer components;
 
-      private Mimera.Htpd.Gui.Component.TypeOfStudy.Line line1;
-      private Mimera.Htpd.Gui.Component.TypeOfStudy.Line line2;
+      private Mimera.Htpd.Gui.Component.Line line1;
+      private Mimera.Htpd.Gui.Component.Line line2;
       private System.Windows.Forms.Panel panel1;
-      private Mimera.Htpd.Gui.Component.TypeOfStudy.Line line5;
-      private Mimera.Htpd.Gui.Component.TypeOfStudy.Line line4;
-      private Mimera.Htpd.Gui.Component.TypeOfStudy.Line line6;
+      private Mimera.Htpd.Gui.Component.Line line5;
+      private Mimera.Htpd.Gui.Component.Line line4;
+      private Mimera.Htpd.Gui.Component.Line line6;
       private System.Windows.Forms.Label label2;
       private System.Windows.Forms.Label label1;
       private System.Windows.Forms.FlowLayoutPanel fpItems;
@@ -179,11 +179,11 @@ namespace Mimera.Htpd.Gui.Component.TypeOfStudy
     {
         this.fpItems = new System.Windows.Forms.FlowLayoutPanel();
         this.panel1 = new System.Windows.Forms.Panel();
-        this.line6 = new Mimera.Htpd.Gui.Component.TypeOfStudy.Line();
-        this.line4 = new Mimera.Htpd.Gui.Component.TypeOfStudy.Line();
-        this.line5 = new Mimera.Htpd.Gui.Component.TypeOfStudy.Line();
-        this.line2 = new Mimera.Htpd.Gui.Component.TypeOfStudy.Line();
-        this.line1 = new Mimera.Htpd.Gui.Component.TypeOfStudy.Line();
+        this.line6 = new Mimera.Htpd.Gui.Component.Line();
+        this.line4 = new Mimera.Htpd.Gui.Component.Line();
+        this.line5 = new Mimera.Htpd.Gui.Component.Line();
+        this.line2 = new Mimera.Htpd.Gui.Component.Line();
+        this.line1 = new Mimera.Htpd.Gui.Component.Line();
         this.label2 = new System.Windows.Forms.Label();
         this.label1 = new System.Windows.Forms.Label();
         this.panel1.SuspendLayout();
@@ -226,7 +226,7 @@ namespace Mimera.Htpd.Gui.Component.TypeOfStudy
         this.line6.GradientColorFrom = System.Drawing.Color.DarkGray;
         this.line6.GradientColorTo = System.Drawing.SystemColors.Control;
         this.line6.GradientMode = System.Drawing.Drawing2D.LinearGradientMode.Vertical;
-        this.line6.LineType = Mimera.Htpd.Gui.Component.TypeOfStudy.LineType.Gradient;
+        this.line6.LineType = Mimera.Htpd.Gui.Component.LineType.Gradient;
         this.line6.Location = new System.Drawing.Point(1, 20);
         this.line6.Name = "line6";
         this.line6.Size = new System.Drawing.Size(516, 7);
@@ -238,7 +238,7 @@ namespace Mimera.Htpd.Gui.Component.TypeOfStudy
         this.line4.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
             | System.Windows.Forms.AnchorStyles.Right)));
         this.line4.Flip = true;
-        this.line4.LineType = Mimera.Htpd.Gui.Component.TypeOfStudy.LineType.Sunken;
+        this.line4.LineType = Mimera.Htpd.Gui.Component.LineType.Sunken;
         this.line4.Location = new System.Drawing.Point(1, 0);
         this.line4.Name = "line4";
         this.line4.Size = new System.Drawing.Size(516, 4);
@@ -249,9 +249,9 @@ namespace Mimera.Htpd.Gui.Component.TypeOfStudy
         // 
         this.line5.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
             | System.Windows.Forms.AnchorStyles.Right)));
-        this.line5.Direction = Mimera.Htpd.Gui.Component.TypeOfStudy.LineDirection.Vertical;
+        this.line5.Direction = Mimera.Htpd.Gui.Component.LineDirection.Vertical;
         this.line5.Flip = true;
-        this.line5.LineType = Mimera.Htpd.Gui.Component.TypeOfStudy.LineType.Sunken;
+        this.line5.LineType = Mimera.Htpd.Gui.Component.LineType.Sunken;
         this.line5.Location = new System.Drawing.Point(516, 0);
         this.line5.Name = "line5";
         this.line5.Size = new System.Drawing.Size(4, 26);
@@ -262,8 +262,8 @@ namespace Mimera.Htpd.Gui.Component.TypeOfStudy
         // 
         this.line2.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
             | System.Windows.Forms.AnchorStyles.Left)));
-        this.line2.Direction = Mimera.Htpd.Gui.Component.TypeOfStudy.LineDirection.Vertical;
-        this.line2.LineType = Mimera.Htpd.Gui.Component.TypeOfStudy.LineType.Sunken;
+        this.line2.Direction = Mimera.Htpd.Gui.Component.LineDirection.Vertical;
+        this.line2.LineType = Mimera.Htpd.Gui.Component.LineType.Sunken;
         this.line2.Location = new System.Drawing.Point(0, 0);
         this.line2.Name = "line2";
         this.line2.Size = new System.Drawing.Size(4, 26);
@@ -272,8 +272,8 @@ namespace Mimera.Htpd.Gui.Component.TypeOfStudy
         // 
         // line1
         // 
-        this.line1.Direction = Mimera.Htpd.Gui.Component.TypeOfStudy.LineDirection.Vertical;
-        this.line1.LineType = Mimera.Htpd.Gui.Component.TypeOfStudy.LineType.Sunken;
+        this.line1.Direction = Mimera.Htpd.Gui.Component.LineDirection.Vertical;
+        this.line1.LineType = Mimera.Htpd.Gui.Component.LineType.Sunken;
         this.line1.Location = new System.Drawing.Point(225, 3);
         this.line1.Name = "line1";
         this.line1.Size = new System.Drawing.Size(4, 21);
