@@ -142,7 +142,7 @@ namespace Mimera.Htpd.PDC
 		{
 			foreach (ExpProtocolStep step in workspace.ExperimentalProtocol.Steps)
 			{
-				if (step.CollectedDataTypes.Length > 0)
+				if (ExpProtocolService.IsDataCollectionPossible(step.Type) && step.CollectedDataTypes.Length > 0)
 				{
 					return true;
 				}
