@@ -8,7 +8,7 @@ namespace Mimera.Htpd.MLC
     using Mimera.Htpd.XSerializer;
 
     /// <summary>
-    /// A rows by columns matrix of plate data; a null matrix holds no data at all.
+    /// A rows by columns matrix of plate data; a null matrix holds no data at all (its points read NaN).
     /// </summary>
     public class DataMatrix
     {
@@ -46,7 +46,7 @@ namespace Mimera.Htpd.MLC
 
         public float GetDataPoint(int row, int column)
         {
-            return data[row][column];
+            return data == null ? float.NaN : data[row][column];
         }
 
         public void SetDataPoint(int row, int column, float value)

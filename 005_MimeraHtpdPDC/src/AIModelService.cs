@@ -259,10 +259,8 @@ namespace Mimera.Htpd.PDC
                     {
                         string columnName = MassTableService.GetColumnName(factor, propertyField);
                         Type columnType = typeof(string);
-                        // Only Double fields get a float column; Integer fields still get a string
-                        // column, so the float parsed for them below is stored into a string
-                        // column.
-                        if (propertyField.DataType == MLC.PropertyDataType.Numerical)
+                        // Numeric fields get a float column, as the values parsed for them below.
+                        if (propertyField.DataType == MLC.PropertyDataType.Numerical || propertyField.DataType == MLC.PropertyDataType.SampleLoading)
                             columnType = typeof(float);
 
                         dt.Columns.Add(columnName, columnType);

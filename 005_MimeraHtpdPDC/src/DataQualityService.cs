@@ -180,7 +180,7 @@ namespace Mimera.Htpd.PDC
 				{
 					var fieldName = MassTableService.GetColumnName(factor, field);
 					var fieldType = typeof(string);
-					if (field.DataType == PropertyDataType.Numerical)
+					if (field.DataType == PropertyDataType.Numerical || field.DataType == PropertyDataType.SampleLoading)
 					{
 						fieldType = typeof(float);
 					}

@@ -104,8 +104,9 @@ namespace Mimera.Htpd.PDC
                 || (null != plateType.Factor && factors.Length <= 1))
             {
                 // LabFactorial plates nest the other factors under each plate level, while other
-                // plates list them side by side.
-                bool LabFMXFactorsPresent = plateType.Type == PhysicalPlateTypes.AI;
+                // plates list them side by side. The model has no LabFactorial plate; AI plates list
+                // them side by side, as the isotherm fit (no root factor) needs.
+                bool LabFMXFactorsPresent = plateType.Type == PhysicalPlateTypes.None;
 
                 // Initial values in case the loop doesn't find the matching pattern (throws)
                 plateLayout = -1;

@@ -58,8 +58,8 @@ namespace Mimera.Htpd.Gui.DataProviders
             selectedCondition = 1;
             using (var fileServ = new AIDataService(workspace))
             {
-                ftDataSets = fileServ.GetAIDataSets(AIDataSet.Type.FlowThrough);
-                elDataSets = fileServ.GetAIDataSets(AIDataSet.Type.Elution);
+                ftDataSets = fileServ.GetAIDataSets(AIDataSet.Type.Flowthrough);
+                elDataSets = fileServ.GetAIDataSets(AIDataSet.Type.Eluate);
             }
             // Old fits are cleared first, so a type with no data sets keeps no stale fit from an
             // earlier run.
@@ -631,7 +631,7 @@ namespace Mimera.Htpd.Gui.DataProviders
 
             switch (dataset.DataType)
             {
-                case AIDataSet.Type.FlowThrough:
+                case AIDataSet.Type.Flowthrough:
                     {
                         for (var i = 0; i < dataset.MeasurementsCount; i++)
                         {
@@ -644,7 +644,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                         }
                     }
                     break;
-                case AIDataSet.Type.Elution:
+                case AIDataSet.Type.Eluate:
                     {
                         for (var i = 0; i < dataset.MeasurementsCount; i++)
                         {
@@ -693,7 +693,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                 }
                 switch (dataset.DataType)
                 {
-                    case AIDataSet.Type.FlowThrough:
+                    case AIDataSet.Type.Flowthrough:
                         {
                             for (var i = 0; i < 1000; i++)
                             {
@@ -701,7 +701,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                             }
                         }
                         break;
-                    case AIDataSet.Type.Elution:
+                    case AIDataSet.Type.Eluate:
                         {
                             for (var i = 0; i < 1000; i++)
                             {
@@ -813,7 +813,7 @@ namespace Mimera.Htpd.Gui.DataProviders
             var isoQs = new List<double>();
             switch (dataset.DataType)
             {
-                case AIDataSet.Type.FlowThrough:
+                case AIDataSet.Type.Flowthrough:
                     {
                         // Make the isotherm - it will plot qm(cf) as a function of cf.
 
@@ -830,7 +830,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                         break;
 
                     }
-                case AIDataSet.Type.Elution:
+                case AIDataSet.Type.Eluate:
                     {
                         // Elution inverts the sweep: it steps q* from 0 to ptYMax, computes C*,
                         // and keeps C* between 0 and 1.2 × ptXMax.
@@ -892,7 +892,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                 YMin = ptYMin,
                 YMax = ptYMax,
                 ShowInLegend = true,
-                Title = (dataset.DataType == AIDataSet.Type.Elution) ? "Elution" : "Flow through"
+                Title = (dataset.DataType == AIDataSet.Type.Eluate) ? "Elution" : "Flow through"
             };
 
             return new[] { allPts, isoTherm };
@@ -968,7 +968,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                             double modelValue;
                             switch (dataset.DataType)
                             {
-                                case AIDataSet.Type.FlowThrough:
+                                case AIDataSet.Type.Flowthrough:
                                     {
                                         trueValue = dataset.FlowthroughMass(i);
                                         modelValue =
@@ -979,7 +979,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                                                 modelParameters);
                                     }
                                     break;
-                                case AIDataSet.Type.Elution:
+                                case AIDataSet.Type.Eluate:
                                     {
                                         trueValue = dataset.ElutedMass(i);
                                         modelValue =
@@ -1020,7 +1020,7 @@ namespace Mimera.Htpd.Gui.DataProviders
             {
                 if (datasets.Length != 0)
                 {
-                    if (datasets[0].DataType == AIDataSet.Type.FlowThrough)
+                    if (datasets[0].DataType == AIDataSet.Type.Flowthrough)
                     {
                         errorFlowthrough = true;
                     }

@@ -40,13 +40,13 @@ namespace Mimera.Htpd.Gui.DataProviders
                 {
                     // Values come back in placeholder form. The Contains check removes duplicates,
                     // so a sample that appears on several levels is listed once.
-                    foreach (string value in factorLevelService.GetAllValues(factor.PlaceholderId, ValueFormat.Placeholder, false))
+                    foreach (string value in factorLevelService.GetAllValues(factor.PlaceholderId, ValueFormat.None, false))
                         if (!result.Contains(value)) result.Add(value);
                 }
                 else
                 {
                     // NOTE: Backward compability...
-                    foreach (ExpProtocolStep step in Workspace.ExperimentalProtocol.GetSteps(ExpProtocolStepTypes.Sampling))
+                    foreach (ExpProtocolStep step in Workspace.ExperimentalProtocol.GetSteps(ExpProtocolStepTypes.Loading))
                     {
                         foreach (Property property in step.Properties)
                         {

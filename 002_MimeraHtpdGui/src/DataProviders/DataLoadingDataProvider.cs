@@ -149,7 +149,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                     DataTypeItem dataTypeItem = new DataTypeItem(item.Name, status);
                     // UV collection types can only be collected, so they are marked for the list
                     // to treat differently.
-                    dataTypeItem.OnlyCollectData = item.Type == DataType.UVCollection;
+                    dataTypeItem.OnlyCollectData = item.Type == DataType.Empty;
                     result.DataTypes.Add(dataTypeItem);
                 }
             }

@@ -274,7 +274,7 @@ namespace Mimera.Htpd.Gui.DataProviders {
         }
 
         public bool IsQuantitative {
-            get { return (currentFactor.PrincipalDataType == PropertyDataType.Number || currentFactor.PrincipalDataType == PropertyDataType.LargeNumberInteger); }
+            get { return (currentFactor.PrincipalDataType == PropertyDataType.Numerical || currentFactor.PrincipalDataType == PropertyDataType.SampleLoading); }
         }
 
         public int SelectedRootLevel {
@@ -427,8 +427,8 @@ namespace Mimera.Htpd.Gui.DataProviders {
         /// </summary>
         /// <returns></returns>
         public bool WhetherPlateTypeIsScreening() {
-            // Only the 96-well plate type is treated as a screening plate.
-            if (Workspace.ExperimentalDesign.RequiredPlateType == PhysicalPlateTypes.WellFormatPlate_96)
+            // Only the resin screening plate type is treated as a screening plate.
+            if (Workspace.ExperimentalDesign.RequiredPlateType == PhysicalPlateTypes.ResinScreening)
                 return true;
             return false;
         }
@@ -618,9 +618,9 @@ namespace Mimera.Htpd.Gui.DataProviders {
                         // With a root factor the values are read per root level. Otherwise the
                         // level-only overload is used.
                         if (service.HasRootFactor && IgnoreRootFactor)
-                            columnValues.Add(service.GetValue(currentFactor, field.Index, rootLevel, i, ValueFormat.Engineering));
+                            columnValues.Add(service.GetValue(currentFactor, field.Index, rootLevel, i, ValueFormat.None));
                         else
-                            columnValues.Add(service.GetValue(currentFactor, field.Index, i, ValueFormat.Engineering));
+                            columnValues.Add(service.GetValue(currentFactor, field.Index, i, ValueFormat.None));
                     }
                     // Rows are filled in level order, so row index plus one is the level number
                     // used when saving.
@@ -649,7 +649,7 @@ namespace Mimera.Htpd.Gui.DataProviders {
                 for (int i = 1; i < currentPlaceholder.Levels + 1; i++) {
                     columnValues.Clear();
                     foreach (PropertyFieldType field in currentFactor.Type.Fields) {
-                        columnValues.Add(service.GetValue(currentFactor, field.Index, rootLevel, i, ValueFormat.Engineering, rootLevelInHicPlate));
+                        columnValues.Add(service.GetValue(currentFactor, field.Index, rootLevel, i, ValueFormat.None, rootLevelInHicPlate));
                     }
                     table.Rows.Add(columnValues.ToArray());
                 }
@@ -849,7 +849,7 @@ namespace Mimera.Htpd.Gui.DataProviders {
                         PropertyFieldType field = rootFactor.Type.Fields[k];
                         // Root level i is passed both as the grouping level and as the row, which
                         // reads root level i's own value.
-                        string strValue = service.GetValue(rootFactor, k, i, i, ValueFormat.Engineering);
+                        string strValue = service.GetValue(rootFactor, k, i, i, ValueFormat.None);
                         if (!string.IsNullOrEmpty(field.Unit))
                             strValue += " " + field.Unit;
                         stringBuilder.Append(" " + strValue);
@@ -889,7 +889,7 @@ namespace Mimera.Htpd.Gui.DataProviders {
                     for (int k = rootFactor.Type.Fields.Count - 1; k >= 0; k--) {
                         // Combine level name [0], level unit [1]
                         PropertyFieldType field = rootFactor.Type.Fields[k];
-                        string strValue = service.GetValue(rootFactor, k, selectedRootLevelDuringValidation, i, ValueFormat.Engineering);
+                        string strValue = service.GetValue(rootFactor, k, selectedRootLevelDuringValidation, i, ValueFormat.None);
                         if (!string.IsNullOrEmpty(field.Unit))
                             strValue += " " + field.Unit;
                         stringBuilder.Append(" " + strValue);

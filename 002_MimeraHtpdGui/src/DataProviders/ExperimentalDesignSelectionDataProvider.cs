@@ -61,7 +61,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                 // only hidden root factors.
                 foreach (Factor f in factors)
                 {
-                    if (Workspace.PlateType.Type == PhysicalPlateTypes.HTPlate)
+                    if (Workspace.PlateType.Type == PhysicalPlateTypes.ResinScreening)
                     {
                         if (f.Hidden)
                         {
@@ -114,7 +114,7 @@ namespace Mimera.Htpd.Gui.DataProviders
 
         public bool CanImportDesign
         {
-            get { return Workspace.PlateType.Type == PhysicalPlateTypes.Microtiter; }
+            get { return Workspace.PlateType.Type == PhysicalPlateTypes.Generic; }
         }
 
         public void SaveCustomDesign(ICustomDesign provider)
@@ -172,7 +172,7 @@ namespace Mimera.Htpd.Gui.DataProviders
 
                 foreach (Factor factor in Workspace.ExperimentalDesign.Factors)
                 {
-                    if (Workspace.PlateType.Type == PhysicalPlateTypes.HTPlate)
+                    if (Workspace.PlateType.Type == PhysicalPlateTypes.ResinScreening)
                     {
                         if (factor.Hidden)
                         {

@@ -273,7 +273,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                     StringBuilder innerSb = new StringBuilder();
                     foreach (PropertyFieldType field in currentFactor.Type.Fields)
                     {
-                        innerSb.Append(" " + service.GetValue(currentFactor, field.Index, col));
+                        innerSb.Append(" " + service.GetValue(currentFactor, field.Index, col, ValueFormat.ForDisplay));
                     }
                     sb.Append(", " + innerSb.ToString().Substring(1));
                 }

@@ -41,7 +41,7 @@ namespace Mimera.Htpd.Gui.DataProviders
             // include it.
             if (factor != null && availableFactors.IndexOf(selectedFactor.Name) < 0)
             {
-                customFactor = CreateCustomFactor(selectedFactor.Name, selectedFactor.Unit, selectedFactor.PrincipalDataType == PropertyDataType.Quantitative);
+                customFactor = CreateCustomFactor(selectedFactor.Name, selectedFactor.Unit, selectedFactor.PrincipalDataType == PropertyDataType.Numerical);
                 GenerateListOfAvailableFactors();
             }
         }
@@ -64,7 +64,7 @@ namespace Mimera.Htpd.Gui.DataProviders
         }
         public bool IsQuantitative
         {
-            get { return selectedFactor == null ? true : selectedFactor.PrincipalDataType == PropertyDataType.Quantitative || selectedFactor.PrincipalDataType == PropertyDataType.QuantitativeInteger; }
+            get { return selectedFactor == null ? true : selectedFactor.PrincipalDataType == PropertyDataType.Numerical || selectedFactor.PrincipalDataType == PropertyDataType.SampleLoading; }
         }
         public string[] AvailableFactors
         {
@@ -97,7 +97,7 @@ namespace Mimera.Htpd.Gui.DataProviders
         }
         public bool CustomFactorIsQuantitative
         {
-            get { return customFactor == null ? false : customFactor.PrincipalDataType == PropertyDataType.Quantitative; }
+            get { return customFactor == null ? false : customFactor.PrincipalDataType == PropertyDataType.Numerical; }
         }
 
         private void GenerateListOfAvailableFactors()

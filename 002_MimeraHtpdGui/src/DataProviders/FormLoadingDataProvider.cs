@@ -45,9 +45,9 @@ namespace Mimera.Htpd.Gui.DataProviders
                 switch (this.settingType.Type)
                 {
                     case MlcDataType.Absorbance: return "AU";
-                    case MlcDataType.Biomass: return "µg/µL";
-                    case MlcDataType.Protein: return "µg";
-                    case MlcDataType.Fluorescence: return "";
+                    case MlcDataType.Concentration: return "µg/µL";
+                    case MlcDataType.Mass: return "µg";
+                    case MlcDataType.Generic: return "";
                     default:
                         throw new InvalidOperationException();
                 }
@@ -265,9 +265,9 @@ namespace Mimera.Htpd.Gui.DataProviders
                     }
 
                     break;
-                case MlcDataType.Biomass:
-                case MlcDataType.Protein:
-                case MlcDataType.Fluorescence:
+                case MlcDataType.Concentration:
+                case MlcDataType.Mass:
+                case MlcDataType.Generic:
                     formattedData = data[""];
                     if (formattedData == null)
                     {

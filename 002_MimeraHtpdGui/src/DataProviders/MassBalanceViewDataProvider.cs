@@ -45,7 +45,7 @@ using PDC;
             foreach (ExpDataFromStep data in Workspace.ExperimentalData) {
                 if (data.DefaultDataItem != null) {
                     string stepTypeName = ExpProtocolStepTypeNames.GetProtocolDisplayValue(data.StepType);
-                    if (data.StepType == ExpProtocolStepTypes.FlowThroughStep) {
+                    if (data.StepType == ExpProtocolStepTypes.Loading) {
                         // The "Flow" prefix puts flow-through steps into the "Flow" colour group
                         // in GetColor, because GetColor groups titles by their first word.
                         stepTypeName = "Flow through; " + stepTypeName;

@@ -63,7 +63,7 @@ namespace Mimera.Htpd.Gui.DataProviders
 				CurrentStep.Repeat = value;
 
 				// delete all analysis if an AI step changes
-				if (CurrentStep.Type == ExpProtocolStepTypes.Analysis)
+				if (CurrentStep.Type == ExpProtocolStepTypes.Loading)
 				{
 					Workspace.ClearAIData();
 				}
@@ -115,7 +115,7 @@ namespace Mimera.Htpd.Gui.DataProviders
 
 				// Plate type properties are appended read-only, and only for the plate preparation
 				// step.
-				if (Workspace.PlateType != null && CurrentStep.Type == ExpProtocolStepTypes.PlatePreparation)
+				if (Workspace.PlateType != null && CurrentStep.Type == ExpProtocolStepTypes.General)
 				{
 					foreach (Property plateTypeProperty in Workspace.PlateType.Properties)
 					{
@@ -291,7 +291,7 @@ namespace Mimera.Htpd.Gui.DataProviders
 
 		public bool WhetherPlateTypeIsScreening()
 		{
-			if (Workspace.ExperimentalDesign.RequiredPlateType == PhysicalPlateTypes.Screening)
+			if (Workspace.ExperimentalDesign.RequiredPlateType == PhysicalPlateTypes.ResinScreening)
 			{
 				return true;
 			}
@@ -329,7 +329,7 @@ namespace Mimera.Htpd.Gui.DataProviders
 						{
 							CollectionDataType dataType = Workspace.ExperimentalProtocol.GetCollectionDataType(dataTypeName);
 
-							if (dataType.Type != DataType.Binary)
+							if (dataType.Type != DataType.Empty)
 							{
 								experimentalDataFromStep.DataTypeForAnalysis = dataType.Name;
 								break;
@@ -395,16 +395,16 @@ namespace Mimera.Htpd.Gui.DataProviders
 			{
 				switch (property.PrincipalDataType)
 				{
-					case PropertyDataType.NumericalData:
+					case PropertyDataType.Numerical:
 						return Htpd.Gui.Component.ExperimentalProtocol.PropertyItem.CreateNumerical(property.Name, property.Description, ValidationService.RequiredProtocolStepProperty(CurrentStep, property.Name), isReadonly, property.Unit, property.Value);
 
-					case PropertyDataType.TextData:
+					case PropertyDataType.Textual:
 						return Htpd.Gui.Component.ExperimentalProtocol.PropertyItem.CreateText(property.Name, property.Description, ValidationService.RequiredProtocolStepProperty(CurrentStep, property.Name), isReadonly, property.Unit, property.Value);
 
-					case PropertyDataType.ListData:
+					case PropertyDataType.Selection:
 						return Htpd.Gui.Component.ExperimentalProtocol.PropertyItem.CreateDropDownList(property.Name, property.Description, ValidationService.RequiredProtocolStepProperty(CurrentStep, property.Name), isReadonly, property.Unit, property.Type.Fields[0].Choices, property.Value);
 
-					case PropertyDataType.NumericalConditionData:
+					case PropertyDataType.SampleLoading:
 						// A value that starts with the memento prefix holds per-condition values,
 						// so the item opens in table mode with an empty scalar value.
 						if (!string.IsNullOrEmpty(property.Value) && property.Value.StartsWith(ExpConditionMap.MementoPrefix, StringComparison.Ordinal))
@@ -420,7 +420,7 @@ namespace Mimera.Htpd.Gui.DataProviders
 						throw new PreconditionException();
 				}
 			}
-			else if (property.Type.Fields.Count == 2 && property.Type.Fields[0].DataType == PropertyDataType.NumericalData && property.Type.Fields[1].DataType == PropertyDataType.TextData)
+			else if (property.Type.Fields.Count == 2 && property.Type.Fields[0].DataType == PropertyDataType.Numerical && property.Type.Fields[1].DataType == PropertyDataType.Textual)
 			{
 				return Htpd.Gui.Component.ExperimentalProtocol.PropertyItem.CreateNumberAndText(property.Name, property.Description, ValidationService.RequiredProtocolStepProperty(CurrentStep, property.Name), isReadonly, new string[] { property.Type.Fields[0].Name, property.Type.Fields[1].Name }, new string[] { property.Type.Fields[0].Unit, property.Type.Fields[1].Unit }, new string[] { property.GetValue(property.Type.Fields[0].Name), property.GetValue(property.Type.Fields[1].Name) });
 			}
@@ -454,7 +454,7 @@ namespace Mimera.Htpd.Gui.DataProviders
 							string columnName = factor.Type.Fields.Count == 1 ? factor.Name : propertyField.Name;
 
 							Type columnType = typeof(string);
-							if (propertyField.DataType == PropertyDataType.NumericalData || propertyField.DataType == PropertyDataType.NumericalConditionData)
+							if (propertyField.DataType == PropertyDataType.Numerical || propertyField.DataType == PropertyDataType.SampleLoading)
 							{
 								columnType = typeof(float);
 							}
@@ -514,7 +514,7 @@ namespace Mimera.Htpd.Gui.DataProviders
 								{
 									if (identifier.HasValue && factorLevel.HasValue)
 									{
-										valueString = service.GetValue(factor, propertyFieldNumberInType, identifier.Value, factorLevel.Value, ValueFormat.DatabaseValueWithUnit);
+										valueString = service.GetValue(factor, propertyFieldNumberInType, identifier.Value, factorLevel.Value, ValueFormat.None);
 									}
 								}
 								else if (service.HasRootFactor && service.HasHICRootFactor)
@@ -524,28 +524,28 @@ namespace Mimera.Htpd.Gui.DataProviders
 									{
 										if (identifier.HasValue && factorLevel.HasValue && hicIdentifier.HasValue)
 										{
-											valueString = service.GetValue(factor, propertyFieldNumberInType, identifier.Value, factorLevel.Value, ValueFormat.DatabaseValueWithUnit, hicIdentifier.Value);
+											valueString = service.GetValue(factor, propertyFieldNumberInType, identifier.Value, factorLevel.Value, ValueFormat.None, hicIdentifier.Value);
 										}
 										else if (identifier.HasValue && factorLevel.HasValue)
 										{
-											valueString = service.GetValue(factor, propertyFieldNumberInType, identifier.Value, factorLevel.Value, ValueFormat.DatabaseValueWithUnit);
+											valueString = service.GetValue(factor, propertyFieldNumberInType, identifier.Value, factorLevel.Value, ValueFormat.None);
 										}
 									}
 									else if (identifier.HasValue && factorLevel.HasValue)
 									{
-										valueString = service.GetValue(factor, propertyFieldNumberInType, identifier.Value, factorLevel.Value, ValueFormat.DatabaseValueWithUnit);
+										valueString = service.GetValue(factor, propertyFieldNumberInType, identifier.Value, factorLevel.Value, ValueFormat.None);
 									}
 								}
 								else
 								{
 									if (factorLevel.HasValue)
 									{
-										valueString = service.GetValue(factor, propertyFieldNumberInType, factorLevel.Value, ValueFormat.DatabaseValueWithUnit);
+										valueString = service.GetValue(factor, propertyFieldNumberInType, factorLevel.Value, ValueFormat.None);
 									}
 								}
 
 								// try to convert the value for numerical types
-								if (factor.Type.Fields[propertyFieldNumberInType].DataType == PropertyDataType.NumericalData || factor.Type.Fields[propertyFieldNumberInType].DataType == PropertyDataType.NumericalConditionData)
+								if (factor.Type.Fields[propertyFieldNumberInType].DataType == PropertyDataType.Numerical || factor.Type.Fields[propertyFieldNumberInType].DataType == PropertyDataType.SampleLoading)
 								{
 									// Numerical cells are parsed with the invariant culture, and
 									// an empty or null value leaves the cell as DBNull.

@@ -68,7 +68,7 @@ namespace Mimera.Htpd.Gui.DataProviders
 				// the last step of a type cannot be deleted because it would create a hole in the protocol
 				bool onlyStepOfType = Workspace.ExperimentalProtocol.GetSteps(step.Type).Length > 1;
 
-				bool deletableStepType = (step.Type == ExpProtocolStepTypes.Analysis);
+				bool deletableStepType = (step.Type == ExpProtocolStepTypes.Loading);
 
 				if (onlyStepOfType)
 				{
@@ -139,13 +139,13 @@ namespace Mimera.Htpd.Gui.DataProviders
 		{
 			ExpProtocolStepTypes stepType = (ExpProtocolStepTypes)Enum.Parse(typeof(ExpProtocolStepTypes), type, true);
 
-			if (stepType == ExpProtocolStepTypes.PlatePreparation)
+			if (stepType == ExpProtocolStepTypes.General)
 			{
 				throw new ArgumentOutOfRangeException("type");
 			}
 
 			int newSelectedStepNumber = ExpProtocolService.AddStepToProtocol(Workspace, stepType);
-			ExpProtocolStep newStep = Workspace.ExperimentalProtocol.GetStep(stepType, newSelectedStepNumber);
+			ExpProtocolStep newStep = Workspace.ExperimentalProtocol.Steps[newSelectedStepNumber];
 
 			// Properties named after an experimental factor are removed from the new step, because
 			// factors are shown in their place.
@@ -165,7 +165,7 @@ namespace Mimera.Htpd.Gui.DataProviders
 				}
 			}
 
-			if (stepType == ExpProtocolStepTypes.Analysis)
+			if (stepType == ExpProtocolStepTypes.Loading)
 			{
 				Workspace.ClearAIData();
 			}

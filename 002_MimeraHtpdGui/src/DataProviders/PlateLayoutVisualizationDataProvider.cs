@@ -431,13 +431,13 @@ namespace Mimera.Htpd.Gui.DataProviders
 						string name = MassTableService.GetColumnName(factor, field);
 
 						// Skip HIC values in case this is the corresponding Resin type (so the value is linked).
-						if (this.plateType.Type == PhysicalPlateTypes.ResinScreen && name.StartsWith("resin volume", StringComparison.OrdinalIgnoreCase))
+						if (this.plateType.Type == PhysicalPlateTypes.ResinScreening && name.StartsWith("resin volume", StringComparison.OrdinalIgnoreCase))
 						{
 							continue;
 						}
 
 						// Skip linked values in case there is a resin type factor linked to the HICs.
-						if (this.plateType.Type == PhysicalPlateTypes.HICScreen && name.StartsWith("resin type", StringComparison.OrdinalIgnoreCase))
+						if (this.plateType.Type == PhysicalPlateTypes.None && name.StartsWith("resin type", StringComparison.OrdinalIgnoreCase))
 						{
 							continue;
 						}
@@ -507,7 +507,7 @@ namespace Mimera.Htpd.Gui.DataProviders
 						{
 							// This checks the design's required plate type, not
 							// this.plateType.Type as UpdateViews does.
-							if (this.design.RequiredPlateType == PhysicalPlateTypes.ResinScreen)
+							if (this.design.RequiredPlateType == PhysicalPlateTypes.ResinScreening)
 							{
 								// In Resin Screen designs, a BIOA-derived factor may be based on Order and HIC Order Nr.
 								// To show the correct HIC volume, we need to double-lookup the respective indices.
@@ -518,7 +518,7 @@ namespace Mimera.Htpd.Gui.DataProviders
 								// the well keeps what earlier views wrote.
 								if (level != null && rootLevel != null && indexLevel != null)
 								{
-									value = service.GetValue(view.Factor, view.Field.Index, rootLevel.Value, level.Value, ValueFormat.Localized, indexLevel.Value);
+									value = service.GetValue(view.Factor, view.Field.Index, rootLevel.Value, level.Value, ValueFormat.ForDisplay, indexLevel.Value);
 								}
 							}
 							else
@@ -529,7 +529,7 @@ namespace Mimera.Htpd.Gui.DataProviders
 
 								if (level != null && rootLevel != null)
 								{
-									value = service.GetValue(view.Factor, view.Field.Index, rootLevel.Value, level.Value, ValueFormat.Localized);
+									value = service.GetValue(view.Factor, view.Field.Index, rootLevel.Value, level.Value, ValueFormat.ForDisplay);
 								}
 							}
 						}
@@ -542,13 +542,13 @@ namespace Mimera.Htpd.Gui.DataProviders
 							{
 								// Appends the value of the plate's current factor type.
 								// If the underlying factor level set is a link to another one, the display value is derived by lookup.
-								value = service.GetValue(view.Factor, view.Field.Index, orderLevel.Value, level.Value, ValueFormat.Localized);
+								value = service.GetValue(view.Factor, view.Field.Index, orderLevel.Value, level.Value, ValueFormat.ForDisplay);
 							}
 						}
 						else if (level != null)
 						{
 							// Appends the value of the plate's current factor type.
-							value = service.GetValue(view.Factor, view.Field.Index, level.Value, ValueFormat.Localized);
+							value = service.GetValue(view.Factor, view.Field.Index, level.Value, ValueFormat.ForDisplay);
 						}
 
 						// Only set the value when there is anything to show.

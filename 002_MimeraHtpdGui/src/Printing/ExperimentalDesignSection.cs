@@ -71,7 +71,7 @@ namespace Mimera.Htpd.Gui.Printing {
                 if (service.HasRootFactor && !service.HasHICRootFactor) {
                     ExperimentalDesignSectionOneRootFactor(workspace, service);
                 } else if (service.HasRootFactor && service.HasHICRootFactor) {
-                    if(workspace.ExperimentalDesign.RequiredPlateType == PhysicalPlateTypes.HydrophobicInteraction) {
+                    if(workspace.ExperimentalDesign.RequiredPlateType == PhysicalPlateTypes.ResinScreening) {
                         ExperimentalDesignSectionTwoRootFactor(workspace, service);
                     } else {
                         ExperimentalDesignSectionOneRootFactor(workspace, service);
@@ -88,7 +88,7 @@ namespace Mimera.Htpd.Gui.Printing {
         private static string GetFactorValuesString(Factor factor, PropertyFieldType field, FactorLevelService service) {
             List<string> values = new List<string>();
             for (int i = 1; i <= service.GetNumberOfLevels(factor); ++i){
-                AddFactorLevel(service.GetValue(factor, field.Index, i, ValueFormat.WithUnit), values);
+                AddFactorLevel(service.GetValue(factor, field.Index, i, ValueFormat.ForDisplay), values);
             }
             return string.Join(", ", values.ToArray());
         }
@@ -98,7 +98,7 @@ namespace Mimera.Htpd.Gui.Printing {
         private static string GetFactorValuesString(Factor factor, PropertyFieldType field, int rootLevel, FactorLevelService service) {
             List<string> values = new List<string>();
             for (int i = 1; i <= service.GetNumberOfLevels(factor); ++i) {
-                AddFactorLevel(service.GetValue(factor, field.Index, rootLevel, i, ValueFormat.WithUnit), values);
+                AddFactorLevel(service.GetValue(factor, field.Index, rootLevel, i, ValueFormat.ForDisplay), values);
             }
             return string.Join(", ", values.ToArray());
         }
@@ -110,11 +110,11 @@ namespace Mimera.Htpd.Gui.Printing {
             List<string> values = new List<string>();
             if (factor == service.RootFactorInHicDesign) {
                 for (int i = 1; i <= service.GetNumberOfLevels(factor); ++i) {
-                    AddFactorLevel(service.GetValue(factor, field.Index, rootLevel, i, ValueFormat.WithUnit), values);
+                    AddFactorLevel(service.GetValue(factor, field.Index, rootLevel, i, ValueFormat.ForDisplay), values);
                 }
             } else {
                 for (int i = 1; i <= service.GetNumberOfLevels(factor); ++i) {
-                    AddFactorLevel(service.GetValue(factor, field.Index, rootLevel, i, ValueFormat.WithUnit, rootLevelInHicPlate), values);
+                    AddFactorLevel(service.GetValue(factor, field.Index, rootLevel, i, ValueFormat.ForDisplay, rootLevelInHicPlate), values);
                 }
             }
             
@@ -175,7 +175,7 @@ namespace Mimera.Htpd.Gui.Printing {
 				// get formatted value as string (RootLevelValue)
 				List<string> values = new List<string>();
 				foreach (PropertyFieldType field in service.RootFactor.Type.Fields) {
-					AddFactorLevel(service.GetValue(service.RootFactor, field.Index, i, ValueFormat.WithUnit), values);
+					AddFactorLevel(service.GetValue(service.RootFactor, field.Index, i, ValueFormat.ForDisplay), values);
 				}
 
 				// A root factor with several fields shows all its values on stacked lines in one
@@ -219,7 +219,7 @@ namespace Mimera.Htpd.Gui.Printing {
 				// get formatted value as string (RootLevelValue)
 				List<string> values = new List<string>();
 				foreach (PropertyFieldType field in service.RootFactor.Type.Fields) {
-					AddFactorLevel(service.GetValue(service.RootFactor, field.Index, i, ValueFormat.WithUnit), values);
+					AddFactorLevel(service.GetValue(service.RootFactor, field.Index, i, ValueFormat.ForDisplay), values);
 				}
 
 				string rootValue = string.Join(Environment.NewLine, values.ToArray());

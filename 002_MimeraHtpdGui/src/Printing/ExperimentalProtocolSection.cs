@@ -19,7 +19,7 @@ namespace Mimera.Htpd.Gui.Printing {
 
                 // The blotting note is printed once, before the first incubation step, which in
                 // the protocol follows the last equilibration step.
-                if (step.Type == ExpProtocolStepTypes.Incubate && step.StartNumber == 1)
+                if (step.Type == ExpProtocolStepTypes.Loading && step.StartNumber == 1)
                 {
                     string note = "Note:" + Environment.NewLine + "Blot the bottom of the PreDictor plate on a soft paper tissue after the last equilibration step, before sample loading/incubation, to minimize risk of leakage through the filter in the plate. Blotting may be added in other steps as well.";
                     AddItem(new TextItem(note));
@@ -83,7 +83,7 @@ namespace Mimera.Htpd.Gui.Printing {
                         }
                         // A mapped value carrying the memento prefix prints as a fixed italic
                         // phrase instead of its stored text.
-                        if (field.DataType == PropertyDataType.Mapped && value.StartsWith(ExpConditionMap.MementoPrefix, StringComparison.Ordinal)) {
+                        if (field.DataType == PropertyDataType.SampleLoading && value.StartsWith(ExpConditionMap.MementoPrefix, StringComparison.Ordinal)) {
                             value = "Specified by loading condition";
                             italic = true;
                         }

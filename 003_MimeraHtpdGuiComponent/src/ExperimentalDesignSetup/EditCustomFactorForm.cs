@@ -19,6 +19,8 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
         public EditCustomFactorForm()
         {
             Text = "Custom Factor";
+            AutoScaleDimensions = new SizeF(6F, 13F);
+            AutoScaleMode = AutoScaleMode.Font;
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = false;
             MinimizeBox = false;

@@ -25,14 +25,13 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
             Size = new Size(663, 25);
 
             rbSelected = new RadioButton();
-            rbSelected.AutoSize = true;
-            rbSelected.Location = new Point(21, 6);
+            rbSelected.Bounds = new Rectangle(21, 6, 14, 13);
             rbSelected.CheckedChanged += OnCheckedChanged;
             Controls.Add(rbSelected);
 
             lblName = AddLabel(item.Name);
             lblName.Location = new Point(40, 6);
-            lblName.Size = new Size(200, 13);
+            lblName.Size = new Size(200, 16);
             lblReplicates = AddLabel(item.Replicates);
             lblLevels = new Label[item.FactorLevels.Length];
             for (int i = 0; i < lblLevels.Length; i++)
@@ -92,7 +91,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
         /// </summary>
         private void LayoutColumns()
         {
-            lblReplicates.Bounds = new Rectangle(Width - 72, 6, 70, 13);
+            lblReplicates.Bounds = new Rectangle(Width - 72, 6, 70, 16);
             if (lblLevels.Length == 0)
             {
                 return;
@@ -102,7 +101,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
             int x = 248;
             foreach (Label label in lblLevels)
             {
-                label.Bounds = new Rectangle(x, 6, Math.Max(labelWidth, 0), 13);
+                label.Bounds = new Rectangle(x, 6, Math.Max(labelWidth, 0), 16);
                 x += labelWidth + 10;
             }
         }

@@ -23,6 +23,8 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
         public FormCustomDesign()
         {
             Text = "Import Design/Layout";
+            AutoScaleDimensions = new SizeF(6F, 13F);
+            AutoScaleMode = AutoScaleMode.Font;
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = false;
             MinimizeBox = false;

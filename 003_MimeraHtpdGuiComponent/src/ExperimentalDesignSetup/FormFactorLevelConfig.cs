@@ -16,6 +16,8 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
 
         public FormFactorLevelConfig()
         {
+            AutoScaleDimensions = new SizeF(6F, 13F);
+            AutoScaleMode = AutoScaleMode.Font;
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = false;
             MinimizeBox = false;

@@ -1,16 +1,12 @@
 using System;
-using System.Data;
 using System.Drawing;
-using System.Globalization;
 using System.Windows.Forms;
 
 namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
 {
     /// <summary>
     /// Editor of a NumberOrTable property: one value for all loading conditions, or a value per
-    /// loading condition in the last column of the item's table. In table mode the item's Value
-    /// carries the table's first non-numeric entry, else its largest value, so the row's number
-    /// check covers the whole table.
+    /// loading condition in the last column of the item's table.
     /// </summary>
     public class VolumeConcPropertyEditControl : UserControl
     {
@@ -26,17 +22,15 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
             Size = new Size(200, 160);
 
             rbValue = new RadioButton();
-            rbValue.Text = "Same for all conditions:";
-            rbValue.AutoSize = true;
-            rbValue.Location = new Point(0, 2);
+            rbValue.Text = "Single value:";
+            rbValue.Bounds = new Rectangle(0, 1, 108, 20);
             tbValue = new TextBox();
-            tbValue.Location = new Point(150, 0);
-            tbValue.Width = 48;
+            tbValue.Location = new Point(110, 0);
+            tbValue.Width = 88;
             tbValue.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             rbTable = new RadioButton();
             rbTable.Text = "Per loading condition:";
-            rbTable.AutoSize = true;
-            rbTable.Location = new Point(0, 25);
+            rbTable.Bounds = new Rectangle(0, 24, 198, 20);
             dgvTable = new DataGridView();
             dgvTable.Bounds = new Rectangle(0, 48, 200, 110);
             dgvTable.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
@@ -87,41 +81,10 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
             item.UseTable = rbTable.Checked;
             tbValue.Enabled = !item.UseTable;
             dgvTable.Enabled = item.UseTable;
-            item.SetValue(0, item.UseTable ? GetTableValue() : tbValue.Text);
-        }
-
-        private string GetTableValue()
-        {
-            string result = string.Empty;
-            float max = float.MinValue;
-            if (item.Table == null)
+            if (!item.UseTable)
             {
-                return result;
+                item.SetValue(0, tbValue.Text);
             }
-
-            DataColumn column = item.Table.Columns[item.Table.Columns.Count - 1];
-            foreach (DataRow row in item.Table.Rows)
-            {
-                if (row.IsNull(column))
-                {
-                    continue;
-                }
-
-                string text = Convert.ToString(row[column], CultureInfo.InvariantCulture);
-                float value;
-                if (!float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value) || text.IndexOf(',') >= 0)
-                {
-                    return text;
-                }
-
-                if (value > max)
-                {
-                    max = value;
-                    result = text;
-                }
-            }
-
-            return result;
         }
     }
 }
