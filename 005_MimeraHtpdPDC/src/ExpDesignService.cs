@@ -100,13 +100,12 @@ namespace Mimera.Htpd.PDC
             if (null != plateType.Factor
                 && !isQualitativePresent 
                 || (null != plateType.Factor 
-                    && plateType.Type == PhysicalPlateTypes.ResinScreening)
+                    && plateType.Type == PhysicalPlateTypes.AI)
                 || (null != plateType.Factor && factors.Length <= 1))
             {
                 // LabFactorial plates nest the other factors under each plate level, while other
-                // plates list them side by side. The model has no LabFactorial plate; AI plates list
-                // them side by side, as the isotherm fit (no root factor) needs.
-                bool LabFMXFactorsPresent = plateType.Type == PhysicalPlateTypes.None;
+                // plates list them side by side.
+                bool LabFMXFactorsPresent = plateType.Type == PhysicalPlateTypes.ResinScreening;
 
                 // Initial values in case the loop doesn't find the matching pattern (throws)
                 plateLayout = -1;

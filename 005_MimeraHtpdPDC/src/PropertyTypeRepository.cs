@@ -31,12 +31,22 @@ namespace Mimera.Htpd.PDC
 		}
 
 		/// <summary>
-		/// Creates a property of the named type, or null when no type has that name.
+		/// Creates a property of the named type with its fields at their default values, or null
+		/// when no type has that name.
 		/// </summary>
 		public static Property CreateProperty(string name)
 		{
 			PropertyType type = GetPropertyType(name);
-			return type == null ? null : new Property(type);
+			if (type == null)
+			{
+				return null;
+			}
+			Property property = new Property(type);
+			foreach (PropertyFieldType field in type.Fields)
+			{
+				property.SetValue(field.Name, field.DefaultValue);
+			}
+			return property;
 		}
 
 		private static PropertyType GetPropertyType(string name)

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using System.Linq;
 using System.Xml;
+using Mimera.Htpd.DMC;
 using Mimera.Htpd.Gui;
 using Mimera.Htpd.Gui.Component;
 using Mimera.Htpd.Gui.DataProviders;
@@ -123,6 +125,16 @@ namespace Mimera.Htpd.Tests
             Assert.Equal(40f, (float)provider.AIConditions.Rows[0][AIModelService.COLNAME_QMAX_FLOWTHROUGH], 2);
             // The loading factor is a number in the AI table, as in the mass table the response plots join it with.
             Assert.Equal(2f, provider.AIConditions.Rows[0]["Sample concentration (µg/µL) - Loading"]);
+        }
+
+        [Fact]
+        public void IsothermDesignFromShippedTemplateHasNoRootFactor()
+        {
+            string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "templates");
+            ExpDesign design = ExpDesignService.CreateExpDesign(TemplateBroker.GetExpDesignType(Path.Combine(dir, "Isotherm.tmpl")),
+                PlateTypeRepository.GetPlateTypeFromFile(Path.Combine(dir, "Isotherm96.plate")), new[] { Numeric("Sample concentration", ExpProtocolStepTypes.Loading, false) });
+            Assert.Equal(new[] { "Sample concentration", "Resin" }, design.Factors.Select(f => f.Name));
+            Assert.DoesNotContain(design.Factors, f => f.IsRoot);
         }
 
         [Fact]

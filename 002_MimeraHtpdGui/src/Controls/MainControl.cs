@@ -104,6 +104,16 @@ namespace Mimera.Htpd.Gui.Controls
         }
 
 
+
+        /// <summary>
+        /// Writes the open step into the workspace, as leaving it does; false when the step refuses.
+        /// </summary>
+        public bool SaveCurrentStep()
+        {
+            return this.dataProvider == null || this.dataProvider.SaveCurrentDataProvider();
+        }
+
+
         #endregion
 
 

@@ -60,8 +60,8 @@ namespace Mimera.Htpd.Gui.Controls
         {
             InitializeComponent();
 
-            // To avoid "collapsing the whole datagri on sort.
-            dgwMain.FirstDisplayedCell = null;
+            // To avoid "collapsing the whole datagri on sort. (Mono throws on a null cell; it is a no-op on .NET.)
+            if (dgwMain.FirstDisplayedCell != null) dgwMain.FirstDisplayedCell = null;
         }
 
         public void Init(ReplicateViewDataProvider provider)

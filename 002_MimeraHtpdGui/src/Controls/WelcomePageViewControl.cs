@@ -12,7 +12,7 @@ namespace Mimera.Htpd.Gui.Controls
     /// </summary>
     public class WelcomePageViewControl : UserControl
     {
-        private FlowLayoutPanel fpRecent;
+        private ListView lvRecent;
 
         public event EventHandler<WorkspaceActionEventArgs> NewWorkspace;
 
@@ -21,31 +21,31 @@ namespace Mimera.Htpd.Gui.Controls
         public WelcomePageViewControl()
         {
             BackColor = SystemColors.Window;
+            Padding = new Padding(20, 0, 0, 0);
             PictureBox picture = new PictureBox { Dock = DockStyle.Top, Height = 220, SizeMode = PictureBoxSizeMode.Zoom, Image = Properties.Resources.Splash_for_program };
-            Button btnNew = new Button { Text = "New Workspace", Location = new Point(20, 10), Size = new Size(150, 28), UseVisualStyleBackColor = true };
-            Button btnOpen = new Button { Text = "Open Workspace...", Location = new Point(190, 10), Size = new Size(150, 28), UseVisualStyleBackColor = true };
+            Button btnNew = new Button { Text = "New Workspace", Location = new Point(0, 10), Size = new Size(150, 28), UseVisualStyleBackColor = true };
+            Button btnOpen = new Button { Text = "Open Workspace...", Location = new Point(170, 10), Size = new Size(150, 28), UseVisualStyleBackColor = true };
             Panel pButtons = new Panel { Dock = DockStyle.Top, Height = 50 };
             pButtons.Controls.Add(btnNew);
             pButtons.Controls.Add(btnOpen);
-            Label lblRecent = new Label { Dock = DockStyle.Top, Height = 24, Text = "Recent Workspaces", Padding = new Padding(20, 5, 0, 0), Font = new Font(Font, FontStyle.Bold) };
-            fpRecent = new FlowLayoutPanel { Dock = DockStyle.Fill, FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoScroll = true, Padding = new Padding(20, 0, 0, 0) };
-            Controls.Add(fpRecent);
+            Label lblRecent = new Label { Dock = DockStyle.Top, Height = 24, Text = "Recent Workspaces", Padding = new Padding(0, 5, 0, 0), Font = new Font(Font, FontStyle.Bold) };
+            lvRecent = new ListView { Dock = DockStyle.Fill, View = View.List, Activation = ItemActivation.OneClick, BorderStyle = BorderStyle.None, MultiSelect = false,
+                                      SmallImageList = new ImageList(), ShowItemToolTips = true };
+            lvRecent.SmallImageList.Images.Add(Properties.Resources.Wrksp);
+            Controls.Add(lvRecent);
             Controls.Add(lblRecent);
             Controls.Add(pButtons);
             Controls.Add(picture);
             btnNew.Click += OnNewClicked;
             btnOpen.Click += OnOpenClicked;
+            lvRecent.ItemActivate += OnRecentClicked;
 
             foreach (string file in RegistryService.GetLatestDocuments())
             {
                 if (file == null || !File.Exists(file))
                     continue;
 
-                LinkLabel link = new LinkLabel { Text = Path.GetFileName(file), Tag = file, AutoSize = false, Size = new Size(400, 22),
-                                                 Image = Properties.Resources.Wrksp, ImageAlign = ContentAlignment.MiddleLeft,
-                                                 TextAlign = ContentAlignment.MiddleLeft, Padding = new Padding(20, 0, 0, 0) };
-                link.LinkClicked += OnRecentClicked;
-                fpRecent.Controls.Add(link);
+                lvRecent.Items.Add(new ListViewItem(Path.GetFileName(file), 0) { Tag = file, ToolTipText = file });
             }
         }
 
@@ -64,9 +64,10 @@ namespace Mimera.Htpd.Gui.Controls
             }
         }
 
-        private void OnRecentClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void OnRecentClicked(object sender, EventArgs e)
         {
-            PerformOpen((string)((Control)sender).Tag);
+            if (lvRecent.SelectedItems.Count > 0)
+                PerformOpen((string)lvRecent.SelectedItems[0].Tag);
         }
 
         private void PerformOpen(string path)
@@ -81,6 +82,7 @@ namespace Mimera.Htpd.Gui.Controls
             {
                 NewWorkspace = null;
                 OpenWorkspace = null;
+                lvRecent.SmallImageList.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -102,6 +102,9 @@ namespace Mimera.Htpd.Gui.Forms
         /// </summary>
         bool VerifyCloseDirtyWorkspace()
         {
+            if(!SaveCurrentStep())
+                return false;
+
             if(dataProvider.HasWorkspaceLoaded && StateMachine.Instance.WorkspaceIsDirty)
             {
                 string fileName = dataProvider.FileName;
@@ -196,6 +199,12 @@ namespace Mimera.Htpd.Gui.Forms
         /// </summary>
         void OnClosingForm(object sender, FormClosingEventArgs e)
         {
+            if(!SaveCurrentStep())
+            {
+                e.Cancel = true;
+                return;
+            }
+
             // no need to save 
             if((dataProvider.HasWorkspaceLoaded && !StateMachine.Instance.WorkspaceIsDirty) || !dataProvider.HasWorkspaceLoaded)
                 return;
@@ -282,6 +291,9 @@ namespace Mimera.Htpd.Gui.Forms
         {
             try
             {
+                if(!SaveCurrentStep())
+                    return false;
+
                 // An unsaved workspace has no file name yet, so the user is asked for one;
                 // cancelling the dialog means nothing is written.
                 if(string.IsNullOrEmpty(dataProvider.FileName))
@@ -306,6 +318,21 @@ namespace Mimera.Htpd.Gui.Forms
                                 "Assist", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             return false;
+        }
+
+        /// <summary>
+        /// The open step writes its data into the workspace, as leaving it does, so the dirty flag
+        /// and a saved file include it. Returns false when the step refuses.
+        /// </summary>
+        bool SaveCurrentStep()
+        {
+            foreach(Control control in pMain.Controls)
+            {
+                MainControl mainControl = control as MainControl;
+                if(mainControl != null && !mainControl.SaveCurrentStep())
+                    return false;
+            }
+            return true;
         }
 
         /// <summary>
