@@ -10,10 +10,7 @@ namespace Mimera.Htpd.Gui.Component
         /// </summary>
         Solid = 0,
         Gradient,
-        Sunken,
-        ThreeDimensional = Sunken,
-        GRADIENT = Sunken,
-        CUSTOM_GRADIENT = Gradient
+        Sunken
     }
 
     /// <summary>

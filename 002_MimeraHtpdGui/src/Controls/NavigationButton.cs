@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
+using Mimera.Htpd.Gui.Component.ExperimentalProtocol;
 using Color=System.Drawing.Color;
 
 namespace Mimera.Htpd.Gui.Controls
@@ -93,7 +94,7 @@ namespace Mimera.Htpd.Gui.Controls
             mSelectedEndColor = SystemColors.ActiveCaption;
             mSelectedStartColor = LightLight(mSelectedEndColor);
 
-            if (selectMode == SelectMode.Box)
+            if (selectMode == SelectMode.Outline)
             {
                 mTextSelected = Color.Black;
             }
@@ -177,7 +178,7 @@ namespace Mimera.Htpd.Gui.Controls
             mSelectedEndColor = SystemColors.ActiveCaption;
             mSelectedStartColor = LightLight(mSelectedEndColor);
             mTextSelected = SystemColors.ActiveCaptionText;
-            if (mViewSelection == SelectMode.Box)
+            if (mViewSelection == SelectMode.Outline)
             {
                 mTextSelected = Color.Black;
             }
@@ -317,7 +318,7 @@ namespace Mimera.Htpd.Gui.Controls
                 graphic.DrawPath(bPen, sp);
 
                 //draw a focus rectangle around the button
-                if (Selected && mViewSelection == SelectMode.Box)
+                if (Selected && mViewSelection == SelectMode.Outline)
                 {
                     Rectangle r1 = r;
                     r1.Inflate(-1, -1);

@@ -17,7 +17,6 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
         WellPerFactorCombo = 0,
         Conditions,
         Overview,       // Factor Levels Overview
-        PlateLayout = Overview,
     };
 
     /// <summary>

@@ -24,8 +24,6 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
         Outline = 0,
 
         /// Highlight Mode
-        Color = 1,
-
-        Box = Outline
+        Color = 1
     }
 }

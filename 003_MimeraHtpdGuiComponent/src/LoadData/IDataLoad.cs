@@ -44,9 +44,6 @@ namespace Mimera.Htpd.Gui.Component.LoadData
         /// Show the empty plate.
         /// </summary>
         Empty,
-
-        ForegroundIncomplete = Empty,
-        Background = Full,
     };
 
     /// <summary>
