@@ -56,6 +56,7 @@ namespace NPlot.Windows
         {
             drawables.Clear();
             XAxis1 = YAxis1 = XAxis2 = YAxis2 = null;
+            Title = "";
             PhysicalXAxis1Cache = PhysicalYAxis1Cache = null;
         }
 

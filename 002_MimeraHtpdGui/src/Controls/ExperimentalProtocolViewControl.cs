@@ -177,7 +177,7 @@ namespace Mimera.Htpd.Gui.Controls
             this.phaseSelectionControl.Dock = DockStyle.Fill;
             grpSteps.Text = "1. Protocol steps (click a step to select it)";
             grpSteps.Dock = DockStyle.Left;
-            grpSteps.Width = 320;
+            grpSteps.Width = 330;
             grpSteps.Controls.Add(this.phaseSelectionControl);
 
             lblRepeat.Text = "Repeat step:";

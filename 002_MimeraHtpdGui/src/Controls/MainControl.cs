@@ -421,8 +421,8 @@ namespace Mimera.Htpd.Gui.Controls
             }
 
 
-            // The replicate view is added to pMain before Init is called. The other views are
-            // initialised first and added afterwards.
+            // The replicate view is added to pMain before Init is called, as are the other analysis
+            // views: under Mono a grid bound before it is parented gets its columns (hidden, formatted) late.
             ClearActiveContent();
             ReplicateViewDataProvider replicateViewDataProvider = this.dataProvider.ReplicateViewDataProvider;
             this.dataProvider.CurrentDataProvider = replicateViewDataProvider;
@@ -503,8 +503,8 @@ namespace Mimera.Htpd.Gui.Controls
             this.fpToolbar.DrawHighlighter((Control)sender);  // Draws selected-highlighter around the clicked button.
             ResponseCurveViewControl view = new ResponseCurveViewControl();
             view.Dock = DockStyle.Fill;
-            view.Init(pcurveCalDataProvider);
             this.pMain.Controls.Add(view);
+            view.Init(pcurveCalDataProvider);
         }
 
 
@@ -537,8 +537,8 @@ namespace Mimera.Htpd.Gui.Controls
             this.fpToolbar.DrawHighlighter((Control)sender);  // Draws selected-highlighter around the clicked button.
             ResponseSurfaceViewControl view = new ResponseSurfaceViewControl();
             view.Dock = DockStyle.Fill;
-            view.Init(responseSurfaceDataProvider);
             this.pMain.Controls.Add(view);
+            view.Init(responseSurfaceDataProvider);
         }
 
 
@@ -572,8 +572,8 @@ namespace Mimera.Htpd.Gui.Controls
             this.fpToolbar.DrawHighlighter((Control)sender);  // Draws selected-highlighter around the clicked button.
             AdsorptionIsothermViewControl view = new AdsorptionIsothermViewControl();
             view.Dock = DockStyle.Fill;
-            view.Init(aiDataProvider);
             this.pMain.Controls.Add(view);
+            view.Init(aiDataProvider);
         }
 
 

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 using Mimera.Htpd.Gui.Component;
 using Mimera.Htpd.Gui.Component.PhysicalLayout;
@@ -24,6 +25,8 @@ namespace Mimera.Htpd.Gui.Controls
             Controls.Add(new Splitter { Dock = DockStyle.Left });
             Controls.Add(layoutSelection);
             Padding = new Padding(10);
+            // The size the view is designed for, so no docked child starts out squeezed to nothing.
+            Size = new Size(730, 654);
         }
 
         /// <summary>

@@ -22,6 +22,8 @@ namespace Mimera.Htpd.Gui.Controls
         {
             BackColor = SystemColors.Window;
             Padding = new Padding(20, 0, 0, 0);
+            // The size the view is designed for, so no docked child starts out squeezed to nothing.
+            Size = new Size(730, 654);
             PictureBox picture = new PictureBox { Dock = DockStyle.Top, Height = 220, SizeMode = PictureBoxSizeMode.Zoom, Image = Properties.Resources.Splash_for_program };
             Button btnNew = new Button { Text = "New Workspace", Location = new Point(0, 10), Size = new Size(150, 28), UseVisualStyleBackColor = true };
             Button btnOpen = new Button { Text = "Open Workspace...", Location = new Point(170, 10), Size = new Size(150, 28), UseVisualStyleBackColor = true };

@@ -91,6 +91,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
                 return;
             }
             dataProvider.InsertSettingType((DataType)cboType.SelectedItem, tbValue.Text.Trim());
+            foreach (string n in dataProvider.Items) Console.WriteLine("DBG " + n + " " + dataProvider.IsItemChecked(n) + " " + cboType.SelectedItem);
             tbValue.Text = "";
         }
 

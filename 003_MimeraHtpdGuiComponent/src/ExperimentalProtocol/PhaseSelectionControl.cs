@@ -214,7 +214,10 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
 				this.btnInsert.ImageList = null;
 				this.imageList1.Dispose();
 
-				foreach (ToolStripMenuItem menuItem in cmnuPhase.Items)
+				// Copied first: disposing a menu item removes it from cmnuPhase.Items.
+				ToolStripItem[] menuItems = new ToolStripItem[cmnuPhase.Items.Count];
+				cmnuPhase.Items.CopyTo(menuItems, 0);
+				foreach (ToolStripMenuItem menuItem in menuItems)
 				{
 					menuItem.Click -= OnMenuItemClicked;
 					menuItem.Dispose();

@@ -558,7 +558,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
             // PropertyItemControl
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
-            this.AutoScaleMode = AutoScaleMode.Font;
+            this.AutoScaleMode = AutoScaleMode.None;
             this.BackColor = System.Drawing.SystemColors.ControlLightLight;
             this.Controls.Add(this.lblTitle);
             this.Margin = new Padding(0);

@@ -22,8 +22,8 @@ namespace Mimera.Htpd.Gui.Component.PhysicalLayout
 
         public PlateLayoutDisplayControl()
         {
-            cboView = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(40, 2), Width = 220 };
-            chkGradient = new CheckBox { Text = "Gradient colours", Location = new Point(275, 2), AutoSize = true };
+            cboView = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(40, 2), Width = 300 };
+            chkGradient = new CheckBox { Text = "Gradient colours", Location = new Point(355, 2), AutoSize = true };
             Panel pTop = new Panel { Dock = DockStyle.Top, Height = 28 };
             pTop.Controls.Add(new Label { Text = "View", Location = new Point(0, 6), AutoSize = true });
             pTop.Controls.Add(cboView);
