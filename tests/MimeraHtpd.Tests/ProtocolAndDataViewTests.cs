@@ -1,22 +1,29 @@
 using System;
+using System.Data;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Mimera.Htpd.Gui;
+using Mimera.Htpd.Gui.Component.ExperimentalProtocol;
 using Mimera.Htpd.Gui.Controls;
 using Mimera.Htpd.Gui.DataProviders;
+using Mimera.Htpd.Gui.Forms;
 using Mimera.Htpd.MLC;
 using Mimera.Htpd.PDC;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Mimera.Htpd.Tests
 {
+    // Issues 12 and 13: the protocol, lab instruction and mass balance views and the plate data dialogs.
     public class ProtocolAndDataViewTests
     {
-        readonly ITestOutputHelper output;
-        public ProtocolAndDataViewTests(ITestOutputHelper output) { this.output = output; }
+        const string Conc = "Product conc (µg/µL)";
 
-        // File > New, the default study and plate, and the two default factors set to ranges, as a user does it.
+        // File > New with the default generic study, plate and design; the two factors (sample concentration and volume) set to ranges.
         static Workspace NewWorkspace()
         {
             ConfigDataLocation.BasePath = AppDomain.CurrentDomain.BaseDirectory;
@@ -48,22 +55,150 @@ namespace Mimera.Htpd.Tests
             return ws;
         }
 
+        // What the Plate Data view does on a plate click: the dialog on the step's provider, a text file loaded, written back on OK.
+        static void LoadPlate(Workspace ws, string step, string dataType, float value)
+        {
+            string path = Path.GetTempFileName();
+            string row = string.Join("\t", Enumerable.Repeat(value.ToString(CultureInfo.InvariantCulture), 12));
+            File.WriteAllText(path, string.Join("\r\n", Enumerable.Repeat(row, 8)));
+            using (var loading = new DataLoadingDataProvider(ws))
+            using (var form = new FormLoadPlateData())
+            using (var plate = loading.GetFormDataProvider(step, dataType))
+            {
+                form.Init(plate);
+                plate.UpdateCollectionFromFile(path);
+                loading.UpdateExpDataItem(plate);
+            }
+            File.Delete(path);
+        }
+
+        static T Find<T>(Control parent) where T : Control
+        {
+            return parent as T ?? parent.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(c => c != null);
+        }
+
         [Fact]
-        public void Explore()
+        public void InsertedWashStepJoinsTheProtocolInOrderAndItsVolumeDecidesValidity()
         {
             Workspace ws = NewWorkspace();
-            var p = new ExperimentalProtocolDataProvider(ws);
-            var view = new ExperimentalProtocolViewControl();
-            view.Init(p);
-            p.PhaseSelectionCompositionDataProvider.SelectedStep = 4;
-            var dc = view.Controls.Find("DataCollectionSettingsControl", true)[0];
-            var list = dc.Controls.OfType<CheckedListBox>().Single();
-            var panel = dc.Controls.OfType<Panel>().Single();
-            panel.Controls.OfType<TextBox>().Single().Text = "280";
-            panel.Controls.OfType<Button>().First().PerformClick();
-            for (int i = 0; i < list.Items.Count; i++) output.WriteLine(list.Items[i] + " " + list.GetItemChecked(i) + " " + p.DataCollectionSettingsDataProvider.IsItemChecked((string)list.Items[i]));
-            foreach (var s in ws.ExperimentalProtocol.Steps) output.WriteLine(s.Name + " " + s.Type + " " + string.Join(",", s.CollectedDataTypes));
-            output.WriteLine("" + p.DataCollectionSettingsDataProvider.SelectedStepIndex);
+            using (var view = new ExperimentalProtocolViewControl())
+            {
+                view.Init(new ExperimentalProtocolDataProvider(ws));
+                Find<PhaseSelectionControl>(view).ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => (string)i.Tag == "Wash").PerformClick();
+                Assert.Equal(new[] { "General information", "Equilibration", "Loading", "Wash 1", "Wash 2", "Elution" }, ws.ExperimentalProtocol.Steps.Select(s => s.Name));
+
+                // The new step is selected: its required wash volume is the only editable field.
+                TextBox volume = Find<PropertyItemControl>(view).Controls.OfType<TextBox>().Single();
+                volume.Text = "";
+                Assert.False(StateMachine.Instance.GetState(StateProperty.ProtocolIsValid));
+                volume.Text = "300";
+                Assert.True(StateMachine.Instance.GetState(StateProperty.ProtocolIsValid));
+                Assert.Equal("300", ws.ExperimentalProtocol.Steps[4].Properties["Wash volume"].Value);
+            }
+        }
+
+        [Fact]
+        public void ValuePerLoadingConditionInATableIsValid()
+        {
+            var table = new DataTable();
+            table.Columns.Add("CT");
+            table.Columns.Add("Sample volume");
+            table.Rows.Add("F001", "100");
+            table.Rows.Add("F002", "150");
+            PropertyItem item = PropertyItem.CreateNumberOrTable("Sample volume", "", true, false, "µL", "", true, table);
+            using (new PropertyItemControl(item))
+            {
+                Assert.True(item.AllFieldsValid);
+            }
+        }
+
+        [Fact]
+        public void LabInstructionsOfAValidWorkspaceRunOverSeveralPages()
+        {
+            Workspace ws = NewWorkspace();
+            var provider = new LabInstructionsDataProvider(ws);
+            using (var view = new LabInstructionsViewControl())
+            using (var bitmap = new Bitmap(850, 1100))
+            using (var g = Graphics.FromImage(bitmap))
+            {
+                view.Init(provider);
+                // A preview pass as a print controller runs it (mono has none without an installed printer).
+                PrintDocument document = provider.Document;
+                Action<string, EventArgs> call = (name, e) => typeof(PrintDocument).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(document, new object[] { e });
+                call("OnBeginPrint", new PrintEventArgs());
+                PrintPageEventArgs page;
+                do
+                {
+                    page = new PrintPageEventArgs(g, new Rectangle(100, 100, 650, 900), new Rectangle(0, 0, 850, 1100), null);
+                    call("OnPrintPage", page);
+                }
+                while (page.HasMorePages);
+                call("OnEndPrint", new PrintEventArgs());
+                Assert.True(provider.NumberOfPages > 1);
+            }
+        }
+
+        [Fact]
+        public void TextPlateLoadedForAStepLandsInItsDataAndMakesMassData()
+        {
+            Workspace ws = NewWorkspace();
+            Assert.False(StateMachine.Instance.GetState(StateProperty.SomeMassDataExists));
+            LoadPlate(ws, "Elution 1", Conc, 0.25f);
+            Assert.Equal(0.25f, ws.ExperimentalData.Get(ExpProtocolStepTypes.Elution, 1).GetDataItem(Conc).CollectionMatrix.GetDataPoints()[7][11]);
+            Assert.True(StateMachine.Instance.GetState(StateProperty.SomeMassDataExists));
+        }
+
+        [Fact]
+        public void StandardCurveOfExactDataGivesTheFactorAndCanBeEditedAgain()
+        {
+            Workspace ws = NewWorkspace();
+            // Absorbance = 0.05 + 0.5 * concentration, read in 200 µL: 0.5 / 200 = 0.0025 AU/µg.
+            string conc = "", signal = "";
+            for (int r = 0; r < 8; r++)
+            {
+                conc += string.Join("\t", Enumerable.Range(0, 12).Select(c => (0.1 * c).ToString(CultureInfo.InvariantCulture))) + "\r\n";
+                signal += string.Join("\t", Enumerable.Range(0, 12).Select(c => (0.05 + 0.05 * c).ToString(CultureInfo.InvariantCulture))) + "\r\n";
+            }
+            using (var plotter = new StandardCurvePlotterDataProvider(ws))
+            {
+                Calibration curve = new Calibration("Sample", "Absorbance at 280 nm");
+                for (int edit = 0; edit < 2; edit++)
+                {
+                    using (var form = new FormCalibrationCurve(plotter, curve.Clone()))
+                    {
+                        form.Show();
+                        Button[] buttons = Find<GroupBox>(form).Controls.Cast<Control>().SelectMany(c => c.Controls.OfType<Button>()).ToArray();
+                        if (edit == 0)
+                        {
+                            Clipboard.SetText(signal);
+                            buttons.Single(b => b.Text == "Paste" && b.Top < 40).PerformClick();
+                            Clipboard.SetText(conc);
+                            buttons.Single(b => b.Text == "Paste" && b.Top > 40).PerformClick();
+                        }
+                        form.Controls.OfType<FlowLayoutPanel>().SelectMany(p => p.Controls.OfType<Button>()).Single(b => b.Text == "OK").PerformClick();
+                        Assert.Equal(DialogResult.OK, form.DialogResult);
+                        curve = form.Curve;
+                    }
+                    Assert.Equal(0.0025, curve.CalibrationFactor, 9);
+                }
+            }
+        }
+
+        [Fact]
+        public void MassBalanceTableGivesTheMassOfAWellInAStep()
+        {
+            Workspace ws = NewWorkspace();
+            LoadPlate(ws, "Loading 1", Conc, 0.5f);
+            LoadPlate(ws, "Wash 1", Conc, 0.05f);
+            LoadPlate(ws, "Elution 1", Conc, 0.2f);
+            using (var view = new MassBalanceViewControl())
+            {
+                view.Init(new MassBalanceViewDataProvider(ws));
+                DataTable table = (DataTable)Find<DataGridView>(view).DataSource;
+                DataRow a1 = table.Rows.Cast<DataRow>().Single(r => (string)r["Row"] == "A" && Convert.ToInt32(r["Column"]) == 1);
+                // 0.2 µg/µL eluted in the default 200 µL.
+                Assert.Equal(40f, (float)a1["Elution 1 (µg)"], 3);
+            }
         }
     }
 }

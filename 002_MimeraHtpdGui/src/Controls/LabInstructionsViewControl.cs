@@ -16,6 +16,7 @@ namespace Mimera.Htpd.Gui.Controls
         private LabInstructionsDataProvider dataProvider;
         private bool supressEvents;
         private PrintPreviewControl ppcPreview;
+        private Label lblNoPrinter;
         private CheckBox chkColor;
         private Label lblPage;
         private Button btnPrevious;
@@ -46,14 +47,26 @@ namespace Mimera.Htpd.Gui.Controls
             supressEvents = true;
             chkColor.Checked = dataProvider.Color;
             supressEvents = false;
-            ppcPreview.Document = dataProvider.Document;
+            // Without a printer there are no page settings to lay the pages out on, so neither the
+            // preview nor printing can run; the export still can.
+            if (!dataProvider.Document.PrinterSettings.IsValid)
+            {
+                ppcPreview.Visible = false;
+                btnPrint.Enabled = false;
+                chkColor.Enabled = false;
+                lblNoPrinter.Visible = true;
+            }
+            else
+            {
+                ppcPreview.Document = dataProvider.Document;
+            }
             UpdatePages();
         }
 
         private void UpdatePages()
         {
             int pages = dataProvider.NumberOfPages;
-            lblPage.Text = String.Format("Page {0} of {1}", Math.Min(ppcPreview.StartPage + 1, Math.Max(pages, 1)), pages);
+            lblPage.Text = String.Format("Page {0} of {1}", Math.Min(ppcPreview.StartPage + 1, pages), pages);
             btnPrevious.Enabled = ppcPreview.StartPage > 0;
             btnNext.Enabled = ppcPreview.StartPage < pages - 1;
         }
@@ -147,6 +160,7 @@ namespace Mimera.Htpd.Gui.Controls
         private void InitializeComponent()
         {
             this.ppcPreview = new PrintPreviewControl();
+            this.lblNoPrinter = new Label();
             this.chkColor = new CheckBox();
             this.lblPage = new Label();
             this.btnPrevious = new Button();
@@ -189,6 +203,11 @@ namespace Mimera.Htpd.Gui.Controls
             this.sfdExport.Title = "Export lab instructions for automation";
             this.sfdExport.Filter = "Text File|*.txt|All Files|*.*";
 
+            this.lblNoPrinter.Text = "No printer is installed. Install a printer to preview and print the lab instructions.";
+            this.lblNoPrinter.Dock = DockStyle.Fill;
+            this.lblNoPrinter.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.lblNoPrinter.Visible = false;
+            this.Controls.Add(this.lblNoPrinter);
             this.Controls.Add(this.ppcPreview);
             this.Controls.Add(pnlTop);
             this.Name = "LabInstructionsViewControl";

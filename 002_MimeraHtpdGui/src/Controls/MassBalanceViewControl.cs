@@ -68,6 +68,7 @@ namespace Mimera.Htpd.Gui.Controls
         private void SelectStoredRows()
         {
             supressEvents = true;
+            dgwMain.CurrentCell = null;
             dgwMain.ClearSelection();
             foreach (int index in dataProvider.SelectedWellIndexes)
             {
@@ -95,7 +96,24 @@ namespace Mimera.Htpd.Gui.Controls
                     column.DefaultCellStyle.Format = "F2";
                 }
             }
-            SelectStoredRows();
+            RestoreSelection();
+        }
+
+        /// <summary>
+        /// The grid makes its first row current once it has bound the rows, so the stored
+        /// selection is put back after the pending messages.
+        /// </summary>
+        private void RestoreSelection()
+        {
+            supressEvents = true;
+            if (IsHandleCreated)
+            {
+                BeginInvoke(new MethodInvoker(SelectStoredRows));
+            }
+            else
+            {
+                SelectStoredRows();
+            }
         }
 
         private void OnColumnHeaderMouseClick(object sender, DataGridViewCellMouseEventArgs e)
@@ -103,9 +121,26 @@ namespace Mimera.Htpd.Gui.Controls
             DataGridViewColumn column = dgwMain.Columns[e.ColumnIndex];
             SortOrder order = column.HeaderCell.SortGlyphDirection == SortOrder.Ascending ? SortOrder.Descending : SortOrder.Ascending;
             dataProvider.SetSorting(column.DataPropertyName, order);
+            foreach (DataGridViewColumn other in dgwMain.Columns)
+            {
+                other.HeaderCell.SortGlyphDirection = SortOrder.None;
+            }
+            column.HeaderCell.SortGlyphDirection = order;
         }
 
-        private void OnSelectionChanged(object sender, EventArgs e)
+        /// <summary>
+        /// Only the user's selection counts (a click on a cell or a key), since the grid also
+        /// changes it by itself while binding.
+        /// </summary>
+        private void OnCellMouseUp(object sender, DataGridViewCellMouseEventArgs e)
+        {
+            if (e.RowIndex >= 0)
+            {
+                UpdateSelectedWells();
+            }
+        }
+
+        private void UpdateSelectedWells()
         {
             if (supressEvents)
             {
@@ -127,7 +162,7 @@ namespace Mimera.Htpd.Gui.Controls
 
         private void OnSortOrderChanged(object sender, EventArgs e)
         {
-            SelectStoredRows();
+            RestoreSelection();
             DrawPlot();
         }
 
@@ -247,7 +282,7 @@ namespace Mimera.Htpd.Gui.Controls
             this.plotSurface = new NPlot.Windows.PlotSurface2D();
             this.sfdExportTable = new SaveFileDialog();
             SplitContainer splitter = new SplitContainer();
-            Panel pnlTable = new Panel();
+            FlowLayoutPanel pnlTable = new FlowLayoutPanel();
             Panel pnlPlot = new Panel();
             Button btnExport = new Button();
             ((System.ComponentModel.ISupportInitialize)this.dgwMain).BeginInit();
@@ -256,14 +291,13 @@ namespace Mimera.Htpd.Gui.Controls
 
             this.rbMass.Text = "Mass (µg)";
             this.rbMass.AutoSize = true;
-            this.rbMass.Location = new Point(3, 6);
+            this.rbMass.Margin = new Padding(3, 6, 3, 0);
             this.rbMass.CheckedChanged += new EventHandler(this.OnTableUnitChanged);
             this.rbPercent.Text = "Percent";
             this.rbPercent.AutoSize = true;
-            this.rbPercent.Location = new Point(90, 6);
+            this.rbPercent.Margin = new Padding(3, 6, 3, 0);
             btnExport.Text = "Export Table...";
-            btnExport.Location = new Point(180, 3);
-            btnExport.Size = new Size(100, 23);
+            btnExport.AutoSize = true;
             btnExport.Click += new EventHandler(this.OnExportTableClicked);
             pnlTable.Dock = DockStyle.Top;
             pnlTable.Height = 30;
@@ -279,7 +313,8 @@ namespace Mimera.Htpd.Gui.Controls
             this.dgwMain.BackgroundColor = SystemColors.ControlLightLight;
             this.dgwMain.DataBindingComplete += new DataGridViewBindingCompleteEventHandler(this.OnDataBindingComplete);
             this.dgwMain.ColumnHeaderMouseClick += new DataGridViewCellMouseEventHandler(this.OnColumnHeaderMouseClick);
-            this.dgwMain.SelectionChanged += new EventHandler(this.OnSelectionChanged);
+            this.dgwMain.CellMouseUp += new DataGridViewCellMouseEventHandler(this.OnCellMouseUp);
+            this.dgwMain.KeyUp += delegate { UpdateSelectedWells(); };
 
             this.chkPlotPercent.Text = "Plot in percent";
             this.chkPlotPercent.AutoSize = true;

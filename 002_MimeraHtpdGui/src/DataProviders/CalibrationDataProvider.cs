@@ -77,9 +77,10 @@ namespace Mimera.Htpd.Gui.DataProviders
                     {
                         foreach (string dataType in step.CollectedDataTypes)
                         {
-                            // Only mass data types are offered for calibration, and a type
-                            // collected in several steps is listed once.
-                            if (Workspace.ExperimentalProtocol.GetCollectionDataType(dataType).Type == DataType.Mass)
+                            // Only absorbance data types are offered for calibration (the
+                            // factor turns absorbance into mass), and a type collected in
+                            // several steps is listed once.
+                            if (Workspace.ExperimentalProtocol.GetCollectionDataType(dataType).Type == DataType.Absorbance)
                             {
                                 if (!result.Contains(dataType)) result.Add(dataType);
                             }

@@ -57,7 +57,7 @@ namespace Mimera.Htpd.Gui.Forms
             plotterControl.Init(new SharedPlotter(plotter));
 
             tbVolume.Text = calibration.LiquidVolume.ToString(CultureInfo.InvariantCulture);
-            tbFactor.Text = Double.IsNaN(calibration.CalibrationFactor) ? "" : calibration.CalibrationFactor.ToString(CultureInfo.InvariantCulture);
+            tbFactor.Text = Double.IsNaN(calibration.CalibrationFactor) ? "" : calibration.CalibrationFactor.ToString("G6", CultureInfo.InvariantCulture);
             rbStandardCurve.Checked = calibration.CalibrationType == CalibrationType.StandardCurve;
             rbFactor.Checked = !rbStandardCurve.Checked;
             UpdateCurve();
@@ -237,22 +237,22 @@ namespace Mimera.Htpd.Gui.Forms
             this.grpCurve = new GroupBox();
             this.plotterControl = new StandardCurvePlotterControl();
             this.ofdPlate = new OpenFileDialog();
-            Panel pnlTop = new Panel();
+            FlowLayoutPanel pnlTop = new FlowLayoutPanel();
             Panel pnlLeft = new Panel();
-            Panel pnlButtons = new Panel();
+            FlowLayoutPanel pnlButtons = new FlowLayoutPanel();
             Button btnOK = new Button();
             Button btnCancel = new Button();
             this.SuspendLayout();
 
             this.rbStandardCurve.Text = "Standard curve";
             this.rbStandardCurve.AutoSize = true;
-            this.rbStandardCurve.Location = new System.Drawing.Point(8, 8);
+            this.rbStandardCurve.Margin = new Padding(8, 8, 3, 0);
             this.rbStandardCurve.CheckedChanged += new EventHandler(this.OnTypeChanged);
             this.rbFactor.Text = "Specified calibration factor (AU/µg):";
             this.rbFactor.AutoSize = true;
-            this.rbFactor.Location = new System.Drawing.Point(140, 8);
+            this.rbFactor.Margin = new Padding(20, 8, 3, 0);
             this.rbFactor.CheckedChanged += new EventHandler(this.OnTypeChanged);
-            this.tbFactor.Location = new System.Drawing.Point(350, 6);
+            this.tbFactor.Margin = new Padding(3, 6, 3, 0);
             this.tbFactor.Size = new System.Drawing.Size(90, 20);
             pnlTop.Dock = DockStyle.Top;
             pnlTop.Height = 34;
@@ -278,19 +278,17 @@ namespace Mimera.Htpd.Gui.Forms
             this.grpCurve.Controls.Add(pnlLeft);
 
             btnOK.Text = "OK";
-            btnOK.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            btnOK.Location = new System.Drawing.Point(530, 8);
             btnOK.Size = new System.Drawing.Size(75, 23);
             btnOK.Click += new EventHandler(this.OnOKClicked);
             btnCancel.Text = "Cancel";
             btnCancel.DialogResult = DialogResult.Cancel;
-            btnCancel.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            btnCancel.Location = new System.Drawing.Point(611, 8);
             btnCancel.Size = new System.Drawing.Size(75, 23);
             pnlButtons.Dock = DockStyle.Bottom;
             pnlButtons.Height = 40;
-            pnlButtons.Controls.Add(btnOK);
+            pnlButtons.FlowDirection = FlowDirection.RightToLeft;
+            pnlButtons.Padding = new Padding(0, 5, 5, 0);
             pnlButtons.Controls.Add(btnCancel);
+            pnlButtons.Controls.Add(btnOK);
 
             this.ofdPlate.Title = "Choose plate file...";
             this.ofdPlate.Filter = "Text File|*.txt|All Files|*.*";

@@ -33,43 +33,34 @@ namespace Mimera.Htpd.Gui.Forms
             }
 
             dataProvider = provider;
-            DataLoadAssayControl control;
-            if (provider.SettingsType.Type == MLC.DataType.Absorbance)
-            {
-                control = new DataLoadAbsorbanceControl();
-            }
-            else
-            {
-                control = new DataLoadAssayControl();
-                ClientSize = new System.Drawing.Size(control.Width + 8, control.Height + 48);
-            }
-            control.Dock = DockStyle.Fill;
+            DataLoadAssayControl control = provider.SettingsType.Type == MLC.DataType.Absorbance ? new DataLoadAbsorbanceControl() : new DataLoadAssayControl();
             pnlMain.Controls.Add(control);
             control.Init(provider);
+            // The dialog takes the size of the control, which scales with the system font.
+            ClientSize = new System.Drawing.Size(control.Width, control.Height + 40);
+            control.Dock = DockStyle.Fill;
             Text = "Load Plate Data - " + MLC.ExpProtocolStepTypeNames.GetProtocolDisplayValue(provider.Phase) + " " + provider.Step + ", " + provider.DataType;
         }
 
         private void InitializeComponent()
         {
             this.pnlMain = new Panel();
-            Panel pnlButtons = new Panel();
+            FlowLayoutPanel pnlButtons = new FlowLayoutPanel();
             Button btnOK = new Button();
             Button btnCancel = new Button();
             this.SuspendLayout();
             btnOK.Text = "OK";
             btnOK.DialogResult = DialogResult.OK;
-            btnOK.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            btnOK.Location = new System.Drawing.Point(860, 8);
             btnOK.Size = new System.Drawing.Size(75, 23);
             btnCancel.Text = "Cancel";
             btnCancel.DialogResult = DialogResult.Cancel;
-            btnCancel.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            btnCancel.Location = new System.Drawing.Point(941, 8);
             btnCancel.Size = new System.Drawing.Size(75, 23);
             pnlButtons.Dock = DockStyle.Bottom;
             pnlButtons.Height = 40;
-            pnlButtons.Controls.Add(btnOK);
+            pnlButtons.FlowDirection = FlowDirection.RightToLeft;
+            pnlButtons.Padding = new Padding(0, 5, 5, 0);
             pnlButtons.Controls.Add(btnCancel);
+            pnlButtons.Controls.Add(btnOK);
             this.pnlMain.Dock = DockStyle.Fill;
             this.CancelButton = btnCancel;
             this.ClientSize = new System.Drawing.Size(1025, 545);

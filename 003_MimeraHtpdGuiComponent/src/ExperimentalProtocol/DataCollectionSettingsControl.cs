@@ -49,7 +49,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
             lstItems.Items.Clear();
             foreach (string item in dataProvider.Items)
             {
-                lstItems.Items.Add(item, dataProvider.IsItemChecked(item));
+                lstItems.SetItemChecked(lstItems.Items.Add(item), dataProvider.IsItemChecked(item));
             }
             lstItems.Enabled = dataProvider.IsControlEnabled;
             btnDelete.Enabled = false;
@@ -91,7 +91,6 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
                 return;
             }
             dataProvider.InsertSettingType((DataType)cboType.SelectedItem, tbValue.Text.Trim());
-            foreach (string n in dataProvider.Items) Console.WriteLine("DBG " + n + " " + dataProvider.IsItemChecked(n) + " " + cboType.SelectedItem);
             tbValue.Text = "";
         }
 
