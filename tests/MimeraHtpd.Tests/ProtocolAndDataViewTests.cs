@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Mimera.Htpd.Gui;
 using Mimera.Htpd.Gui.Component.ExperimentalProtocol;
+using Mimera.Htpd.Gui.Component.LoadData;
 using Mimera.Htpd.Gui.Controls;
 using Mimera.Htpd.Gui.DataProviders;
 using Mimera.Htpd.Gui.Forms;
@@ -56,7 +57,7 @@ namespace Mimera.Htpd.Tests
         }
 
         // What the Plate Data view does on a plate click: the dialog on the step's provider, a text file loaded, written back on OK.
-        static void LoadPlate(Workspace ws, string step, string dataType, float value)
+        static void LoadPlate(Workspace ws, string step, string dataType, float value, float blank = float.NaN)
         {
             string path = Path.GetTempFileName();
             string row = string.Join("\t", Enumerable.Repeat(value.ToString(CultureInfo.InvariantCulture), 12));
@@ -67,6 +68,11 @@ namespace Mimera.Htpd.Tests
             {
                 form.Init(plate);
                 plate.UpdateCollectionFromFile(path);
+                if (!float.IsNaN(blank))
+                {
+                    plate.BlankDefinitionType = BlankDefinitionType.Predetermined;
+                    plate.PredeterminedBlankValue = blank;
+                }
                 loading.UpdateExpDataItem(plate);
             }
             File.Delete(path);
@@ -181,6 +187,38 @@ namespace Mimera.Htpd.Tests
                     }
                     Assert.Equal(0.0025, curve.CalibrationFactor, 9);
                 }
+            }
+        }
+
+        [Fact]
+        public void CalibrationMadeInPlateDataTurnsTheAbsorbancePlateValidAtOnce()
+        {
+            Workspace ws = NewWorkspace();
+            var a280 = new CollectionDataType(DataType.Absorbance, "280");
+            ws.ExperimentalProtocol.AddCollectionDataType(a280);
+            ExpProtocolService.AddDataTypeToAllProtocolSteps(ws, a280);
+            LoadPlate(ws, "Elution 1", a280.Name, 0.5f, 0.05f);
+            Func<Control, Control[]> all = null;
+            all = c => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(all)).ToArray();
+            using (var view = new PlateDataViewControl())
+            {
+                view.Init(new DataLoadingAndCalibrationDataProvider(ws));
+                Func<bool> valid = () => all(view).OfType<PlateGridControl>().Any(g => g.DataType == a280.Name && g.PlateGridDrawMode == PlateGridMode.Full);
+                Assert.False(valid());
+                // The curve dialog is modal: a timer fills in a specified factor and presses OK.
+                var timer = new Timer { Interval = 50 };
+                timer.Tick += (s, e) =>
+                {
+                    timer.Stop();
+                    Control[] form = all(Application.OpenForms.OfType<FormCalibrationCurve>().Single());
+                    RadioButton factor = form.OfType<RadioButton>().Single(r => r.Text.StartsWith("Specified"));
+                    factor.Checked = true;
+                    factor.Parent.Controls.OfType<TextBox>().Single().Text = "0.005";
+                    form.OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+                };
+                timer.Start();
+                all(view).OfType<CalibrationCurveControl>().Single().Controls.OfType<Button>().Single().PerformClick();
+                Assert.True(valid());
             }
         }
 

@@ -87,10 +87,10 @@ namespace Mimera.Htpd.Gui.Controls
                 {
                     return;
                 }
-                // Only the clicked row's status is re-read. The list is rebuilt only when the
-                // provider raises Refresh.
+                // Refresh rebuilds the list and, through the plate data provider, the collection
+                // plates, whose status depends on the calibration.
                 dataProvider.UpdateCalibration(cal.Curve);
-                ((CalibrationCurveControl)sender).CurveIsValid = dataProvider.CalibrationIsValid(e.Sample, e.DataType);
+                dataProvider.PerformRefresh();
             }
         }
 

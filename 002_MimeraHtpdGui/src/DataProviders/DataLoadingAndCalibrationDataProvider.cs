@@ -33,10 +33,10 @@ using Mimera.Htpd.MLC;
     }
     Workspace = workspace;
     collectionPlate = new DataLoadingDataProvider(workspace);
-    // A refresh of the collection plate also refreshes the calibration curve, so the curve follows
-    // newly loaded data.
-    collectionPlate.Refresh += OnCollectionRefresh;
     calibrationCurve = new CalibrationDataProvider(workspace);
+    // A refresh of the calibration curve also refreshes the collection plates, so the plate status
+    // follows a changed calibration.
+    calibrationCurve.Refresh += OnCalibrationRefresh;
     }
 
     /// <summary>
@@ -75,13 +75,13 @@ using Mimera.Htpd.MLC;
     }
 
     /// <summary>
-    /// Called when collection refreshes.
+    /// Called when calibration refreshes.
     /// </summary>
     /// <param name="sender">The sender.</param>
     /// <param name="e">Instance containing the event data.</param>
-    private void OnCollectionRefresh(object sender, EventArgs e)
+    private void OnCalibrationRefresh(object sender, EventArgs e)
     {
-    calibrationCurve.PerformRefresh();
+    collectionPlate.PerformRefresh();
     }
 
     /// <summary>
