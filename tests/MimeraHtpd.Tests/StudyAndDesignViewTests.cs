@@ -64,6 +64,23 @@ namespace Mimera.Htpd.Tests
         }
 
         [Fact]
+        public void IsothermStudyListsItsDesign()
+        {
+            Workspace ws;
+            TypeOfStudyViewControl view;
+            TypeOfStudyDataProvider p = StudyStep(out ws, out view);
+            using (view)
+            {
+                Find<StudyItemControl>(view)[0].Selected = true;
+                Find<PlateTypeSelectionControl>(view)[0].Controls.OfType<ListBox>().Single().SelectedIndex = 0;
+                Assert.True(p.SaveToWorkspace());
+            }
+            // The hidden plate factor Resin is no user factor, so the one-factor isotherm design fits.
+            using (var d = new ExperimentalDesignSelectionDataProvider(ws))
+                Assert.Equal("Isotherm 4 x 6 resin volumes", d.Designs.Single().Name);
+        }
+
+        [Fact]
         public void RefusingTheStudyChangeKeepsStudyAndDesign()
         {
             Workspace ws = NewWorkspace();

@@ -57,11 +57,11 @@ namespace Mimera.Htpd.Gui.DataProviders
             get
             {
                 List<string> factorNames = new List<string>();
-                // Same filter as SetupFactors: HT plates hide every hidden factor, other plates
-                // only hidden root factors.
+                // Same filter as SetupFactors: HT and isotherm plates hide every hidden factor, other
+                // plates only hidden root factors.
                 foreach (Factor f in factors)
                 {
-                    if (Workspace.PlateType.Type == PhysicalPlateTypes.ResinScreening)
+                    if (Workspace.PlateType.Type == PhysicalPlateTypes.ResinScreening || Workspace.PlateType.Type == PhysicalPlateTypes.AI)
                     {
                         if (f.Hidden)
                         {
@@ -172,7 +172,7 @@ namespace Mimera.Htpd.Gui.DataProviders
 
                 foreach (Factor factor in Workspace.ExperimentalDesign.Factors)
                 {
-                    if (Workspace.PlateType.Type == PhysicalPlateTypes.ResinScreening)
+                    if (Workspace.PlateType.Type == PhysicalPlateTypes.ResinScreening || Workspace.PlateType.Type == PhysicalPlateTypes.AI)
                     {
                         if (factor.Hidden)
                         {
