@@ -99,9 +99,16 @@ namespace NPlot.Windows
             Font font = Font;
             float fh = font.GetHeight(g), yTextW = 0;
             foreach (var t in yTicks) yTextW = Math.Max(yTextW, g.MeasureString(t.Value, font).Width);
-            int left = bounds.Left + (int)(yTextW + (string.IsNullOrEmpty(yAxis.Label) ? 0 : fh + 4) + 10);
-            int bottom = bounds.Bottom - (int)(fh + (string.IsNullOrEmpty(xAxis.Label) ? 0 : fh + 4) + 10);
-            var area = new Rectangle(left, (int)top, bounds.Right - 20 - left, bottom - (int)top);
+            // An Outside legend keeps its room free beside, above or below the plot area.
+            var plots = drawables.FindAll(d => d is BasePlot).ConvertAll(d => (BasePlot)d);
+            Size room = Legend == null ? Size.Empty : Legend.OutsideRoom(g, plots);
+            bool legendLeft = Legend != null && Legend.AttachedLeft, legendTop = Legend != null && Legend.AttachedTop;
+            if (legendTop) top += room.Height;
+            int axisLeft = bounds.Left + (legendLeft ? room.Width : 0);
+            int left = axisLeft + (int)(yTextW + (string.IsNullOrEmpty(yAxis.Label) ? 0 : fh + 4) + 10);
+            int bottom = bounds.Bottom - (legendTop ? 0 : room.Height) - (int)(fh + (string.IsNullOrEmpty(xAxis.Label) ? 0 : fh + 4) + 10);
+            int right = bounds.Right - 20 - (legendLeft ? 0 : room.Width);
+            var area = new Rectangle(left, (int)top, right - left, bottom - (int)top);
             if (area.Width < 2 || area.Height < 2) { g.Restore(state); return; }
             var px = new PhysicalAxis(xAxis, xlo, xhi, area.Left, area.Right, false);
             var py = new PhysicalAxis(yAxis, ylo, yhi, area.Bottom, area.Top, true);
@@ -137,7 +144,7 @@ namespace NPlot.Windows
                 g.DrawString(xAxis.Label, font, Brushes.Black, new RectangleF(area.Left, area.Bottom + fh + 8, area.Width, fh + 4), center);
             if (!string.IsNullOrEmpty(yAxis.Label))
             {
-                g.TranslateTransform(bounds.Left + 2, area.Bottom);
+                g.TranslateTransform(axisLeft + 2, area.Bottom);
                 g.RotateTransform(-90);
                 g.DrawString(yAxis.Label, font, Brushes.Black, new RectangleF(0, 0, area.Height, fh + 4), center);
             }
@@ -145,7 +152,7 @@ namespace NPlot.Windows
             if (Legend == null) return;
             state = g.Save();
             g.SmoothingMode = SmoothingMode;
-            Legend.Draw(g, area, drawables.FindAll(d => d is BasePlot).ConvertAll(d => (BasePlot)d));
+            Legend.Draw(g, area, bounds, plots);
             g.Restore(state);
         }
 

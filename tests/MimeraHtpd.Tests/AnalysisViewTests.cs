@@ -1,12 +1,17 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Data;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using System.Xml;
 using Mimera.Htpd.DMC;
 using Mimera.Htpd.Gui;
 using Mimera.Htpd.Gui.Component;
+using Mimera.Htpd.Gui.Controls;
 using Mimera.Htpd.Gui.DataProviders;
 using Mimera.Htpd.MLC;
 using Mimera.Htpd.PDC;
@@ -125,6 +130,44 @@ namespace Mimera.Htpd.Tests
             Assert.Equal(40f, (float)provider.AIConditions.Rows[0][AIModelService.COLNAME_QMAX_FLOWTHROUGH], 2);
             // The loading factor is a number in the AI table, as in the mass table the response plots join it with.
             Assert.Equal(2f, provider.AIConditions.Rows[0]["Sample concentration (µg/µL) - Loading"]);
+        }
+
+        // Two sample concentrations on four resin volumes: conditions 1 (2 µg/µL) and 2 (4 µg/µL), Langmuir qmax 40 and K 0.2.
+        static Workspace TwoIsotherms()
+        {
+            var model = new AIModelService(PreDictorPlate.AccessibleFilterLiquidVolume, PreDictorPlate.AccessibleGelVolumeFraction);
+            double[] gels = { 2, 5, 10, 20 }, parameters = { 40, 0.2 };
+            var wells = gels.SelectMany(g => new[] { 400.0, 800.0 }.Select(m => new { g, m })).ToArray();
+            float[] free = wells.Select(w => (float)(model.GetFlowthroughMass(w.m, 200, w.g, parameters) / (200 + PreDictorPlate.AccessibleFilterLiquidVolume + w.g * PreDictorPlate.AccessibleGelVolumeFraction))).ToArray();
+            float[] bound = wells.Select(w => (float)(model.GetBoundMass(w.m, 200, w.g, parameters) / 50)).ToArray();
+            var sample = new PropertyType("Sample concentration", "", new[] { new PropertyFieldType("", PropertyDataType.SampleLoading, "µg/µL", new string[0], "", 0) }, false);
+            return Ws(PhysicalPlateTypes.AI, new[] { new Factor(PropertyType.CreateNumericalCustomType("Resin", "µL"), ExpProtocolStepTypes.General, true), new Factor(sample, ExpProtocolStepTypes.Loading, false) },
+                new[] { gels.Select(g => g.ToString()).ToArray(), new[] { "2", "4" } }, Enumerable.Range(0, 8).Select(w => new[] { w / 2 + 1, w % 2 + 1 }).ToArray(), free, bound);
+        }
+
+        [Fact]
+        public void SortingTheIsothermTableKeepsTheChosenConditionSelectedAndPlotted()
+        {
+            using (var form = new Form())
+            using (var view = new AdsorptionIsothermViewControl { Dock = DockStyle.Fill })
+            {
+                form.Controls.Add(view);
+                view.Init(new AIDataProvider(TwoIsotherms()));
+                form.Show();
+                var grid = (DataGridView)view.Controls.Find("dgwMain", true).Single();
+                var plot = (NPlot.Windows.PlotSurface2D)view.Controls.Find("plotIsotherms", true).Single();
+                grid.CurrentCell = grid.Rows[1].Cells[0];
+                Assert.EndsWith(": 4", plot.Title);
+                // A click on a header, as the user sorts by condition, largest first.
+                DataGridViewColumn column = grid.Columns["Condition #"];
+                Rectangle header = grid.GetCellDisplayRectangle(column.Index, -1, false);
+                typeof(AdsorptionIsothermViewControl).GetMethod("dgwMain_MouseDown", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(view, new object[] { grid, new MouseEventArgs(MouseButtons.Left, 1, header.X + 5, header.Y + 5, 0) });
+                grid.Sort(column, ListSortDirection.Descending);
+                Application.DoEvents();
+                Assert.Equal(new[] { 2 }, grid.SelectedRows.Cast<DataGridViewRow>().Select(r => Convert.ToInt32(r.Cells["Condition #"].Value)));
+                Assert.EndsWith(": 4", plot.Title);
+            }
         }
 
         [Fact]

@@ -223,6 +223,29 @@ namespace Mimera.Htpd.Tests
         }
 
         [Fact]
+        public void AbsorbanceLoadDialogShowsTheWholeSamplePlateBesideTheBlankSettings()
+        {
+            Workspace ws = NewWorkspace();
+            var a280 = new CollectionDataType(DataType.Absorbance, "280");
+            ws.ExperimentalProtocol.AddCollectionDataType(a280);
+            ExpProtocolService.AddDataTypeToAllProtocolSteps(ws, a280);
+            using (var loading = new DataLoadingDataProvider(ws))
+            using (var form = new FormLoadPlateData())
+            using (var plate = loading.GetFormDataProvider("Elution 1", a280.Name))
+            {
+                form.Init(plate);
+                form.Show();
+                Func<Control, Control[]> all = null;
+                all = c => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(all)).ToArray();
+                Control sample = all(form).OfType<GroupBox>().Single(g => g.Text == "Load the plate data");
+                Control blank = all(form).OfType<GroupBox>().Single(g => g.Text == "Define background level");
+                DataGridView plateGrid = Find<DataGridView>(sample);
+                Rectangle grid = plateGrid.RectangleToScreen(plateGrid.ClientRectangle);
+                Assert.True(grid.Right <= blank.RectangleToScreen(blank.ClientRectangle).Left, grid + " runs under " + blank.RectangleToScreen(blank.ClientRectangle));
+            }
+        }
+
+        [Fact]
         public void MassBalanceTableGivesTheMassOfAWellInAStep()
         {
             Workspace ws = NewWorkspace();

@@ -212,6 +212,7 @@ namespace Mimera.Htpd.Gui.Controls
 	    {
 			dataProvider.SetSorting(dgwMain.SortedColumn.Name, dgwMain.SortOrder);
 			isSortingTable = false;
+		    dgwMain.ClearSelection();
 		    foreach (DataGridViewRow dataGridViewRow in dgwMain.Rows)
 		    {
 			    if (dataGridViewRow.Index == dataProvider.SelectedIndex)

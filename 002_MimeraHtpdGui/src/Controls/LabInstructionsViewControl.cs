@@ -115,6 +115,8 @@ namespace Mimera.Htpd.Gui.Controls
                 dialog.UseEXDialog = true;
                 if (dialog.ShowDialog() == DialogResult.OK)
                 {
+                    // The preview leaves its own controller on the document; printing needs the standard one.
+                    dataProvider.Document.PrintController = new System.Drawing.Printing.StandardPrintController();
                     dataProvider.Document.Print();
                 }
             }

@@ -142,7 +142,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
 					l.Text = s;
 					l.Location = new Point(lastWidth, 5);
 					l.AutoSize = false;
-					l.Size = new Size(labelWidth, 13);
+					l.Size = new Size(labelWidth, 16);
 					Controls.Add(l);
 					addedControls.Add(l);
 					lastWidth += labelWidth + 2;
@@ -348,7 +348,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
 			// 
 			this.lblDesign.Location = new Point(40, 5);
 			this.lblDesign.Name = "lblDesign";
-			this.lblDesign.Size = new Size(200, 13);
+			this.lblDesign.Size = new Size(200, 16);
 			this.lblDesign.TabIndex = 13;
 			this.lblDesign.Text = "Design";
 			// 
@@ -357,7 +357,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
 			this.lblReplicates.Anchor = AnchorStyles.Top | AnchorStyles.Right;
 			this.lblReplicates.Location = new Point(585, 5);
 			this.lblReplicates.Name = "lblReplicates";
-			this.lblReplicates.Size = new Size(70, 13);
+			this.lblReplicates.Size = new Size(70, 16);
 			this.lblReplicates.TabIndex = 15;
 			this.lblReplicates.Text = "Replicates";
 			// 

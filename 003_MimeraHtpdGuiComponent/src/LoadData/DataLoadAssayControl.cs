@@ -395,7 +395,8 @@ namespace Mimera.Htpd.Gui.Component.LoadData
             // DataLoadAssayControl
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
-            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            // A derived control scales itself; scaling here too would scale its controls twice.
+            this.AutoScaleMode = GetType() == typeof(DataLoadAssayControl) ? System.Windows.Forms.AutoScaleMode.Font : System.Windows.Forms.AutoScaleMode.Inherit;
             this.Controls.Add(this.panel2);
             this.DoubleBuffered = true;
             this.Name = "DataLoadAssayControl";
