@@ -40,9 +40,9 @@ namespace NPlot
         internal bool AttachedTop { get { return xAttach == PlotSurface2D.XAxisPosition.Top; } }
 
         // The room kept free outside the plot area's edges: a width beside it, a height above or below it.
+        // Both this and Draw take only the plots shown in the legend.
         internal Size OutsideRoom(Graphics g, List<BasePlot> plots)
         {
-            plots = plots.FindAll(p => p.ShowInLegend && !string.IsNullOrEmpty(p.Label));
             if (plots.Count == 0) return Size.Empty;
             int rows;
             float colW, rowH;
@@ -67,7 +67,6 @@ namespace NPlot
         // or in the room kept outside an edge where placed Outside.
         internal void Draw(Graphics g, Rectangle area, Rectangle bounds, List<BasePlot> plots)
         {
-            plots = plots.FindAll(p => p.ShowInLegend && !string.IsNullOrEmpty(p.Label));
             if (plots.Count == 0) return;
             int rows;
             float colW, rowH;

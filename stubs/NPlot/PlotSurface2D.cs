@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace NPlot.Windows
@@ -100,7 +101,7 @@ namespace NPlot.Windows
             float fh = font.GetHeight(g), yTextW = 0;
             foreach (var t in yTicks) yTextW = Math.Max(yTextW, g.MeasureString(t.Value, font).Width);
             // An Outside legend keeps its room free beside, above or below the plot area.
-            var plots = drawables.FindAll(d => d is BasePlot).ConvertAll(d => (BasePlot)d);
+            var plots = drawables.OfType<BasePlot>().Where(p => p.ShowInLegend && !string.IsNullOrEmpty(p.Label)).ToList();
             Size room = Legend == null ? Size.Empty : Legend.OutsideRoom(g, plots);
             bool legendLeft = Legend != null && Legend.AttachedLeft, legendTop = Legend != null && Legend.AttachedTop;
             if (legendTop) top += room.Height;

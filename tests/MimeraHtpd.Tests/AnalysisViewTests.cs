@@ -109,18 +109,25 @@ namespace Mimera.Htpd.Tests
             Assert.Equal(200f, mass.Rows[1][MassTableService.COLNAME_ELUTION_TOTAL]);
         }
 
-        [Fact]
-        public void AdsorptionIsothermFitsBackKnownLangmuirParameters()
+        // Each loaded mass (in 200 µL) on four resin volumes, Langmuir qmax 40 and K 0.2: well w holds resin level w / n + 1 and mass level w % n + 1.
+        // Flow-through concentration is the free concentration; the eluate holds the bound mass in 50 µL.
+        static Workspace Isotherms(params double[] masses)
         {
             var model = new AIModelService(PreDictorPlate.AccessibleFilterLiquidVolume, PreDictorPlate.AccessibleGelVolumeFraction);
             double[] gels = { 2, 5, 10, 20 }, parameters = { 40, 0.2 };
-            // Flow-through concentration is the free concentration; the eluate holds the bound mass in 50 µL.
-            float[] free = gels.Select(g => (float)(model.GetFlowthroughMass(400, 200, g, parameters) / (200 + PreDictorPlate.AccessibleFilterLiquidVolume + g * PreDictorPlate.AccessibleGelVolumeFraction))).ToArray();
-            float[] bound = gels.Select(g => (float)(model.GetBoundMass(400, 200, g, parameters) / 50)).ToArray();
+            var wells = gels.SelectMany(g => masses.Select(m => new { g, m })).ToArray();
+            float[] free = wells.Select(w => (float)(model.GetFlowthroughMass(w.m, 200, w.g, parameters) / (200 + PreDictorPlate.AccessibleFilterLiquidVolume + w.g * PreDictorPlate.AccessibleGelVolumeFraction))).ToArray();
+            float[] bound = wells.Select(w => (float)(model.GetBoundMass(w.m, 200, w.g, parameters) / 50)).ToArray();
             var sample = new PropertyType("Sample concentration", "", new[] { new PropertyFieldType("", PropertyDataType.SampleLoading, "µg/µL", new string[0], "", 0) }, false);
-            var ws = Ws(PhysicalPlateTypes.AI, new[] { new Factor(PropertyType.CreateNumericalCustomType("Resin", "µL"), ExpProtocolStepTypes.General, true), new Factor(sample, ExpProtocolStepTypes.Loading, false) },
-                new[] { gels.Select(g => g.ToString()).ToArray(), new[] { "2" } }, new[] { new[] { 1, 1 }, new[] { 2, 1 }, new[] { 3, 1 }, new[] { 4, 1 } }, free, bound);
+            return Ws(PhysicalPlateTypes.AI, new[] { new Factor(PropertyType.CreateNumericalCustomType("Resin", "µL"), ExpProtocolStepTypes.General, true), new Factor(sample, ExpProtocolStepTypes.Loading, false) },
+                new[] { gels.Select(g => g.ToString()).ToArray(), masses.Select(m => (m / 200).ToString()).ToArray() },
+                Enumerable.Range(0, wells.Length).Select(w => new[] { w / masses.Length + 1, w % masses.Length + 1 }).ToArray(), free, bound);
+        }
 
+        [Fact]
+        public void AdsorptionIsothermFitsBackKnownLangmuirParameters()
+        {
+            var ws = Isotherms(400);
             var provider = new AIDataProvider(ws);
             foreach (AIModelFit fit in new[] { ws.FlowthroughAIModelFit[0], ws.ElutionAIModelFit[0] })
             {
@@ -132,19 +139,6 @@ namespace Mimera.Htpd.Tests
             Assert.Equal(2f, provider.AIConditions.Rows[0]["Sample concentration (µg/µL) - Loading"]);
         }
 
-        // Two sample concentrations on four resin volumes: conditions 1 (2 µg/µL) and 2 (4 µg/µL), Langmuir qmax 40 and K 0.2.
-        static Workspace TwoIsotherms()
-        {
-            var model = new AIModelService(PreDictorPlate.AccessibleFilterLiquidVolume, PreDictorPlate.AccessibleGelVolumeFraction);
-            double[] gels = { 2, 5, 10, 20 }, parameters = { 40, 0.2 };
-            var wells = gels.SelectMany(g => new[] { 400.0, 800.0 }.Select(m => new { g, m })).ToArray();
-            float[] free = wells.Select(w => (float)(model.GetFlowthroughMass(w.m, 200, w.g, parameters) / (200 + PreDictorPlate.AccessibleFilterLiquidVolume + w.g * PreDictorPlate.AccessibleGelVolumeFraction))).ToArray();
-            float[] bound = wells.Select(w => (float)(model.GetBoundMass(w.m, 200, w.g, parameters) / 50)).ToArray();
-            var sample = new PropertyType("Sample concentration", "", new[] { new PropertyFieldType("", PropertyDataType.SampleLoading, "µg/µL", new string[0], "", 0) }, false);
-            return Ws(PhysicalPlateTypes.AI, new[] { new Factor(PropertyType.CreateNumericalCustomType("Resin", "µL"), ExpProtocolStepTypes.General, true), new Factor(sample, ExpProtocolStepTypes.Loading, false) },
-                new[] { gels.Select(g => g.ToString()).ToArray(), new[] { "2", "4" } }, Enumerable.Range(0, 8).Select(w => new[] { w / 2 + 1, w % 2 + 1 }).ToArray(), free, bound);
-        }
-
         [Fact]
         public void SortingTheIsothermTableKeepsTheChosenConditionSelectedAndPlotted()
         {
@@ -152,13 +146,13 @@ namespace Mimera.Htpd.Tests
             using (var view = new AdsorptionIsothermViewControl { Dock = DockStyle.Fill })
             {
                 form.Controls.Add(view);
-                view.Init(new AIDataProvider(TwoIsotherms()));
+                view.Init(new AIDataProvider(Isotherms(400, 800)));
                 form.Show();
                 var grid = (DataGridView)view.Controls.Find("dgwMain", true).Single();
                 var plot = (NPlot.Windows.PlotSurface2D)view.Controls.Find("plotIsotherms", true).Single();
                 grid.CurrentCell = grid.Rows[1].Cells[0];
                 Assert.EndsWith(": 4", plot.Title);
-                // A click on a header, as the user sorts by condition, largest first.
+                // Conditions 1 (2 µg/µL) and 2 (4 µg/µL). A click on a header, as the user sorts by condition, largest first.
                 DataGridViewColumn column = grid.Columns["Condition #"];
                 Rectangle header = grid.GetCellDisplayRectangle(column.Index, -1, false);
                 typeof(AdsorptionIsothermViewControl).GetMethod("dgwMain_MouseDown", BindingFlags.Instance | BindingFlags.NonPublic)

@@ -83,6 +83,20 @@ namespace Mimera.Htpd.Tests
             return parent as T ?? parent.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(c => c != null);
         }
 
+        static Control[] All(Control c)
+        {
+            return new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(All)).ToArray();
+        }
+
+        // An absorbance at 280 nm data type, collected in every step.
+        static CollectionDataType AddA280(Workspace ws)
+        {
+            var a280 = new CollectionDataType(DataType.Absorbance, "280");
+            ws.ExperimentalProtocol.AddCollectionDataType(a280);
+            ExpProtocolService.AddDataTypeToAllProtocolSteps(ws, a280);
+            return a280;
+        }
+
         [Fact]
         public void InsertedWashStepJoinsTheProtocolInOrderAndItsVolumeDecidesValidity()
         {
@@ -194,30 +208,26 @@ namespace Mimera.Htpd.Tests
         public void CalibrationMadeInPlateDataTurnsTheAbsorbancePlateValidAtOnce()
         {
             Workspace ws = NewWorkspace();
-            var a280 = new CollectionDataType(DataType.Absorbance, "280");
-            ws.ExperimentalProtocol.AddCollectionDataType(a280);
-            ExpProtocolService.AddDataTypeToAllProtocolSteps(ws, a280);
+            CollectionDataType a280 = AddA280(ws);
             LoadPlate(ws, "Elution 1", a280.Name, 0.5f, 0.05f);
-            Func<Control, Control[]> all = null;
-            all = c => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(all)).ToArray();
             using (var view = new PlateDataViewControl())
             {
                 view.Init(new DataLoadingAndCalibrationDataProvider(ws));
-                Func<bool> valid = () => all(view).OfType<PlateGridControl>().Any(g => g.DataType == a280.Name && g.PlateGridDrawMode == PlateGridMode.Full);
+                Func<bool> valid = () => All(view).OfType<PlateGridControl>().Any(g => g.DataType == a280.Name && g.PlateGridDrawMode == PlateGridMode.Full);
                 Assert.False(valid());
                 // The curve dialog is modal: a timer fills in a specified factor and presses OK.
                 var timer = new Timer { Interval = 50 };
                 timer.Tick += (s, e) =>
                 {
                     timer.Stop();
-                    Control[] form = all(Application.OpenForms.OfType<FormCalibrationCurve>().Single());
+                    Control[] form = All(Application.OpenForms.OfType<FormCalibrationCurve>().Single());
                     RadioButton factor = form.OfType<RadioButton>().Single(r => r.Text.StartsWith("Specified"));
                     factor.Checked = true;
                     factor.Parent.Controls.OfType<TextBox>().Single().Text = "0.005";
                     form.OfType<Button>().Single(b => b.Text == "OK").PerformClick();
                 };
                 timer.Start();
-                all(view).OfType<CalibrationCurveControl>().Single().Controls.OfType<Button>().Single().PerformClick();
+                All(view).OfType<CalibrationCurveControl>().Single().Controls.OfType<Button>().Single().PerformClick();
                 Assert.True(valid());
             }
         }
@@ -226,19 +236,15 @@ namespace Mimera.Htpd.Tests
         public void AbsorbanceLoadDialogShowsTheWholeSamplePlateBesideTheBlankSettings()
         {
             Workspace ws = NewWorkspace();
-            var a280 = new CollectionDataType(DataType.Absorbance, "280");
-            ws.ExperimentalProtocol.AddCollectionDataType(a280);
-            ExpProtocolService.AddDataTypeToAllProtocolSteps(ws, a280);
+            CollectionDataType a280 = AddA280(ws);
             using (var loading = new DataLoadingDataProvider(ws))
             using (var form = new FormLoadPlateData())
             using (var plate = loading.GetFormDataProvider("Elution 1", a280.Name))
             {
                 form.Init(plate);
                 form.Show();
-                Func<Control, Control[]> all = null;
-                all = c => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(all)).ToArray();
-                Control sample = all(form).OfType<GroupBox>().Single(g => g.Text == "Load the plate data");
-                Control blank = all(form).OfType<GroupBox>().Single(g => g.Text == "Define background level");
+                Control sample = All(form).OfType<GroupBox>().Single(g => g.Text == "Load the plate data");
+                Control blank = All(form).OfType<GroupBox>().Single(g => g.Text == "Define background level");
                 DataGridView plateGrid = Find<DataGridView>(sample);
                 Rectangle grid = plateGrid.RectangleToScreen(plateGrid.ClientRectangle);
                 Assert.True(grid.Right <= blank.RectangleToScreen(blank.ClientRectangle).Left, grid + " runs under " + blank.RectangleToScreen(blank.ClientRectangle));
