@@ -487,9 +487,9 @@ namespace Mimera.Htpd.Gui.Controls
                 plotIsotherms.XAxis1.Label = item.XLabel;
                 plotIsotherms.YAxis1.Label = item.YLabel;
 
-                // This test matches customPoptions except when an option holds NaN. Then the data
-                // points are skipped and only the model curves set the range.
-                if (dataProvider.XAxisplotOptions == null || dataProvider.YAxisplotOptions == null)
+                // Data points widen the range only when the data decides it, so user limits stay
+                // as entered.
+                if (customPoptions)
                 {
                     if (item.XMin < xMin)
                     {
