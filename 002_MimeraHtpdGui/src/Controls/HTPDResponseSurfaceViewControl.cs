@@ -239,7 +239,7 @@ namespace Mimera.Htpd.Gui.Controls
                         yValueMax = pointSet.YRange.Max;
 
                     // Default to 30 steps
-                    int steps = (double.IsNaN(this.dataProvider.PlotOptions.Steps)) ? 30 : (int)this.dataProvider.PlotOptions.Steps;
+                    int steps = (this.dataProvider.PlotOptions == null || double.IsNaN(this.dataProvider.PlotOptions.Steps)) ? 30 : (int)this.dataProvider.PlotOptions.Steps;
                     this.surfacePlotLegendControl1.SetupContourLevels(zValueMin, zValueMax, steps);
                 }
                 else
