@@ -380,9 +380,9 @@ namespace Mimera.Htpd.Gui.Controls
                 return;
             }
 
-            // Opening Lab Instructions depends on the StateExperimentalProtocol flag. The button's
-            // Enabled state, by contrast, comes from StateLabInstructions in UpdateState.
-            if (!this.dataProvider.StateExperimentalProtocol)
+            // Opening Lab Instructions depends on the StateLabInstructions flag. The button's
+            // Enabled state also comes from StateLabInstructions in UpdateState.
+            if (!this.dataProvider.StateLabInstructions)
             {
                 ShowDisabledButtonMessage();
                 return;
