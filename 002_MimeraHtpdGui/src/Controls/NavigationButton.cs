@@ -532,10 +532,16 @@ namespace Mimera.Htpd.Gui.Controls
 
                     //normalize t1
                     if (t1 < 0) t1 += 360f;
+                    //normalize t3
+                    if (t3 >= 360f) t3 -= 360f;
 
                     r = g = b = temp1;
 
-                    if (t3 < 180)
+                    if (t3 < 60)
+                    {
+                        r = temp1 + ((temp2 - temp1) * t3) / 60;
+                    }
+                    else if (t3 < 180)
                     {
                         r = temp2;
                     }
