@@ -104,6 +104,8 @@ namespace Mimera.Htpd.Gui.Controls
                 }
             }
 
+            if (this.dgwTable.Columns.Count == 0) { return; }
+
             //sort accordingly
             if (this.dataProvider.SortOrder == ListSortDirection.Ascending.ToString())
             {
