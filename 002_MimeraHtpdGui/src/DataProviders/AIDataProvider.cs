@@ -435,12 +435,12 @@ namespace Mimera.Htpd.Gui.DataProviders
         #region IDisposable implementation
 
         /// <summary>
-        /// Cleanup runs only when the disposed flag is already set. Otherwise the method returns
+        /// Cleanup runs only when the disposed flag is not yet set. Otherwise the method returns
         /// without clearing the events or calling the base.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            if (!disposed)
+            if (disposed)
             {
                 return;
             }
@@ -1113,20 +1113,20 @@ namespace Mimera.Htpd.Gui.DataProviders
         public void SetXPlotOptionsViewState()
         {
             var viewStateService = new ViewStateService(Workspace);
-            // The values are written with the current culture's ToString, while
+            // The values are written with the invariant culture, and
             // GetPlotOptionsViewState reads them back with the invariant culture.
-            viewStateService.SetViewState("AIXplot options minimum", xAxisplotOptions.Minimum.ToString());
+            viewStateService.SetViewState("AIXplot options minimum", xAxisplotOptions.Minimum.ToString(CultureInfo.InvariantCulture));
             viewStateService.SetViewState("AIXplot options mincheck", xAxisplotOptions.MinAuto.ToString());
-            viewStateService.SetViewState("AIXplot options maximum", xAxisplotOptions.Maximum.ToString());
+            viewStateService.SetViewState("AIXplot options maximum", xAxisplotOptions.Maximum.ToString(CultureInfo.InvariantCulture));
             viewStateService.SetViewState("AIXplot options maxcheck", xAxisplotOptions.MaxAuto.ToString());
         }
 
         public void SetYPlotOptionsViewState()
         {
             var viewStateService = new ViewStateService(Workspace);
-            viewStateService.SetViewState("AIYplot options minimum", yAxisplotOptions.Minimum.ToString());
+            viewStateService.SetViewState("AIYplot options minimum", yAxisplotOptions.Minimum.ToString(CultureInfo.InvariantCulture));
             viewStateService.SetViewState("AIYplot options mincheck", yAxisplotOptions.MinAuto.ToString());
-            viewStateService.SetViewState("AIYplot options maximum", yAxisplotOptions.Maximum.ToString());
+            viewStateService.SetViewState("AIYplot options maximum", yAxisplotOptions.Maximum.ToString(CultureInfo.InvariantCulture));
             viewStateService.SetViewState("AIYplot options maxcheck", yAxisplotOptions.MaxAuto.ToString());
         }
 
