@@ -33,6 +33,7 @@ namespace Mimera.Htpd.Gui.DataProviders
             if (selectedDesignIndex < 0 && designs.Length > 0)
             {
                 SelectFirstPreferredDesign();
+                UpdateWorkspaceExpDesign();
                 UpdateStateAfterChange();
             }
         }
