@@ -102,17 +102,23 @@ namespace Mimera.Htpd.Gui.DataProviders
 
             if (Workspace.ExperimentalDesign != null)
             {
-                int factorIndex = 0;   // Index in ExpDesign.Factors.
+                int visibleCount = 0;   // Selectors before this one that hold a factor.
 
                 // Counts the selectors before this one that hold a factor; e.g. selectors 0 and 2
-                // filled while handling selector 3 gives factor index 2. This only matches the
-                // design if hidden factors do not sit before it in Factors.
+                // filled while handling selector 3 gives a count of 2. Hidden factors in Factors
+                // are skipped below when locating the matching design factor.
                 for (int providerIndex = 0; providerIndex < provider.ProviderIndex; providerIndex++)
                 {
                     if (factorSelectionDPs[providerIndex].SelectedFactor != null)
                     {
-                        factorIndex++;
+                        visibleCount++;
                     }
+                }
+
+                int factorIndex = 0;   // Index in ExpDesign.Factors.
+                while (Workspace.ExperimentalDesign.Factors[factorIndex].Hidden || visibleCount-- > 0)
+                {
+                    factorIndex++;
                 }
 
                 Factor realFactor = Workspace.ExperimentalDesign.Factors[factorIndex];
