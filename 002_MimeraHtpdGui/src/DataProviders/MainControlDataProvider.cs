@@ -255,10 +255,10 @@ namespace Mimera.Htpd.Gui.DataProviders
 			}
 			set
 			{
-				if(currentDataProvider != null)
+				if(currentDataProvider != null && !object.ReferenceEquals(currentDataProvider, value))
 				{
-					// The previous provider is disposed on replacement, even when the same
-					// instance is assigned again.
+					// The previous provider is disposed when it is replaced by a different
+					// instance.
 					currentDataProvider.Dispose();
 				}
 				currentDataProvider = value;
