@@ -300,8 +300,9 @@ namespace Mimera.Htpd.Gui.DataProviders
         {
             ViewStateService service = new ViewStateService(Workspace);
 
-            // Throws when selectedStepIndex is -1, which happens when the final step is deleted.
-            service.SetViewState("experiment protocol selected step", Workspace.ExperimentalProtocol.Steps[selectedStepIndex].Name);
+            // selectedStepIndex is -1 when the final step is deleted; nothing is selected then.
+            string stepName = selectedStepIndex >= 0 ? Workspace.ExperimentalProtocol.Steps[selectedStepIndex].Name : string.Empty;
+            service.SetViewState("experiment protocol selected step", stepName);
         }
 		#endregion
 
