@@ -135,14 +135,29 @@ namespace Mimera.Htpd.Gui.DataProviders
                         if (fieldType.Name.Contains("Resin type"))
                         {
                             string resinType = plateType.Factor.GetValue("Resin type", layoutIndex);
-                            templateLayoutName = templateLayoutName.Replace(AiexResinCaptoQ, resinType);
+                            if (templateLayoutName.Contains(AiexResinCaptoQ))
+                            {
+                                templateLayoutName = templateLayoutName.Replace(AiexResinCaptoQ, resinType);
+                            }
                             // Order matters: "Capto adhere ImpRes" is replaced before "Capto
                             // adhere". Reversed, "Capto adhere ImpRes" would become the resin
                             // value followed by " ImpRes".
-                            templateLayoutName = templateLayoutName.Replace(AiexResinCaptoadhereImpRes, resinType);
-                            templateLayoutName = templateLayoutName.Replace(AiexResinCaptoadhere, resinType);
-                            templateLayoutName = templateLayoutName.Replace(AiexResinCaptoD, resinType);
-                            templateLayoutName = templateLayoutName.Replace(AiexResinCaptoSeparose, resinType);
+                            else if (templateLayoutName.Contains(AiexResinCaptoadhereImpRes))
+                            {
+                                templateLayoutName = templateLayoutName.Replace(AiexResinCaptoadhereImpRes, resinType);
+                            }
+                            else if (templateLayoutName.Contains(AiexResinCaptoadhere))
+                            {
+                                templateLayoutName = templateLayoutName.Replace(AiexResinCaptoadhere, resinType);
+                            }
+                            else if (templateLayoutName.Contains(AiexResinCaptoD))
+                            {
+                                templateLayoutName = templateLayoutName.Replace(AiexResinCaptoD, resinType);
+                            }
+                            else if (templateLayoutName.Contains(AiexResinCaptoSeparose))
+                            {
+                                templateLayoutName = templateLayoutName.Replace(AiexResinCaptoSeparose, resinType);
+                            }
                         }
                     }
                 }
