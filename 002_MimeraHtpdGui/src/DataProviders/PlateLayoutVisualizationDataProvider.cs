@@ -277,7 +277,15 @@ namespace Mimera.Htpd.Gui.DataProviders
 					throw new InvalidOperationException();
 				}
 
-				// For the all-factors view this is 0, because its constructor leaves levels unset.
+				// For the all-factors view this is the number of condition tags in the full map.
+				if (this.views[this.selectedViewIndex].IsAllFactorsView)
+				{
+					using (ExpConditionMap map = ExpConditionMap.CreateFullMap(this.design))
+					{
+						return map.ConditionTags.Length;
+					}
+				}
+
 				return this.views[this.selectedViewIndex].Levels;
 			}
 		}
