@@ -316,6 +316,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                 }
             }
             this.SetSelectedReplicates(selectedReplicates.ToArray());
+            SaveSelectedConditionsViewState();
         }
 
         /// <summary>
@@ -484,6 +485,10 @@ namespace Mimera.Htpd.Gui.DataProviders
             {
                 // The indexes are positions in ReplicateTable, which depends on the selected
                 // conditions, step and data type at the time of this call.
+                if (i < 0 || i >= localTable.Rows.Count) 
+                {
+                    continue;
+                }
                 object temp = localTable.Rows[i]["Mass (µg)"];
                 if (temp != DBNull.Value) {
                     int conditionTemp = (int)localTable.Rows[i]["Condition #"];
