@@ -893,6 +893,7 @@ namespace Mimera.Htpd.Gui.DataProviders
             // Variables and treatments are rebuilt for the restored Y before the stored X name is
             // looked up. A stored name that no longer exists leaves the reset defaults in place.
             this.UpdateVariables(this.selectedY);
+            this.ResetSelectedX();
             this.ResetAllVariableTreatments();
 
             value = vss.GetViewState("response curve selected x");
