@@ -284,9 +284,9 @@ namespace Mimera.Htpd.Gui.DataProviders
 		{
 			public int Compare(string x, string y)
 			{
-				// Values must parse as invariant-culture floats, so a string that doesn't parse
+				// Values must parse as current-culture floats, so a string that doesn't parse
 				// makes Sort throw.
-				return (float.Parse(x, System.Globalization.CultureInfo.InvariantCulture).CompareTo(float.Parse(y, System.Globalization.CultureInfo.InvariantCulture)));
+				return (float.Parse(x, System.Globalization.CultureInfo.CurrentCulture).CompareTo(float.Parse(y, System.Globalization.CultureInfo.CurrentCulture)));
 			}
 		}
 	}
