@@ -219,7 +219,10 @@ namespace Mimera.Htpd.Gui.DataProviders
                     }
 
                     selectedX = value;
-                    variableTreatment[selectedX] = GetDefaultVariableTreatment(selectedX);
+                    if (selectedX >= 0)
+                    {
+                        variableTreatment[selectedX] = GetDefaultVariableTreatment(selectedX);
+                    }
 
                     //after a x selection is made, update the initial x values if Auto is checked.
                     UpdateXPlotOptionsDefaults();
@@ -259,7 +262,10 @@ namespace Mimera.Htpd.Gui.DataProviders
                     }
 
                     selectedY = value;
-                    variableTreatment[selectedY] = GetDefaultVariableTreatment(selectedY);
+                    if (selectedY >= 0)
+                    {
+                        variableTreatment[selectedY] = GetDefaultVariableTreatment(selectedY);
+                    }
 
                     //after a y selection is made, update the initial y values if Auto is checked.
                     UpdateYPlotOptionsDefaults();
@@ -1017,7 +1023,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                         }
                         else
                         {
-                            var pointValueX = result[xcolumnIndex].ToString();
+                            var pointValueX = Convert.ToString(result[xcolumnIndex], CultureInfo.InvariantCulture);
                             xaxisCoordinateCollection.Add(float.Parse(pointValueX,CultureInfo.InvariantCulture));
                         }
                         #endregion
@@ -1040,7 +1046,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                         }
                         else
                         {
-                            var pointValueY = result[ycolumnIndex].ToString();
+                            var pointValueY = Convert.ToString(result[ycolumnIndex], CultureInfo.InvariantCulture);
                             yaxisCordinatesCollection.Add(float.Parse(pointValueY,CultureInfo.InvariantCulture));
                         }
                         #endregion
