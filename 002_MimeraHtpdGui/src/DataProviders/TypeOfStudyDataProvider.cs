@@ -84,23 +84,23 @@ namespace Mimera.Htpd.Gui.DataProviders
                 {
                     return false;
                 }
-                // Saving the study before the plate type lets it pick up the plate category that
-                // CheckCurrentSelectionIsOfTypeHIC set.
-                studyTypeSelection.SaveToWorkspace();
                 // Moving between HIC and non-HIC categories resets the workspace even if the
                 // design is compatible.
-                if ((isStudyMatchingHIC != isCurrentSelectionMatchingHIC) && isCompatible)
+                bool isCategoryChanged = isStudyMatchingHIC != isCurrentSelectionMatchingHIC;
+                if (isCategoryChanged && isCompatible)
                 {
                     if (ConfirmChange(PLATETYPECHANGED).Cancel)
                     {
                         return false;
                     }
-                    ResetWorkspace();
                 }
+                // Saving the study before the plate type lets it pick up the plate category that
+                // CheckCurrentSelectionIsOfTypeHIC set.
+                studyTypeSelection.SaveToWorkspace();
                 plateTypeSelection.SaveToWorkspace();
                 // A compatible design is kept and only its factor levels are synced with the newly
                 // saved plate type.
-                if (!isCompatible)
+                if (!isCompatible || isCategoryChanged)
                 {
                     ResetWorkspace();
                 }
