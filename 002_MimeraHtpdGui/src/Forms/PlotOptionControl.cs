@@ -362,7 +362,8 @@ namespace Mimera.Htpd.Gui.Forms
 
                     // A valid maximum above a parsable minimum also clears a min error left by an
                     // earlier clash, and stores that minimum.
-                    if (otherConvert && validData && val > otherval)
+                    if (otherConvert && validData && val > otherval &&
+                        otherval >= minAllowedValue && otherval <= maxAllowedValue)
                     {
                         tbxMinimum.BackColor = SystemColors.Window;
                         errors.RemoveAll(s => s.Equals("min"));
@@ -475,7 +476,8 @@ namespace Mimera.Htpd.Gui.Forms
 
                     // A valid minimum below a parsable maximum also clears a max error left by an
                     // earlier clash, and stores that maximum.
-                    if (otherConvert && validData && val < otherval)
+                    if (otherConvert && validData && val < otherval &&
+                        otherval >= minAllowedValue && otherval <= maxAllowedValue)
                     {
                         tbxMaximum.BackColor = SystemColors.Window;
                         errors.RemoveAll(s => s.Equals("max"));
