@@ -118,7 +118,7 @@ namespace Mimera.Htpd.Gui.Component
                 float res;
                 // Cells that don't parse become NaN, the reverse of ToDataTable leaving NaN cells
                 // empty.
-                if (float.TryParse(values[i].ToString(), out res))
+                if (float.TryParse(Convert.ToString(values[i], CultureInfo.InvariantCulture), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out res))
                 {
                     results[i-1] = res;
                 }
