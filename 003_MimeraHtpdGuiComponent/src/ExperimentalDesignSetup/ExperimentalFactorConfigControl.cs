@@ -347,13 +347,13 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
 
       private void OnMinChanged(object sender, EventArgs e)
       {
-         // A comma is rejected outright. Because TryParse uses the current culture, a value like
-         // "1,5" could otherwise parse differently from the invariant conversion used below.
+         // A comma is rejected outright. Because the invariant culture treats it as a group
+         // separator, a value like "1,5" would otherwise be read as 15.
          bool haveNoComma = tbMin.Text.IndexOf(",", StringComparison.Ordinal) < 0;
          string maxValue = tbMax.Text.Trim();
 
          float min;
-         if (float.TryParse(tbMin.Text, out min) && haveNoComma && min >= configurationMinimumValue && min <= configurationMaximumValue)
+         if (float.TryParse(tbMin.Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out min) && haveNoComma && min >= configurationMinimumValue && min <= configurationMaximumValue)
          {
             haveNoComma = tbMax.Text.IndexOf(",", StringComparison.Ordinal) < 0;
             float max = 0f;
@@ -361,7 +361,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
             bool isMaxValueFloat = false;
             if (!String.IsNullOrEmpty(maxValue))
             {
-               isMaxValueFloat = float.TryParse(maxValue, out max);
+               isMaxValueFloat = float.TryParse(maxValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out max);
             }
 
             // min >= max marks min as invalid but still stores it, so the provider sees the
@@ -424,7 +424,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
          string minValue = tbMin.Text.Trim();
 
          float max;
-         if (float.TryParse(tbMax.Text, out max) && haveNoComma && max >= configurationMinimumValue && max <= configurationMaximumValue)
+         if (float.TryParse(tbMax.Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out max) && haveNoComma && max >= configurationMinimumValue && max <= configurationMaximumValue)
          {
             haveNoComma = tbMin.Text.IndexOf(",", StringComparison.Ordinal) < 0;
             float min = 0f;
@@ -432,7 +432,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
             bool isMinValueFloat = false;
             if (!String.IsNullOrEmpty(minValue))
             {
-               isMinValueFloat = float.TryParse(tbMin.Text, out min);
+               isMinValueFloat = float.TryParse(tbMin.Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out min);
             }
 
             if (isMinValueFloat && haveNoComma && max <= min)
@@ -618,11 +618,16 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
 
       private void ValidateGridValues()
       {
+         errorCells.Clear();
          foreach (DataGridViewRow row in dataGrid.Rows)
          {
             for (int i = 0; i < row.Cells.Count; i++)
             {
                bool haveError = dataProvider.IsValueError(dataProvider.ValuesTable.TableName, row.Index, i);
+               if (haveError)
+               {
+                  errorCells.Add(row.Index + ":" + i);
+               }
 
                // Errors take priority. Otherwise column 0 is gray in range mode to match its
                // read-only state.
