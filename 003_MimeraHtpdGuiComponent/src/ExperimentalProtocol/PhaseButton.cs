@@ -517,8 +517,12 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
                     }
                     float temp2 = 2 * brightness - temp1;
                     // Each channel samples the hue at an offset of 120 degrees. Values that go
-                    // negative are wrapped into 0 to 360 before lookup.
+                    // outside 0 to 360 are wrapped into that range before lookup.
                     float tempr = hue + 120f;
+                    if (tempr >= 360f)
+                    {
+                        tempr -= 360f;
+                    }
                     float tempg = hue;
                     float tempb = hue - 120f;
                     if (tempb < 0)
@@ -527,7 +531,11 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
                     }
 
                     r = g = b = temp2;
-                    if (tempr < 180)
+                    if (tempr < 60)
+                    {
+                        r += (temp1 - temp2) * tempr / 60;
+                    }
+                    else if (tempr < 180)
                     {
                         r = temp1;
                     }
