@@ -104,7 +104,19 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
         {
             items.Sort((p1, p2) => { return String.Compare(p1.Title, p2.Title, StringComparison.OrdinalIgnoreCase); });
 
+            System.Windows.Forms.Control[] oldControls = new System.Windows.Forms.Control[this.fpItems.Controls.Count];
+            this.fpItems.Controls.CopyTo(oldControls, 0);
             this.fpItems.Controls.Clear();
+            foreach (System.Windows.Forms.Control c in oldControls)
+            {
+                PropertyItemControl oldPic = c as PropertyItemControl;
+                if (oldPic != null)
+                {
+                    oldPic.ControlClicked -= new EventHandler(this.OnControlClicked);
+                    oldPic.PropertyValueChanged -= new EventHandler(this.OnPropertyValueChanged);
+                    oldPic.Dispose();
+                }
+            }
             foreach (PropertyItem item in this.items)
             {
                 PropertyItemControl pic = new PropertyItemControl(item);
