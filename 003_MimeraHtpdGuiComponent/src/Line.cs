@@ -51,9 +51,12 @@ namespace Mimera.Htpd.Gui.Component
             get { return this.lineType; }
             set
             {
+                if (this.lineType == value)
+                {
+                    return;
+                }
                 this.lineType = value;
-                // Every assignment grows the control by one pixel along the line, even when the
-                // type is unchanged.
+                // Each change of type grows the control by one pixel along the line.
                 if (this.direction is LineDirection.Horizontal)
                 {
                     this.Width += 1;
@@ -117,15 +120,19 @@ namespace Mimera.Htpd.Gui.Component
         /// </summary>
         [Category("Line")]
         [Description("The direction the line will go in.")]
-        [DefaultValue(typeof(LineDirection), "Horisontal")]
+        [DefaultValue(typeof(LineDirection), "Horizontal")]
         public LineDirection Direction
         {
             get { return this.direction; }
             set
             {
+                if (this.direction == value)
+                {
+                    return;
+                }
                 this.direction = value;
-                // Width and height are swapped on every assignment, so 100x1 becomes 1x100.
-                // Assigning the current direction again swaps them back.
+                // Width and height are swapped when the direction changes, so 100x1 becomes 1x100.
+                // Assigning the current direction again leaves the size as it is.
                 this.Size = new Size(this.Size.Height, this.Size.Width);
                 this.Refresh();
             }
