@@ -352,9 +352,13 @@ namespace Mimera.Htpd.Gui.Component.LoadData
         {
             dgvBlank.Enabled = true;
             this.dgvBlank.DefaultCellStyle.BackColor = SystemColors.Window;
+            this.dgvBlank.SelectionChanged -= OnDataGridViewSelectionChanged;
             this.dgvBlank.SelectionChanged += OnDataGridViewSelectionChanged;
             dgvBlank.DefaultCellStyle.SelectionBackColor = SystemColors.Highlight;
             dgvBlank.DefaultCellStyle.SelectionForeColor = SystemColors.HighlightText;
+            dataProvider.CalculationChanged -= OnCalulationChanged;
+            dataProvider.GridSelectionChanged -= OnGridSelectionChanged;
+            dataProvider.RegionChanged -= OnTextboxRegionChanged;
             dataProvider.CalculationChanged += OnCalulationChanged;
             dataProvider.GridSelectionChanged += OnGridSelectionChanged;
             dataProvider.RegionChanged += OnTextboxRegionChanged;
@@ -491,6 +495,9 @@ namespace Mimera.Htpd.Gui.Component.LoadData
                     // This drops the provider's reference to this control, so the provider does
                     // not keep a disposed control alive.
                     dataProvider.BlankDataChanged -= OnBlankDataChanged;
+                    dataProvider.CalculationChanged -= OnCalulationChanged;
+                    dataProvider.GridSelectionChanged -= OnGridSelectionChanged;
+                    dataProvider.RegionChanged -= OnTextboxRegionChanged;
                 }
 
             }
