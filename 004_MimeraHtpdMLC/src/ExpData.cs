@@ -118,10 +118,9 @@ namespace Mimera.Htpd.MLC
 		/// <param name="number">the number to remove</param>
 		public void Delete(ExpProtocolStepTypes stepType, int number)
 		{
-			// Get picks the closest match, so a number that does not exist deletes a neighbouring
-			// step of the same type.
+			// Get picks the closest match, so a step with another number is left alone.
 			ExpDataFromStep stepData = Get(stepType, number);
-			if( stepData == null )
+			if( stepData == null || stepData.Number != number )
 			{
 				return;
 			}
@@ -140,7 +139,7 @@ namespace Mimera.Htpd.MLC
 			for( int i = number; i < number + repeats; i ++ )
 			{
 				ExpDataFromStep stepData = Get(stepType, i);
-				if( stepData != null )
+				if( stepData != null && stepData.Number == i )
 				{
 					InnerList.Remove(stepData);
 				}
