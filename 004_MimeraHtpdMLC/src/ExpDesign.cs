@@ -646,9 +646,10 @@ namespace Mimera.Htpd.MLC
         /// </exception>
         public override bool Equals(object obj)
         {
-            // The cast throws InvalidCastException for an object of another type, and a null
-            // object throws NullReferenceException.
-            return this.Equals((Factor)obj);
+            // An object of another type, or a null object, is never equal to this factor.
+            Factor other = obj as Factor;
+            if( other == null ) return false;
+            return this.Equals(other);
         }
 
         /// <summary>
