@@ -126,9 +126,14 @@ namespace Mimera.Htpd.MLC
 				// Moves into the field node that type.Serialize wrote, so the type must be
 				// serialized before the values. A field name containing a quote breaks this XPath.
 				writer.CurrentNode = writer.CurrentNode.SelectSingleNode("fields/field[@name='" + fields.Name + "']");
+				if (values[fields.Name] == null)
+				{
+					writer.SetPreviousNode();
+					continue;
+				}
 				writer.CurrentNode = writer.CreateElement("values");
-				// Every field of the type needs a value table; a field with no entry gives null
-				// here and the foreach throws.
+				// A field with no value table is written without a "values" element, as it is
+				// loaded.
 				foreach( DictionaryEntry value in (Hashtable)values[fields.Name] )
 				{
 					writer.CurrentNode = writer.CreateElement("value");
