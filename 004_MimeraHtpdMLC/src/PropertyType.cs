@@ -184,9 +184,8 @@ namespace Mimera.Htpd.MLC
 
         public override int GetHashCode()
         {
-            // Name hashed case-sensitively while Equals compares names ignoring case, so equal
-            // types differing only in case may hash differently; a null name throws.
-            return name.GetHashCode();
+            // Name hashed ignoring case, matching Equals; a null name throws.
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(name);
         }
 
         #endregion public
