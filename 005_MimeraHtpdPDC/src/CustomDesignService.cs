@@ -107,8 +107,9 @@ namespace Mimera.Htpd.PDC
             }
 
             // Replicates is the size of the group of the last well visited; with no design items
-            // word stays empty and the lookup finds no group.
-            design.Replicates = ((List<String>)wordsCountTable[word]).Count.ToString(CultureInfo.InvariantCulture);
+            // word stays empty, the lookup finds no group and Replicates is left as it was.
+            if (wordsCountTable.ContainsKey(word))
+                design.Replicates = ((List<String>)wordsCountTable[word]).Count.ToString(CultureInfo.InvariantCulture);
 
             return design;
         }
@@ -203,8 +204,8 @@ namespace Mimera.Htpd.PDC
                     levelValueIndex++;
                 }
                 // Drops the leading comma; a factor with no non-empty levels leaves an empty
-                // string, and Substring(1) then throws.
-                att.Value = stb.ToString().Substring(1);
+                // string.
+                att.Value = stb.Length > 0 ? stb.ToString().Substring(1) : string.Empty;
                 factor.Attributes.Append(att);
 
                 factorNameDictionary[factorName] = levelValueToNameDictionary;
