@@ -200,6 +200,12 @@ namespace Mimera.Htpd.PDC
         SetValue(factor, fieldIndex, level, value);
         return;
       }
+      //for hic plate set values of the root factor which does not have hidden property
+      if (this.HasHICRootFactor && !this.WhetherPlateTypeIsScreening() && factor.IsRoot && factor.Hidden == false)
+      {
+        SetValue(factor, fieldIndex, level, value);
+        return;
+      }
       FactorLevel fLevel = this.design.Values[0].GetFactorLevel(rootLevel).GetDependentFactor(factor).GetFactorLevel(level);
       fLevel.FieldValues[fieldIndex] = value;
       fLevel.AddedByUser = true;
