@@ -138,13 +138,16 @@ namespace Mimera.Htpd.PDC
 					throw new ArgumentException( "Invalid data point -- all C, Q must be non-negative", "points" );
 				}
 
-				// The Hanes-Woolf sums regress C/Q against C. A point with Q equal to 0 yields an
-				// infinite or NaN term, which then spreads into beta and alpha.
-				N += 1;
-				A1 += points[ i ].C;
-				A2 += points[ i ].C / points[ i ].Q;
-				B1 += points[ i ].C * points[ i ].C;
-				B2 += points[ i ].C * points[ i ].C / points[ i ].Q;
+				// The Hanes-Woolf sums regress C/Q against C. A point with Q equal to 0 has no
+				// defined C/Q, so it is left out of these sums.
+				if( points[ i ].Q != 0 )
+				{
+					N += 1;
+					A1 += points[ i ].C;
+					A2 += points[ i ].C / points[ i ].Q;
+					B1 += points[ i ].C * points[ i ].C;
+					B2 += points[ i ].C * points[ i ].C / points[ i ].Q;
+				}
 
 				if( points[ i ].C != 0 )
 				{
@@ -167,8 +170,8 @@ namespace Mimera.Htpd.PDC
 				}
 				else if( C1 > 0 )
 				{
-					// The fallback uses C1/N with N counting every point, including those with C
-					// equal to 0 that added nothing to C1.
+					// The fallback uses C1/N with N counting every point with Q not 0, including
+					// those with C equal to 0 that added nothing to C1.
 					return new Parameters( C1 / N, 1.0 );
 				}
 			}
