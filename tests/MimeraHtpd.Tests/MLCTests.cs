@@ -85,6 +85,10 @@ namespace Mimera.Htpd.Tests
             data.AddRange(new[] { new ExpDataFromStep(ExpProtocolStepTypes.Elution, 1), new ExpDataFromStep(ExpProtocolStepTypes.Loading, 5),
                 new ExpDataFromStep(ExpProtocolStepTypes.Equilibration, 1), new ExpDataFromStep(ExpProtocolStepTypes.Loading, 2) });
             Assert.Equal(new[] { "Equilibration1", "Loading1", "Loading2", "Elution1" }, data.Cast<ExpDataFromStep>().Select(s => s.StepType + "" + s.Number));
+            // Deleting steps that hold no data leaves the data of their neighbours.
+            data.Delete(ExpProtocolStepTypes.Elution, 2, 1);
+            data.Delete(ExpProtocolStepTypes.Loading, 3);
+            Assert.Equal(4, data.Count);
         }
 
         [Fact]

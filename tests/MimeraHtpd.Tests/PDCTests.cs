@@ -107,6 +107,11 @@ namespace Mimera.Htpd.Tests
             double[] fit = service.FitModelParameters(dataSet);
             Assert.Equal(40.0, fit[0], 2);
             Assert.Equal(0.2, fit[1], 3);
+            // Nothing bound on a fifth resin volume gives Q = 0; the estimate leaves that point out.
+            dataSet.AddMeasurement(1.0, 400);
+            double[] estimate = service.EstimateModelParameters(dataSet);
+            Assert.Equal(40.0, estimate[0], 2);
+            Assert.Equal(0.2, estimate[1], 3);
         }
 
         [Fact]
