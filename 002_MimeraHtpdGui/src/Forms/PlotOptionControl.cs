@@ -317,9 +317,8 @@ namespace Mimera.Htpd.Gui.Forms
         {
             // Any comma makes the entry fail, so "1,5" is never taken as 1.5 or 15.
             bool validData = tbxMaximum.Text.IndexOf(",", StringComparison.Ordinal) < 0;
-            // Despite its name, this holds the minimum box's text, the value the maximum is
-            // compared with.
-            string maxText = tbxMinimum.Text.Trim();
+            // The minimum box's text, the value the maximum is compared with.
+            string minText = tbxMinimum.Text.Trim();
             double val;
 
             if (double.TryParse(tbxMaximum.Text,
@@ -334,9 +333,9 @@ namespace Mimera.Htpd.Gui.Forms
                     double otherval = 0;
                     bool otherConvert = false;
 
-                    if (!string.IsNullOrEmpty(maxText))
+                    if (!string.IsNullOrEmpty(minText))
                     {
-                        otherConvert = double.TryParse(maxText,
+                        otherConvert = double.TryParse(minText,
                                                          NumberStyles.Float,
                                                          CultureInfo.InvariantCulture,
                                                          out otherval);
@@ -376,7 +375,7 @@ namespace Mimera.Htpd.Gui.Forms
 
                     // An empty minimum box is marked as failing even though the maximum itself
                     // passes.
-                    if (string.IsNullOrEmpty(maxText))
+                    if (string.IsNullOrEmpty(minText))
                     {
                         tbxMinimum.BackColor = Color.LightPink;
                         errors.Add("min");
