@@ -63,19 +63,18 @@ namespace Mimera.Htpd.Gui.DataProviders
 						break;
 					}
 				}
-				bool variables = variablesAssignedToCurrentStep;
 
 				// the last step of a type cannot be deleted because it would create a hole in the protocol
-				bool onlyStepOfType = Workspace.ExperimentalProtocol.GetSteps(step.Type).Length > 1;
+				bool sharesStepType = Workspace.ExperimentalProtocol.GetSteps(step.Type).Length > 1;
 
-				bool deletableStepType = (step.Type == ExpProtocolStepTypes.Loading);
+				bool isAnalysisStep = (step.Type == ExpProtocolStepTypes.Loading);
 
-				if (onlyStepOfType)
+				if (sharesStepType)
 				{
 					return true;
 				}
 
-				return (!variables && !deletableStepType);
+				return (!variablesAssignedToCurrentStep && !isAnalysisStep);
 			}
 		}
 
