@@ -443,7 +443,7 @@ namespace Mimera.Htpd.Gui.Controls
             var yMax = Double.MinValue;
             var yMin = Double.MaxValue;
             // check if user has requested custom plot options
-            bool customPoptions = true;
+            bool rangeFromData = true;
             if(dataProvider.XAxisplotOptions != null && dataProvider.YAxisplotOptions != null)
             {
                 xMax = dataProvider.XAxisplotOptions.Maximum;
@@ -455,7 +455,7 @@ namespace Mimera.Htpd.Gui.Controls
                 if (double.IsNaN(xMin) || double.IsNaN(xMax) || double.IsNaN(yMin) || double.IsNaN(yMax))
                 {
                     // if any of the values entered is NaN treat values in normal way
-                    customPoptions = true;
+                    rangeFromData = true;
                     xMax = Double.MinValue;
                     xMin = Double.MaxValue;
                     yMax = Double.MinValue;
@@ -463,12 +463,12 @@ namespace Mimera.Htpd.Gui.Controls
                 }
                 else
                 {
-                    customPoptions = false;
+                    rangeFromData = false;
                 }
             }
             else
             {
-                customPoptions = true;
+                rangeFromData = true;
             }
 
             foreach (var item in isothermChartItems)
@@ -489,7 +489,7 @@ namespace Mimera.Htpd.Gui.Controls
 
                 // Data points widen the range only when the data decides it, so user limits stay
                 // as entered.
-                if (customPoptions)
+                if (rangeFromData)
                 {
                     if (item.XMin < xMin)
                     {
@@ -527,7 +527,7 @@ namespace Mimera.Htpd.Gui.Controls
 
                 // Model curves widen the range only when the data decides it, so user limits stay
                 // as entered.
-                if (customPoptions)
+                if (rangeFromData)
                 {
                     if (item.XMin < xMin)
                     {
