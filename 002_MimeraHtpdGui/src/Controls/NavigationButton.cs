@@ -509,8 +509,7 @@ namespace Mimera.Htpd.Gui.Controls
                 // With no saturation, every channel equals the brightness, which gives a grey.
                 if (saturation == 0.0)
                 {
-                    float c = brightness;
-                    r = g = b = c;
+                    r = g = b = brightness;
                 }
                 else
                 {
