@@ -19,7 +19,7 @@ using Xunit;
 
 namespace Mimera.Htpd.Tests
 {
-    // Issues 12 and 13: the protocol, lab instruction and mass balance views and the plate data dialogs.
+    // The protocol, lab instruction and mass balance views and the plate data dialogs.
     public class ProtocolAndDataViewTests
     {
         const string Conc = "Product conc (µg/µL)";
