@@ -23,7 +23,7 @@ namespace Mimera.Htpd.MLC
 		public void AddMatrix (string name, float[][] matrix)
 		{
 			// The matrix is stored by reference, so later changes by the caller show up here.
-			matrixCollection.Add ((object) name, (object) matrix);
+			matrixCollection.Add (name, matrix);
 		}
 
 		/// <summary>
@@ -33,7 +33,7 @@ namespace Mimera.Htpd.MLC
 		/// <returns>True if a matrix with the given identifier exists, otherwise False.</returns>
 		public bool HasMatrix (string name)
 		{
-			return matrixCollection.ContainsKey ((object) name);
+			return matrixCollection.ContainsKey (name);
 		}
 
 		#region Properties
@@ -52,7 +52,7 @@ namespace Mimera.Htpd.MLC
 		public float[][] this[string name]
 		{
 			// An unknown name returns null rather than throwing.
-			get { return (float[][]) matrixCollection[(object) name]; }
+			get { return (float[][]) matrixCollection[name]; }
 		}
 
 		/// <summary>

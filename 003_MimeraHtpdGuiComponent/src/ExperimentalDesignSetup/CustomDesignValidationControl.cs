@@ -31,12 +31,12 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
 				throw new DataProviderExistsException();
 			this.dataProvider = provider;
 			this.dataProvider.SelectedViewChanged += new EventHandler(this.OnSelectedViewChanged);
-			this.cbDisplay.Items.AddRange((object[]) this.dataProvider.Views);
+			this.cbDisplay.Items.AddRange(this.dataProvider.Views);
 			// Setting the index raises SelectedIndexChanged, which pushes the first view to the
 			// provider; Views must therefore be non-empty.
 			this.cbDisplay.SelectedIndex = 0;
 			// Programmatic sort mode keeps column header clicks from reordering rows.
-			foreach (DataGridViewColumn column in (BaseCollection) this.dgvMain.Columns)
+			foreach (DataGridViewColumn column in this.dgvMain.Columns)
 				column.SortMode = DataGridViewColumnSortMode.Programmatic;
 		}
 
@@ -46,7 +46,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
 		/// Assigning DataSource raises DataSourceChanged, which reformats the grid for the newly
 		/// selected view.
 		/// </summary>
-		private void OnSelectedViewChanged(object sender, EventArgs e) => this.dgvMain.DataSource = (object) this.dataProvider.ValidationDataTable;
+		private void OnSelectedViewChanged(object sender, EventArgs e) => this.dgvMain.DataSource = this.dataProvider.ValidationDataTable;
 
 		private void OnDisplayChanged(object sender, EventArgs e) => this.dataProvider.SelectedViewIndex = this.cbDisplay.SelectedIndex;
 
@@ -55,7 +55,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
 			this.Dock = DockStyle.Fill;
 			// Formats the table already bound during Init, since its DataSourceChanged may have
 			// fired before the control loaded.
-			this.OnDataSourceChanged((object) this, EventArgs.Empty);
+			this.OnDataSourceChanged(this, EventArgs.Empty);
 		}
 
 		private void OnDataSourceChanged(object sender, EventArgs e)
@@ -81,7 +81,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
 
 		private void FormatForConditions()
 		{
-			foreach (DataGridViewColumn column in (BaseCollection) this.dgvMain.Columns)
+			foreach (DataGridViewColumn column in this.dgvMain.Columns)
 				column.AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
 		}
 
@@ -137,7 +137,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
 			// colour across the whole grid.
 			Hashtable hashtable = new Hashtable();
 			int num = 0;
-			foreach (DataGridViewRow row in (IEnumerable) this.dgvMain.Rows)
+			foreach (DataGridViewRow row in this.dgvMain.Rows)
 			{
 				// Column 0 is skipped because it is styled as a header column above.
 				for (int index = 1; index < this.dgvMain.ColumnCount; ++index)
@@ -149,13 +149,13 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
 						// Control colour and use no palette slot.
 						if (string.IsNullOrEmpty(key.ToString()))
 						{
-							hashtable[key] = (object) SystemColors.Control;
+							hashtable[key] = SystemColors.Control;
 						}
 						else
 						{
 							// Palette index counts only distinct non-empty values in first-seen
 							// order, row by row: values A, "", A, B give A index 0, B index 1.
-							hashtable[key] = (object) this.dataProvider.GetCellColor(num);
+							hashtable[key] = this.dataProvider.GetCellColor(num);
 							++num;
 						}
 					}
@@ -183,18 +183,18 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
 						if (ex.InnerException == null || !(ex.InnerException is NullReferenceException))
 							throw;
 					}
-					this.dgvMain = (DataGridView) null;
+					this.dgvMain = null;
 				}
 				if (this.helpButton1 != null)
 				{
 					this.helpButton1.Dispose();
-					this.helpButton1 = (HelpButton) null;
+					this.helpButton1 = null;
 				}
 				if (this.dataProvider != null)
 				{
 					// Unsubscribes so the provider holds no reference to this disposed control.
 					this.dataProvider.SelectedViewChanged -= new EventHandler(this.OnSelectedViewChanged);
-					this.dataProvider = (ICustomDesign) null;
+					this.dataProvider = null;
 				}
 			}
 			base.Dispose(disposing);
@@ -212,9 +212,9 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
 			((ISupportInitialize) this.dgvMain).BeginInit();
 			this.SuspendLayout();
 			this.groupBox1.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-			this.groupBox1.Controls.Add((Control) this.dgvMain);
-			this.groupBox1.Controls.Add((Control) this.cbDisplay);
-			this.groupBox1.Controls.Add((Control) this.label1);
+			this.groupBox1.Controls.Add(this.dgvMain);
+			this.groupBox1.Controls.Add(this.cbDisplay);
+			this.groupBox1.Controls.Add(this.label1);
 			this.groupBox1.Location = new Point(12, 12);
 			this.groupBox1.Name = "groupBox1";
 			this.groupBox1.Size = new Size(629, 322);
@@ -262,8 +262,8 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
 			this.helpButton1.UseVisualStyleBackColor = true;
 			this.AutoScaleDimensions = new SizeF(6f, 13f);
 			this.AutoScaleMode = AutoScaleMode.Font;
-			this.Controls.Add((Control) this.helpButton1);
-			this.Controls.Add((Control) this.groupBox1);
+			this.Controls.Add(this.helpButton1);
+			this.Controls.Add(this.groupBox1);
 			this.Name = "CustomDesignValidationControl";
 			this.Size = new Size(653, 367);
 			this.Load += new EventHandler(this.OnLoad);
