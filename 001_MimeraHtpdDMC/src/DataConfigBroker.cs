@@ -388,19 +388,18 @@ namespace Mimera.Htpd.DMC
                 doc.Load(path);
  
                 List<StepPropertyMap> stepPropertyMaps = new List<StepPropertyMap>();
-                XmlNodeList studyTypeNodes = doc.SelectNodes("//steptypes/steptype");
-                if (studyTypeNodes == null)
+                XmlNodeList stepTypeNodes = doc.SelectNodes("//steptypes/steptype");
+                if (stepTypeNodes == null)
                 {
                     return stepPropertyMaps.ToArray();
                 }
 
-                foreach (XmlNode studyTypeNode in studyTypeNodes)
+                foreach (XmlNode stepTypeNode in stepTypeNodes)
                 {
-                    // The variable is named studyTypeNode, but it holds a steptype element; its
-                    // name attribute is parsed case-insensitively as the phase.
-                    var phase = (ExpProtocolStepTypes)Enum.Parse(typeof(ExpProtocolStepTypes), studyTypeNode.Attributes["name"].Value, true);
+                    // The steptype's name attribute is parsed case-insensitively as the phase.
+                    var phase = (ExpProtocolStepTypes)Enum.Parse(typeof(ExpProtocolStepTypes), stepTypeNode.Attributes["name"].Value, true);
 
-                    XmlNodeList factorNodes = studyTypeNode.SelectNodes("factor");
+                    XmlNodeList factorNodes = stepTypeNode.SelectNodes("factor");
                     if (factorNodes == null)
                     {
                         continue;

@@ -51,7 +51,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
         /// </summary>
         [Category("Appearance")]
         [Description("Value used for rounding the corner arc. The higher value, the more it bends.")]
-        [DefaultValue((int)80)]
+        [DefaultValue(80)]
         public int CornerArcValue
         {
             get

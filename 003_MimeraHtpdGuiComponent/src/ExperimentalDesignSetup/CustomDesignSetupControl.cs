@@ -68,7 +68,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
             }
             // Factors must parse as an integer above zero. Text that parses but is zero or
             // negative is only caught here, not while typing.
-            if (tbFactors.BackColor == Color.LightPink || !IsNotZeroOrNull(tbFactors))
+            if (tbFactors.BackColor == Color.LightPink || !IsPositiveInteger(tbFactors))
             {
                 result = SetPink(tbFactors);
             }
@@ -257,7 +257,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalDesignSetup
         /// <returns>
         /// True if content of <c>ctrl</c> represents an integer and result > 0.
         /// </returns>
-        private static bool IsNotZeroOrNull(Control ctrl)
+        private static bool IsPositiveInteger(Control ctrl)
         {
             // An empty string fails. Whitespace is not trimmed here, so " 3" is rejected, even
             // though OnFactorChanged trims and accepts it.

@@ -290,17 +290,16 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
                                 // so centred text stays centred.
                                 textShift = iconRec.Width;
                                 RectangleF[] indicator = GetDottedLine(iconRec, 4);
-                                using (GraphicsPath font = new GraphicsPath())
+                                using (GraphicsPath glyphPath = new GraphicsPath())
                                 {
-                                    Rectangle rec = iconRec;
                                     StringFormat centerformat = new StringFormat();
                                     centerformat.Alignment = StringAlignment.Center;
                                     centerformat.LineAlignment = StringAlignment.Center;
-                                    font.AddString("T"
+                                    glyphPath.AddString("T"
                                         , Font.FontFamily
                                         , (int)Font.Style
                                         , Font.SizeInPoints
-                                        , rec
+                                        , iconRec
                                         , centerformat);
                                     Brush textBrush;
                                     if (Selected)
@@ -316,7 +315,7 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
                                     {
                                         graphic.FillEllipse(textBrush, rect);
                                     }
-                                    graphic.FillPath(textBrush, font);
+                                    graphic.FillPath(textBrush, glyphPath);
                                     textBrush.Dispose();
                                 }
                             }// end if (TextEdited)

@@ -253,12 +253,12 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
 
             if (this.item.IsReadOnly)
             {
-                var numField = new ErrorLabel();
-                numField.AutoSize = false;
-                numField.Height = this.lblTitle.Height;
-                numField.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
-                numField.Text = this.item.Value;
-                this.inputControl = numField;
+                var valueLabel = new ErrorLabel();
+                valueLabel.AutoSize = false;
+                valueLabel.Height = this.lblTitle.Height;
+                valueLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+                valueLabel.Text = this.item.Value;
+                this.inputControl = valueLabel;
                 this.ConfigAndAddInputControl(this.inputControl);
                 this.inputControl.Top = 0;
                 return;

@@ -173,10 +173,10 @@ namespace Mimera.Htpd.Gui.Component.LoadData
             {
                 // Row indexes map to letters by ASCII offset, so row 0 becomes "A" and row 7
                 // becomes "H". This matches the letters in column 0 of the bound table.
-                string transformedRowIndex = ((char)(cell.RowIndex + 65)).ToString();
+                string rowLetter = ((char)(cell.RowIndex + 65)).ToString();
                 // Column 0 holds the row letter rather than a reading. It is deselected along with
                 // wells disabled in the layout, so neither can become part of a region.
-                if (cell.ColumnIndex == 0 || !dataProvider.IsWellEnabledInLayout(transformedRowIndex, cell.ColumnIndex))
+                if (cell.ColumnIndex == 0 || !dataProvider.IsWellEnabledInLayout(rowLetter, cell.ColumnIndex))
                 {
                     cell.Selected = false;
                 }
@@ -221,13 +221,13 @@ namespace Mimera.Htpd.Gui.Component.LoadData
                 row.Cells[0].Style.BackColor = SystemColors.Control;
                 row.Cells[0].Style.SelectionBackColor = SystemColors.Control;
                 row.Cells[0].Style.SelectionForeColor = SystemColors.ControlText;
-                string transformedRowIndex = row.Cells[0].Value.ToString();
+                string rowLetter = row.Cells[0].Value.ToString();
 
                 for (int columnIndex = 1; columnIndex < row.Cells.Count; columnIndex++)
                 {
                     // Wells disabled in the layout are drawn in control colour, including when
                     // selected, so selecting them shows no highlight.
-                    if (!dataProvider.IsWellEnabledInLayout(transformedRowIndex, columnIndex))
+                    if (!dataProvider.IsWellEnabledInLayout(rowLetter, columnIndex))
                     {
                         row.Cells[columnIndex].Style.BackColor = SystemColors.Control;
                         row.Cells[columnIndex].Style.SelectionBackColor = SystemColors.Control;
@@ -304,7 +304,7 @@ namespace Mimera.Htpd.Gui.Component.LoadData
             UpdateSelectionInfoPanel();
         }
 
-        private void OnMedianTextChanged(object sender, EventArgs e)
+        private void OnPredeterminedTextChanged(object sender, EventArgs e)
         {
             bool isValid = false;
             string text = this.tbPredetermined.Text.Trim();
@@ -401,7 +401,7 @@ namespace Mimera.Htpd.Gui.Component.LoadData
                     break;
                 case BlankDefinitionType.Predetermined:
                     this.rbPredetermined.Checked = true;
-                    // The value is written in invariant culture so that OnMedianTextChanged, which
+                    // The value is written in invariant culture so that OnPredeterminedTextChanged, which
                     // also parses with invariant culture, accepts it.
                     tbPredetermined.Text = dataProvider.PredeterminedBlankValue.ToString(CultureInfo.InvariantCulture);
                     break;
@@ -763,7 +763,7 @@ namespace Mimera.Htpd.Gui.Component.LoadData
             this.tbPredetermined.Name = "tbPredetermined";
             this.tbPredetermined.Size = new System.Drawing.Size(45, 20);
             this.tbPredetermined.TabIndex = 30;
-            this.tbPredetermined.TextChanged += new System.EventHandler(this.OnMedianTextChanged);
+            this.tbPredetermined.TextChanged += new System.EventHandler(this.OnPredeterminedTextChanged);
             // 
             // groupBox2
             // 

@@ -73,17 +73,17 @@ namespace Mimera.Htpd.Gui.Component.LoadData
             }
             catch (InvalidBlankDataException)
             {
-                DialogResult useBlank = MessageBox.Show("The loaded blank data does not match the collection data." +
+                DialogResult clearBlank = MessageBox.Show("The loaded blank data does not match the collection data." +
                                                         Environment.NewLine + Environment.NewLine +
                                                         "Do you want to clear the loaded blank data and continue loading the collection data?", "Assist",
                                                         MessageBoxButtons.YesNo, MessageBoxIcon.Error);
                 // Yes discards the loaded blank data. No puts back the last collection, so the
                 // grid and the blank data agree again.
-                if (useBlank == DialogResult.Yes)
+                if (clearBlank == DialogResult.Yes)
                 {
                     dataProvider.ResetBlank();
                 }
-                else if (useBlank == DialogResult.No)
+                else if (clearBlank == DialogResult.No)
                 {
                     dataProvider.RevertToLastCollection();
                 }
@@ -140,14 +140,14 @@ namespace Mimera.Htpd.Gui.Component.LoadData
             }
             catch (InvalidBlankDataException)
             {
-                DialogResult useBlank = MessageBox.Show("The loaded blank data does not match the collection data. Do you want to clear the loaded blank data and continue loading the collection data?",
+                DialogResult clearBlank = MessageBox.Show("The loaded blank data does not match the collection data. Do you want to clear the loaded blank data and continue loading the collection data?",
                                                         "Assist",
                                                         MessageBoxButtons.YesNo, MessageBoxIcon.Error);
-                if (useBlank == DialogResult.Yes)
+                if (clearBlank == DialogResult.Yes)
                 {
                     dataProvider.ResetBlank();
                 }
-                else if (useBlank == DialogResult.No)
+                else if (clearBlank == DialogResult.No)
                 {
                     dataProvider.RevertToLastCollection();
                 }
