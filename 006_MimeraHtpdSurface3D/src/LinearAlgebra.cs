@@ -70,11 +70,11 @@ namespace Mimera.Htpd.Surface3D {
 				points4[i] = new double[] { points[i].X, points[i].Y, 1 };
 			}
 			var determinantPoints1 = Determinant(points1);
-			var determinant1 = Determinant(points2) / determinantPoints1;
-			var determinant2 = Determinant(points3) / determinantPoints1;
-			var determinant3 = Determinant(points4) / determinantPoints1;
+			var a = Determinant(points2) / determinantPoints1;
+			var b = Determinant(points3) / determinantPoints1;
+			var c = Determinant(points4) / determinantPoints1;
 
-			return -(determinant1 * position.X + determinant2 * position.Y - 1) / determinant3;
+			return -(a * position.X + b * position.Y - 1) / c;
 		}
 
 		/// <summary>

@@ -82,26 +82,26 @@ namespace Mimera.Htpd.Surface3D {
 			while (true) {
 				var distanceLimit = 0.0000000000001;
 				Triangulation.Triangle triangle = null;
-				Point2D pointZeroZero = null;
+				Point2D cutScaffoldVertex = null;
 				Point2D cutStart2d = null;
 				Point2D cutEnd2d = null;
 				Point3D pointOnCutOfHullArtifact3d = null;
 				foreach (Triangulation.Triangle t in triangulation) {
-					var scholasticVertex = GetSingleScaffoldVertex(t);
-					if (scholasticVertex != null) {
-						var facetOppositeVertex = t.GetFacetOppositeVertex(scholasticVertex);
+					var scaffoldVertex = GetSingleScaffoldVertex(t);
+					if (scaffoldVertex != null) {
+						var facetOppositeVertex = t.GetFacetOppositeVertex(scaffoldVertex);
 
 						for (var i = 0; i < pointSet.PointCount; i++) {
 							var projected2d = P2d(pointSet.GetPoint(i));
 							for (var j = 0; j < 2; j++) {
 								var facetVertexOne = facetOppositeVertex.GetVertex(j);
 								var facetVertexTwo = facetOppositeVertex.GetVertex(1 - j);
-								var commonAreaNotNormalized = LinearAlgebra.NormalizedIntersectionOfLines(scholasticVertex, facetVertexOne, projected2d, facetVertexTwo);
+								var scaffoldEdgeT = LinearAlgebra.NormalizedIntersectionOfLines(scaffoldVertex, facetVertexOne, projected2d, facetVertexTwo);
 								// t places the crossing on the edge from the scaffold vertex to
 								// facetVertexOne. dVCoord then requires it to lie strictly between
 								// the real point and facetVertexTwo as well.
-								if (0.0 < commonAreaNotNormalized && commonAreaNotNormalized < 1.0) {
-									var dVCoord = LinearAlgebra.NormalizedIntersectionOfLines(projected2d, facetVertexTwo, scholasticVertex, facetVertexOne);
+								if (0.0 < scaffoldEdgeT && scaffoldEdgeT < 1.0) {
+									var dVCoord = LinearAlgebra.NormalizedIntersectionOfLines(projected2d, facetVertexTwo, scaffoldVertex, facetVertexOne);
 									if (0.0 < dVCoord && dVCoord < 1.0) {
 										// This is the distance from facetVertexOne to the line
 										// through the real point and facetVertexTwo: twice the
@@ -113,7 +113,7 @@ namespace Mimera.Htpd.Surface3D {
 											var v = GetPoint3dAt(projected2d);
 											var q = GetPoint3dAt(facetVertexTwo);
 											triangle = t;
-											pointZeroZero = scholasticVertex;
+											cutScaffoldVertex = scaffoldVertex;
 											cutStart2d = facetVertexOne;
 											cutEnd2d = facetVertexTwo;
 											// Z is interpolated along the real segment: dVCoord
@@ -138,13 +138,13 @@ namespace Mimera.Htpd.Surface3D {
 				oldTriangles.Add(triangle);
 				// The new point lies on the edge from the scaffold vertex to cutStart2d, so the
 				// cut runs from cutEnd2d to it.
-				newTriangles.AddRange(SplitTriangleInTwo(pointZeroZero, cutEnd2d, cutStart2d, P2d(pointOnCutOfHullArtifact3d)));
+				newTriangles.AddRange(SplitTriangleInTwo(cutScaffoldVertex, cutEnd2d, cutStart2d, P2d(pointOnCutOfHullArtifact3d)));
 				// The neighbour sharing that edge is split at the same point, so no vertex sits
 				// mid-edge.
-				var cTwo = triangulation.GetNeighborOppositeVertex(triangle, cutEnd2d);
-				if (cTwo != null) {
-					oldTriangles.Add(cTwo);
-					newTriangles.AddRange(SplitTriangleInTwo(cTwo, triangle.GetFacetOppositeVertex(cutEnd2d), P2d(pointOnCutOfHullArtifact3d)));
+				var neighbor = triangulation.GetNeighborOppositeVertex(triangle, cutEnd2d);
+				if (neighbor != null) {
+					oldTriangles.Add(neighbor);
+					newTriangles.AddRange(SplitTriangleInTwo(neighbor, triangle.GetFacetOppositeVertex(cutEnd2d), P2d(pointOnCutOfHullArtifact3d)));
 				}
 				triangulation.Replace(oldTriangles, newTriangles);
 				// Once recorded, GetPoint3dAt treats the point as real. Hashtable.Add throws if
@@ -201,7 +201,7 @@ namespace Mimera.Htpd.Surface3D {
 		/// under that index. Unclassified triangles are never visited.
 		/// </summary>
 		public List<Polygon2D>[] GetPolygons(double[] contourZLevels) {
-			var triangleOutfits = ClassifyTriangles(contourZLevels);
+			var levelIndexByTriangle = ClassifyTriangles(contourZLevels);
 			var result = new List<Polygon2D>[contourZLevels.Length];
 			for (var i = 0; i < contourZLevels.Length; i++) {
 				result[i] = new List<Polygon2D>();
@@ -209,18 +209,18 @@ namespace Mimera.Htpd.Surface3D {
 
 			// a hashtable of the triangles already assigned to a group of similar neighbors
 
-			var notKnown = new Hashtable();
+			var grouped = new Hashtable();
 
-			foreach (Triangulation.Triangle t in triangleOutfits.Keys) {
-				if (notKnown.ContainsKey(t) || !triangleOutfits.ContainsKey(t)) {
+			foreach (Triangulation.Triangle t in levelIndexByTriangle.Keys) {
+				if (grouped.ContainsKey(t) || !levelIndexByTriangle.ContainsKey(t)) {
 					continue;
 				}
-				var neighbors = triangulation.GetSimilarNeighbors(t, triangleOutfits);
+				var neighbors = triangulation.GetSimilarNeighbors(t, levelIndexByTriangle);
 				foreach (var n in neighbors) {
-					notKnown.Add(n, null);
+					grouped.Add(n, null);
 				}
 				var poly = triangulation.GetBoundaryAsPolygons(neighbors);
-				result[(int)triangleOutfits[t]].AddRange(poly);
+				result[(int)levelIndexByTriangle[t]].AddRange(poly);
 			}
 
 			return result;
@@ -238,7 +238,7 @@ namespace Mimera.Htpd.Surface3D {
 				}
 			}
 
-			var outfits = new Hashtable();       // hashed by triangle, pointing to index ["INT" valued] of outfit
+			var levelIndexByTriangle = new Hashtable();       // hashed by triangle, pointing to the index ["INT" valued] of its contour level
 
 			foreach (Triangulation.Triangle triangle in triangulation) {
 				var cumulativeZ = 0.0;            // the triangle mean Z
@@ -262,14 +262,14 @@ namespace Mimera.Htpd.Surface3D {
 				// if not found, BinarySearch returns the bitwise complement of the index
 				// .. of the next larger level; the level below it is one less.
 
-				var outpost = Array.BinarySearch(contourZLevels, cumulativeZ);
-				if (outpost < 0) {
-					outpost = ~outpost - 1;
+				var levelIndex = Array.BinarySearch(contourZLevels, cumulativeZ);
+				if (levelIndex < 0) {
+					levelIndex = ~levelIndex - 1;
 				}
-				outfits.Add(triangle, outpost);
+				levelIndexByTriangle.Add(triangle, levelIndex);
 			}
 
-			return outfits;
+			return levelIndexByTriangle;
 		}
 
 		/// <summary>

@@ -180,20 +180,20 @@ namespace Mimera.Htpd.Surface3D
 					addedTriangles.Add(triangle, null);
 					Polygon2D polygon = new Polygon2D(triangle.GetVertexes());
 
-					// Despite its name, this is a stack, so the walk runs depth-first.
-					Stack<BoundaryQueueItem> queue = new Stack<BoundaryQueueItem>();
+					// A stack, so the walk runs depth-first.
+					Stack<BoundaryQueueItem> stack = new Stack<BoundaryQueueItem>();
 					foreach (Point2D vertex in triangle.GetVertexes())
 					{
 						Triangle neighbor = GetNeighborOppositeVertex(triangle, vertex);
 						if (neighbor != null && triangles.Contains(neighbor))
 						{
-							queue.Push(new BoundaryQueueItem(triangle.GetFacetOppositeVertex(vertex), neighbor));
+							stack.Push(new BoundaryQueueItem(triangle.GetFacetOppositeVertex(vertex), neighbor));
 						}
 					}
 
-					while (queue.Count > 0)
+					while (stack.Count > 0)
 					{
-						BoundaryQueueItem item = queue.Pop();
+						BoundaryQueueItem item = stack.Pop();
 						if (!addedTriangles.ContainsKey(item.Triangle))
 						{
 							addedTriangles.Add(item.Triangle, null);
@@ -208,7 +208,7 @@ namespace Mimera.Htpd.Surface3D
 								Triangle neighbor = GetNeighborOppositeVertex(item.Triangle, facetVertex);
 								if (neighbor != null && triangles.Contains(neighbor))
 								{
-									queue.Push(new BoundaryQueueItem(item.Triangle.GetFacetOppositeVertex(facetVertex), neighbor));
+									stack.Push(new BoundaryQueueItem(item.Triangle.GetFacetOppositeVertex(facetVertex), neighbor));
 								}
 							}
 						}
