@@ -32,9 +32,9 @@ namespace Mimera.Htpd.MLC
         /// </summary>
         public bool FindPlateCategory(String PlateCategoryName)
         {
-            foreach (var plateName in plateCategoryNames)
+            foreach (var categoryName in plateCategoryNames)
             {
-                if (plateName.Equals(PlateCategoryName))
+                if (categoryName.Equals(PlateCategoryName))
                     return true;
             }
             return false;

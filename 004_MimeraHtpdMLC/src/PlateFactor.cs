@@ -121,12 +121,12 @@ namespace Mimera.Htpd.MLC
 			// comma form.
 			writer.CreateAttribute("step").Value = variedInStep.ToString();
             writer.CreateAttribute("pattern").Value = pattern;
-            foreach( PropertyFieldType fields in type.Fields )
+            foreach( PropertyFieldType field in type.Fields )
 			{
 				// Moves into the field node that type.Serialize wrote, so the type must be
 				// serialized before the values. A field name containing a quote breaks this XPath.
-				writer.CurrentNode = writer.CurrentNode.SelectSingleNode("fields/field[@name='" + fields.Name + "']");
-				if (values[fields.Name] == null)
+				writer.CurrentNode = writer.CurrentNode.SelectSingleNode("fields/field[@name='" + field.Name + "']");
+				if (values[field.Name] == null)
 				{
 					writer.SetPreviousNode();
 					continue;
@@ -134,7 +134,7 @@ namespace Mimera.Htpd.MLC
 				writer.CurrentNode = writer.CreateElement("values");
 				// A field with no value table is written without a "values" element, as it is
 				// loaded.
-				foreach( DictionaryEntry value in (Hashtable)values[fields.Name] )
+				foreach( DictionaryEntry value in (Hashtable)values[field.Name] )
 				{
 					writer.CurrentNode = writer.CreateElement("value");
 					writer.CreateAttribute("level").Value = value.Key.ToString();
@@ -160,9 +160,9 @@ namespace Mimera.Htpd.MLC
 			variedInStep = (ExpProtocolStepTypes)Enum.Parse(typeof(ExpProtocolStepTypes), reader.ReadAttributeString("step"));
             pattern = reader.ReadAttributeString("pattern");
 			type = PropertyType.CreateAndDeserialize(reader);
-			foreach( PropertyFieldType fields in type.Fields )
+			foreach( PropertyFieldType field in type.Fields )
 			{
-				reader.SetCurrentNode(reader.CurrentNode.SelectSingleNode("fields/field[@name='" + fields.Name + "']"));
+				reader.SetCurrentNode(reader.CurrentNode.SelectSingleNode("fields/field[@name='" + field.Name + "']"));
 				
 				Hashtable fieldValues = new Hashtable();
 
@@ -186,7 +186,7 @@ namespace Mimera.Htpd.MLC
 					    i ++;
 				    }
 				    levels = i;
-				    values[fields.Name] = fieldValues;
+				    values[field.Name] = fieldValues;
 				    reader.SetPreviousNode();
                 }
 			    // Always leaves the field node, whether or not values were present.

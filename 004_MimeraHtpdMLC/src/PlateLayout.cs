@@ -84,7 +84,7 @@ namespace Mimera.Htpd.MLC
 		public bool HaveWell(int row, int column)
 		{
 			// Row 0 maps to "A", 1 to "B"; for example row 2, column 5 checks well "C5".
-			return HaveWell(((char)(int)('A' + row)).ToString(), column);
+			return HaveWell(((char)('A' + row)).ToString(), column);
 		}
 
 		public bool HaveWell(string well)

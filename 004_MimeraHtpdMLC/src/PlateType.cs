@@ -145,10 +145,10 @@ namespace Mimera.Htpd.MLC
 				return true;
 			}
 
-			foreach (string alias in plateCategories)
+			foreach (string plateCategory in plateCategories)
 			{
 				// Category match is case-sensitive, unlike property lookup by name.
-				if (alias.Equals(category))
+				if (plateCategory.Equals(category))
 				{
 					return true;
 				}

@@ -355,9 +355,9 @@ namespace Mimera.Htpd.PDC
 				// 0.5] gives 0.2.
 				if ((points.Count & 0x01) == 0)
 				{
-					Single high = points[points.Count / 2 - 1];
-					Single low = points[points.Count / 2];
-					result = (high + low) / 2;
+					Single lowerMiddle = points[points.Count / 2 - 1];
+					Single upperMiddle = points[points.Count / 2];
+					result = (lowerMiddle + upperMiddle) / 2;
 				}
 				else
 				{

@@ -193,14 +193,14 @@ namespace Mimera.Htpd.PDC
 
                 att = dom.CreateAttribute("customnames");
                 var stb = new StringBuilder();
-                Hashtable levelValueToNameDictionary = new Hashtable();
+                Hashtable levelIndexByValue = new Hashtable();
                 int levelValueIndex = 1;
                 foreach (float item in levels)
                 {
                     stb.Append("," + item.ToString(CultureInfo.InvariantCulture));
                     // Keyed by the invariant string of the float, which must match item.Level for
                     // the lookup when writing wells.
-                    levelValueToNameDictionary[item.ToString(CultureInfo.InvariantCulture)] = levelValueIndex;
+                    levelIndexByValue[item.ToString(CultureInfo.InvariantCulture)] = levelValueIndex;
                     levelValueIndex++;
                 }
                 // Drops the leading comma; a factor with no non-empty levels leaves an empty
@@ -208,7 +208,7 @@ namespace Mimera.Htpd.PDC
                 att.Value = stb.Length > 0 ? stb.ToString().Substring(1) : string.Empty;
                 factor.Attributes.Append(att);
 
-                factorNameDictionary[factorName] = levelValueToNameDictionary;
+                factorNameDictionary[factorName] = levelIndexByValue;
                 // Ids here must match factorId in the layout loop; both walk FactorNames in the
                 // same order from 1.
                 id++;

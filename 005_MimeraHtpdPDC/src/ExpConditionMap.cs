@@ -465,11 +465,11 @@ namespace Mimera.Htpd.PDC
             }
 
             // Keep unique tags alphabetically sorted
-            List<string> tagsPerWell = new List<string>(result.wellsByCondition.Keys);
+            List<string> sortedTags = new List<string>(result.wellsByCondition.Keys);
             // The sort puts conditionTags in the order that PackValues, UnpackValues and
             // UnpackValue rely on for BinarySearch and field positions.
-            tagsPerWell.Sort();
-            result.conditionTags = tagsPerWell.ToArray();
+            sortedTags.Sort();
+            result.conditionTags = sortedTags.ToArray();
 
             return result;
         }

@@ -701,7 +701,7 @@ namespace Mimera.Htpd.PDC
             int hicFactorLevels = expDesignType.GetLevels(hicFactorPlaceHolderId);
 
             // Creating the required FactorLevelSetup which are equivalent to the number of plates
-            for (int hicLevels = 0; hicLevels < plateLevels; ++hicLevels)
+            for (int plateLevel = 0; plateLevel < plateLevels; ++plateLevel)
             {
                 // set factor Level setup for HIC Root Factor.
                 FactorLevelSetup designRootFactorLevelSetup 

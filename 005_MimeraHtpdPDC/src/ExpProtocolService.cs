@@ -438,26 +438,26 @@ namespace Mimera.Htpd.PDC
 				// If no step has this type, the new step is placed after the last step of a lower
 				// type, so the protocol stays sorted on type. With -1, it is inserted at the
 				// front.
-				int indexOfFirstStepOfLowerType = -1;
+				int indexOfLastStepOfLowerType = -1;
 				for (int index1 = workspace.ExperimentalProtocol.Steps.Length - 1; index1 >= 0; index1--)
 				{
 					if (workspace.ExperimentalProtocol.Steps[index1].Type < stepType)
 					{
-						indexOfFirstStepOfLowerType = index1;
+						indexOfLastStepOfLowerType = index1;
 						break;
 					}
 				}
 				newStep = CreateProtocolStep(stepType);
 				// If the lower-typed step is the last step, the new step is appended; this also
 				// covers an empty protocol, where both values are -1.
-				if (indexOfFirstStepOfLowerType == workspace.ExperimentalProtocol.Steps.Length - 1)
+				if (indexOfLastStepOfLowerType == workspace.ExperimentalProtocol.Steps.Length - 1)
 				{// No steps of type smaller than stepType
 					index = workspace.ExperimentalProtocol.AddStep(newStep);
 				}
 				else
 				{
-					workspace.ExperimentalProtocol.InsertStep(indexOfFirstStepOfLowerType + 1, newStep);
-					index = indexOfFirstStepOfLowerType + 1;
+					workspace.ExperimentalProtocol.InsertStep(indexOfLastStepOfLowerType + 1, newStep);
+					index = indexOfLastStepOfLowerType + 1;
 				}
 			}				
 			// Step is created, update ExperimentalData entry

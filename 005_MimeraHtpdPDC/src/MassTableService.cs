@@ -593,15 +593,13 @@ namespace Mimera.Htpd.PDC
                     // loaded gives 20 %.
                     if (yieldFlowColumn != null && flowThroughTotalColumn != null && loadedTotalColumn != null)
                     {
-                        double recoveryMass = 0;
                         double flowMass = 0;
 
                         flowMass = this.totalMassByStepType[ExpProtocolStepTypes.Loading].GetDataPoint(rowIndex, colIndex - 1);
-                        recoveryMass = loadedMass;
 
-                        if (!double.IsNaN(recoveryMass))
+                        if (!double.IsNaN(loadedMass))
                         {
-                            double yieldPercentFlow = 100 * flowMass / recoveryMass;
+                            double yieldPercentFlow = 100 * flowMass / loadedMass;
                             if (!double.IsNaN(yieldPercentFlow) && !double.IsInfinity(yieldPercentFlow))
                             {
                                 row[yieldFlowColumn] = (float)yieldPercentFlow;
