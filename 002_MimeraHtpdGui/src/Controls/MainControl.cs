@@ -496,15 +496,15 @@ namespace Mimera.Htpd.Gui.Controls
 
 
             ClearActiveContent();
-            ResponseCurveViewDataProvider pcurveCalDataProvider = this.dataProvider.ResponseCurveViewDataProvider;
-            this.dataProvider.CurrentDataProvider = pcurveCalDataProvider;
+            ResponseCurveViewDataProvider responseCurveDataProvider = this.dataProvider.ResponseCurveViewDataProvider;
+            this.dataProvider.CurrentDataProvider = responseCurveDataProvider;
             DeselectButton(this.fpToolbar.SelectedControl);
             ((NavigationControl)sender).Button.Selected = true;  // Set new button as selected.
             this.fpToolbar.DrawHighlighter((Control)sender);  // Draws selected-highlighter around the clicked button.
             ResponseCurveViewControl view = new ResponseCurveViewControl();
             view.Dock = DockStyle.Fill;
             this.pMain.Controls.Add(view);
-            view.Init(pcurveCalDataProvider);
+            view.Init(responseCurveDataProvider);
         }
 
 

@@ -209,7 +209,7 @@ namespace Mimera.Htpd.Gui.Controls
 
                 // Single columns show three decimals, right aligned; other column types keep the
                 // grid defaults.
-                if ((Type)col.ValueType == typeof(Single))
+                if (col.ValueType == typeof(Single))
                 {
                     col.DefaultCellStyle.Format = FORMATVALUE;
                     col.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
@@ -735,9 +735,9 @@ namespace Mimera.Htpd.Gui.Controls
                 double maxUpperLimitX = chExistingSteps.XMax;
                 if (chExcluded.XMax > maxUpperLimitX) { maxUpperLimitX = chExcluded.XMax; }
                 double maxUpperLimitY = chExistingSteps.YMax;
-                double minUpperLimitY = chExistingSteps.YMin;
+                double minLowerLimitY = chExistingSteps.YMin;
                 if (chExcluded.YMax > maxUpperLimitY) { maxUpperLimitY = chExcluded.YMax; }
-                if (chExcluded.YMin < minUpperLimitY) { minUpperLimitY = chExcluded.YMin; }
+                if (chExcluded.YMin < minLowerLimitY) { minLowerLimitY = chExcluded.YMin; }
 
                 // Pads one unit each side, e.g. conditions 1..8 give an x range of about 0..9 so
                 // edge markers are not clipped.
@@ -745,7 +745,7 @@ namespace Mimera.Htpd.Gui.Controls
                 this.plotSurface.XAxis1.WorldMax = maxUpperLimitX + 1.0;
 
                 // correct for negative numbers
-                this.plotSurface.YAxis1.WorldMin = minUpperLimitY - (maxUpperLimitY * 0.1f);
+                this.plotSurface.YAxis1.WorldMin = minLowerLimitY - (maxUpperLimitY * 0.1f);
                 this.plotSurface.YAxis1.WorldMax = maxUpperLimitY * (1.0f + 0.1f);
 
                 // Show legend

@@ -525,11 +525,11 @@ namespace Mimera.Htpd.Gui.Controls
                         DataGridViewCell cell = row.Cells[xIndex];
                         if (cell.Value != null)
                         {
-                            foreach (Double text in labels.Keys)
+                            foreach (Double position in labels.Keys)
                             {
-                                if (labels[text] == cell.Value.ToString())
+                                if (labels[position] == cell.Value.ToString())
                                 {
-                                    xCoOrdinates.Add((Single)text);
+                                    xCoOrdinates.Add((Single)position);
                                     break;
                                 }
                             }
@@ -794,9 +794,9 @@ namespace Mimera.Htpd.Gui.Controls
                 DataGridViewSelectedRowCollection rowColl = this.dgwTable.SelectedRows;
                 if (this.dgwTable.Columns.Contains("HTPDIndex") && this.dgwTable.Columns["HTPDIndex"] != null)
                 {
-                    foreach (DataGridViewRow canValue in rowColl)
+                    foreach (DataGridViewRow selectedRow in rowColl)
                     {
-                        DataGridViewCell cell = canValue.Cells["HTPDIndex"];
+                        DataGridViewCell cell = selectedRow.Cells["HTPDIndex"];
                         if (cell.Value != null)
                         {
                             holdIndexes.Add(Int32.Parse(cell.Value.ToString(), System.Globalization.CultureInfo.InvariantCulture));

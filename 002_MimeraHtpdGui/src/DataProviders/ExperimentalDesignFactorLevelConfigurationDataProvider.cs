@@ -600,8 +600,8 @@ namespace Mimera.Htpd.Gui.DataProviders {
         /// Generate Value Table
         /// </summary>
         /// <param name="rootLevel"></param>
-        /// <param name="IgnoreRootFactor"></param>
-        private DataTable GenerateValueTable(int rootLevel, bool IgnoreRootFactor) {
+        /// <param name="useRootLevel"></param>
+        private DataTable GenerateValueTable(int rootLevel, bool useRootLevel) {
             // Create table
             DataTable table = new DataTable(rootLevel.ToString(CultureInfo.InvariantCulture));
             table.Locale = CultureInfo.InvariantCulture;
@@ -617,7 +617,7 @@ namespace Mimera.Htpd.Gui.DataProviders {
                     foreach (PropertyFieldType field in currentFactor.Type.Fields) {
                         // With a root factor the values are read per root level. Otherwise the
                         // level-only overload is used.
-                        if (service.HasRootFactor && IgnoreRootFactor)
+                        if (service.HasRootFactor && useRootLevel)
                             columnValues.Add(service.GetValue(currentFactor, field.Index, rootLevel, i, ValueFormat.None));
                         else
                             columnValues.Add(service.GetValue(currentFactor, field.Index, i, ValueFormat.None));

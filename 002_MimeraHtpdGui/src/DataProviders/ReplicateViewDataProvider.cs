@@ -639,10 +639,10 @@ namespace Mimera.Htpd.Gui.DataProviders
             temp = viewStateService.GetViewState("replicate view selected conditions");
             if (!string.IsNullOrEmpty(temp)) 
             {
-                string[] selectedColumns = temp.Split(new char[] { ' ' });
-                for (int i = 0; i < selectedColumns.Length; i++) 
+                string[] savedConditions = temp.Split(new char[] { ' ' });
+                for (int i = 0; i < savedConditions.Length; i++) 
                 {
-                    selectedConditions.Add(int.Parse(selectedColumns[i], CultureInfo.InvariantCulture));
+                    selectedConditions.Add(int.Parse(savedConditions[i], CultureInfo.InvariantCulture));
                 }
             } 
             else 
@@ -728,11 +728,11 @@ namespace Mimera.Htpd.Gui.DataProviders
             DataTable table = this.dataSet.Tables["Replicates"];
             // The well label is the row letter followed by the column number, e.g. row "B" and
             // column 3 give "B3", matching the Well column.
-            string activeColumn = row + column.ToString();
+            string wellName = row + column.ToString();
             DataRow[] rows = table.Select("[Step]='" + steps[selectedStep] + "' AND [Data Type]='" + dataTypes[selectedDatatype] + "'");
             foreach (DataRow activeRow in rows) 
             {
-                if (activeRow["Well"].ToString().Equals(activeColumn)) 
+                if (activeRow["Well"].ToString().Equals(wellName)) 
                 {
                     activeRow["Excluded"] = value ? "excluded" : "";
                 }

@@ -745,26 +745,26 @@ namespace Mimera.Htpd.Gui.DataProviders
         {
             PlotOptionValues plotOptionValues = new PlotOptionValues(Double.NaN, true, Double.NaN, true, Double.NaN, true);
 
-            double minY = 0.0;
-            double maxY = 0.0;
+            double minZ = 0.0;
+            double maxZ = 0.0;
             bool defaultsLoaded = false;
 
             if (HasValidSelections)
             {
-                FindMinAndMax(ref minY, ref maxY, ZAxis);
+                FindMinAndMax(ref minZ, ref maxZ, ZAxis);
             }
             // Always true when the checks below run, so each NaN field is filled in.
             defaultsLoaded = true;
 
             if ( double.IsNaN( plotOptionValues.Minimum) && defaultsLoaded == true)
             {
-                plotOptionValues.Minimum = minY;
+                plotOptionValues.Minimum = minZ;
                 plotOptionValues.MinAuto = true;
             }
 
             if (double.IsNaN(plotOptionValues.Maximum) && defaultsLoaded == true)
             {
-                plotOptionValues.Maximum = maxY;
+                plotOptionValues.Maximum = maxZ;
                 plotOptionValues.MaxAuto = true;
             }
             if (double.IsNaN(plotOptionValues.Steps) && defaultsLoaded == true)
@@ -784,25 +784,25 @@ namespace Mimera.Htpd.Gui.DataProviders
         {
             PlotOptionValues plotOptionValues = new PlotOptionValues(Double.NaN, true, Double.NaN, true, Double.NaN, true);
 
-            double minY = 0.0;
-            double maxY = 1.0;
+            double minX = 0.0;
+            double maxX = 1.0;
             bool defaultsLoaded = false;
 
             if (HasValidSelections)
             {
-                FindMinAndMax(ref minY, ref maxY, XAxis);
+                FindMinAndMax(ref minX, ref maxX, XAxis);
             }
             defaultsLoaded = true;
 
             if (double.IsNaN(plotOptionValues.Minimum) && defaultsLoaded == true)
             {
-                plotOptionValues.Minimum = minY;
+                plotOptionValues.Minimum = minX;
                 plotOptionValues.MinAuto = true;
             }
 
             if (double.IsNaN(plotOptionValues.Maximum) && defaultsLoaded == true)
             {
-                plotOptionValues.Maximum = maxY;
+                plotOptionValues.Maximum = maxX;
                 plotOptionValues.MaxAuto = true;
             }
 
@@ -856,19 +856,19 @@ namespace Mimera.Htpd.Gui.DataProviders
         /// values are left unchanged and act as the fallback range. Example: Z values {4, 1, 7}
         /// give 1..7.
         /// </summary>
-        private void FindMinAndMax(ref double minY, ref double maxY, int Axis)
+        private void FindMinAndMax(ref double min, ref double max, int Axis)
         {
             float[][] pointValues = GetDataPoints();
 
             if (pointValues.Length != 0)
             {
-                minY = pointValues[0][Axis];
-                maxY = pointValues[0][Axis];
+                min = pointValues[0][Axis];
+                max = pointValues[0][Axis];
 
                 for (int i = 1; i < pointValues.Length; i++)
                 {
-                    minY = Math.Min(pointValues[i][Axis], minY);
-                    maxY = Math.Max(pointValues[i][Axis], maxY);
+                    min = Math.Min(pointValues[i][Axis], min);
+                    max = Math.Max(pointValues[i][Axis], max);
                 }
             }
         }

@@ -30,9 +30,9 @@ namespace Mimera.Htpd.Gui.DataProviders
         {
             // Both HIC checks run before anything is saved, so they compare the workspace plate
             // category as it was with the new selection.
-            bool isCurrentSelectionMatchingHIC = CheckWorkSpacePlateCategoryIsHIC();
+            bool isWorkspaceCategoryHIC = CheckWorkSpacePlateCategoryIsHIC();
 
-            bool isStudyMatchingHIC = CheckCurrentSelectionIsOfTypeHIC();
+            bool isSelectedCategoryHIC = CheckCurrentSelectionIsOfTypeHIC();
 
             // With no study yet there is nothing to lose, so both selections are saved and a
             // default design built without asking.
@@ -86,7 +86,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                 }
                 // Moving between HIC and non-HIC categories resets the workspace even if the
                 // design is compatible.
-                bool isCategoryChanged = isStudyMatchingHIC != isCurrentSelectionMatchingHIC;
+                bool isCategoryChanged = isSelectedCategoryHIC != isWorkspaceCategoryHIC;
                 if (isCategoryChanged && isCompatible)
                 {
                     if (ConfirmChange(PLATETYPECHANGED).Cancel)

@@ -249,7 +249,7 @@ namespace Mimera.Htpd.Gui.Forms
             // decimal point. The Float style also accepts a sign, an exponent ("1e3" is 1000) and
             // surrounding blanks.
             var tbxHasNoComma = this.tbxMaximum.Text.IndexOf(",", StringComparison.Ordinal) < 0;
-                                var inputString = this.tbxMinimum.Text.Trim();
+                                var minText = this.tbxMinimum.Text.Trim();
 
             if (double.TryParse(this.tbxMaximum.Text,
                                 NumberStyles.Float,
@@ -262,10 +262,10 @@ namespace Mimera.Htpd.Gui.Forms
                     var otherValue = 0d;
                     var inputValid = false;
 
-                    if (!string.IsNullOrEmpty(inputString))
+                    if (!string.IsNullOrEmpty(minText))
                         {
                         inputValid = double.TryParse(
-                            inputString,
+                            minText,
                             NumberStyles.Float,
                             CultureInfo.InvariantCulture,
                             out otherValue);
@@ -287,7 +287,7 @@ namespace Mimera.Htpd.Gui.Forms
                         }
 
                     // An empty minimum is flagged, but the maximum is still accepted below.
-                    if (string.IsNullOrEmpty(inputString))
+                    if (string.IsNullOrEmpty(minText))
                         {
                         this.tbxMinimum.BackColor = Color.LightPink;
                         this.errors.Add("min");
@@ -322,7 +322,7 @@ namespace Mimera.Htpd.Gui.Forms
         private void ValidateMin()
             {
             var tbxHasNoComma = this.tbxMinimum.Text.IndexOf(",", StringComparison.OrdinalIgnoreCase) < 0;
-                                var inputString = this.tbxMaximum.Text.Trim();
+                                var maxText = this.tbxMaximum.Text.Trim();
 
             if (double.TryParse(this.tbxMinimum.Text,
                                 NumberStyles.Float,
@@ -335,10 +335,10 @@ namespace Mimera.Htpd.Gui.Forms
                     var otherValue = 0d;
                     var inputValid = false;
 
-                    if (!string.IsNullOrEmpty(inputString))
+                    if (!string.IsNullOrEmpty(maxText))
                         {
                         inputValid = double.TryParse(
-                            inputString,
+                            maxText,
                             NumberStyles.Float,
                             CultureInfo.InvariantCulture,
                             out otherValue);
@@ -359,7 +359,7 @@ namespace Mimera.Htpd.Gui.Forms
                         this.ValidateOKButton();
                         }
 
-                    if (string.IsNullOrEmpty(inputString))
+                    if (string.IsNullOrEmpty(maxText))
                         {
                         this.tbxMaximum.BackColor = Color.LightPink;
                         this.errors.Add("max");

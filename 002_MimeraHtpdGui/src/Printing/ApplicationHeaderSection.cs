@@ -31,8 +31,7 @@ namespace Mimera.Htpd.Gui.Printing {
             // Only the file name without folder or extension is shown, so "C:\x\Run1.xyz" prints
             // as "Run1".
             if(!string.IsNullOrEmpty(workspace.FilePath)){
-                string fileName = Path.GetFileNameWithoutExtension(workspace.FilePath);
-                filename = fileName;
+                filename = Path.GetFileNameWithoutExtension(workspace.FilePath);
             }
             
             // createdBy

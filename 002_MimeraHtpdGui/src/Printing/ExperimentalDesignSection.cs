@@ -250,20 +250,20 @@ namespace Mimera.Htpd.Gui.Printing {
             string plateLayout = workspace.ExperimentalDesign.SelectedPlateLayout.Name;
             if(workspace.PlateType.Factor.Levels == AiexResin.Length){
                 
-                int selectedPlateFound = -1;
+                int resinIndex = -1;
                 string configResinName = string.Empty;
                 for(int i = 0; i < AiexResin.Length; i++){
                     // The first name contained in the layout wins, so earlier entries take
                     // precedence when several could match.
                     if(plateLayout.Contains(AiexResin[i])){
-                        selectedPlateFound = i;
+                        resinIndex = i;
                         configResinName = AiexResin[i];
                         break;
                     }
                 }
                 
-                if(selectedPlateFound != -1){
-                    plateLayout = ReplaceResinName(workspace, plateLayout, selectedPlateFound, configResinName);
+                if(resinIndex != -1){
+                    plateLayout = ReplaceResinName(workspace, plateLayout, resinIndex, configResinName);
                 }
             }
 
