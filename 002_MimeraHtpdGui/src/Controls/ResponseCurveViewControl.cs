@@ -540,12 +540,12 @@ namespace Mimera.Htpd.Gui.Controls
                         DataGridViewCell cell = row.Cells[xIndex];
                         if (cell.Value != null)
                         {
-                            xCoOrdinates.Add(Single.Parse(cell.Value.ToString(), System.Globalization.CultureInfo.InvariantCulture));
+                            xCoOrdinates.Add(Single.Parse(Convert.ToString(cell.Value, System.Globalization.CultureInfo.InvariantCulture), System.Globalization.CultureInfo.InvariantCulture));
                         }
                     }
 
                     DataGridViewCell c = row.Cells[yIndex];
-                    if (c.Value != null) { yCoOrdinates.Add(Single.Parse(c.Value.ToString(), System.Globalization.CultureInfo.InvariantCulture)); }
+                    if (c.Value != null) { yCoOrdinates.Add(Single.Parse(Convert.ToString(c.Value, System.Globalization.CultureInfo.InvariantCulture), System.Globalization.CultureInfo.InvariantCulture)); }
                 }
 
                 // The stored coordinates are replaced only when both lists have values, so an

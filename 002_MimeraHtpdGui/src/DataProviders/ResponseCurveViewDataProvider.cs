@@ -1059,7 +1059,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                                     if(xaxisColumnValue == qualitativeColumnValues[qualitativeValueInt])
                                     {
                                         xaxisCoordinateCollection.Add(qualitativeValueInt);
-                                        string xaxisValue = dbrow[ycolumnIndex].ToString();
+                                        string xaxisValue = Convert.ToString(dbrow[ycolumnIndex], CultureInfo.InvariantCulture);
                                         yaxisCordinatesCollection.Add(float.Parse(xaxisValue, CultureInfo.InvariantCulture));
                                     }
                                 }
@@ -1068,8 +1068,8 @@ namespace Mimera.Htpd.Gui.DataProviders
                         }
                         else
                         {
-                            string xaxisValue = dbrow[xcolumnIndex].ToString();
-                            string yaxisValue = dbrow[ycolumnIndex].ToString();
+                            string xaxisValue = Convert.ToString(dbrow[xcolumnIndex], CultureInfo.InvariantCulture);
+                            string yaxisValue = Convert.ToString(dbrow[ycolumnIndex], CultureInfo.InvariantCulture);
                             xaxisCoordinateCollection.Add(float.Parse(xaxisValue, CultureInfo.InvariantCulture));
                             yaxisCordinatesCollection.Add(float.Parse(yaxisValue, CultureInfo.InvariantCulture));
                         }
