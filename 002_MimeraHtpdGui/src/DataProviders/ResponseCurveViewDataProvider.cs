@@ -1059,8 +1059,8 @@ namespace Mimera.Htpd.Gui.DataProviders
                                     if(xaxisColumnValue == qualitativeColumnValues[qualitativeValueInt])
                                     {
                                         xaxisCoordinateCollection.Add(qualitativeValueInt);
-                                        string xaxisValue = Convert.ToString(dbrow[ycolumnIndex], CultureInfo.InvariantCulture);
-                                        yaxisCordinatesCollection.Add(float.Parse(xaxisValue, CultureInfo.InvariantCulture));
+                                        string yaxisValue = Convert.ToString(dbrow[ycolumnIndex], CultureInfo.InvariantCulture);
+                                        yaxisCordinatesCollection.Add(float.Parse(yaxisValue, CultureInfo.InvariantCulture));
                                     }
                                 }
                             }
