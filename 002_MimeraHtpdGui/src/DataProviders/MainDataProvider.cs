@@ -179,9 +179,7 @@ namespace Mimera.Htpd.Gui.DataProviders
 			StateMachine.Instance.WorkspaceIsDirty = false;
 			// We want to force the reading of the cleanLine...
 			// and this is a quick way to force this to happen
-			// when a new workspace is created.  Refer to
-			// PDRs #97 and #98 for the reasoning behind this
-			// change.
+			// when a new workspace is created.
 			StateMachine.Instance.WorkspaceIsDirty = true;
 		}
 		#endregion

@@ -451,7 +451,7 @@ namespace Mimera.Htpd.Gui.DataProviders
             DataTable table = new DataTable();
             // The invariant locale keeps the table's filtering and formatting independent of the
             // user's regional settings.
-            table.Locale = CultureInfo.InvariantCulture; //current culture does not have any impact on data Table #8297
+            table.Locale = CultureInfo.InvariantCulture; //current culture does not have any impact on data Table
             // The column order is X, then every other variable as a string, then Y. The row
             // builders below add their values in the same order.
             table.Columns.Add(xAxisColumnName, sourceTable.Columns[xAxisColumnName].DataType);
@@ -958,7 +958,7 @@ namespace Mimera.Htpd.Gui.DataProviders
         /// never see a throw.
         /// </summary>
         public int[] GetHitTestRows(double x1, double x2, double y1, double y2,
-            out List<float> xaxisCoordinateCollection, out List<float> yaxisCordinatesCollection) //For Trend view #10976
+            out List<float> xaxisCoordinateCollection, out List<float> yaxisCordinatesCollection) //For Trend view
         {           
             List<int> rows = new List<int>();
             xaxisCoordinateCollection = new List<float> { };
@@ -985,7 +985,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                 StringBuilder selectCommand = new StringBuilder();
                 if (this.variables[this.selectedX].IsQualitative)
                 {
-                    //for log scale [-,] in column name gives compalation error #10983
+                    //for log scale [-,] in column name gives compalation error
                     xaxisColumnName = xaxisColumnName.Replace("]", "\\]");
                     for (int valueIndex = 0; valueIndex < this.variables[this.SelectedX].Values.Length; valueIndex++)
                     {                        
@@ -1017,7 +1017,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                 }
                 else
                 {
-                    //for log scale [-,] in column name gives compalation error #10983
+                    //for log scale [-,] in column name gives compalation error
                     xaxisColumnName = xaxisColumnName.Replace("]", "\\]");
                     selectCommand.Append("[" + xaxisColumnName + "]>" + x1.ToString(CultureInfo.InvariantCulture));
                     selectCommand.Append(" AND [" + xaxisColumnName + "]<" +

@@ -511,7 +511,7 @@ namespace Mimera.Htpd.Gui.DataProviders
         /// </summary>
         public void ExportTable(DataTable table, string filePath)
         {
-            //IHTPD_GUI_MVP-84 Htpd Index should not be included in table for Export.
+            //Htpd Index should not be included in table for Export.
             DataTable copyTable = GetDataTable().Copy();
 
             if (copyTable.Columns.IndexOf("HTPDIndex") != -1)
