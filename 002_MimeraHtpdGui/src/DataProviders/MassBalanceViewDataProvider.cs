@@ -197,9 +197,7 @@ using PDC;
     int number = (int)(220 * ((float)loadingIndex / count));
         if (loadingIndex == 1 || number < 0) {
     number = 0;
-        } else {
-    number = number;
-    }
+        }
     color = System.Drawing.Color.FromArgb(255, number, number);
     loadingIndex++;
     break;
@@ -209,9 +207,7 @@ using PDC;
     int number = (int)(220 * ((float)washIndex / count));
         if (washIndex == 1 || number < 0) {
     number = 0;
-        } else {
-    number = number;
-    }
+        }
     color = System.Drawing.Color.FromArgb(number, 255, number);
     washIndex++;
     break;
@@ -221,9 +217,7 @@ using PDC;
     int number = (int)(220 * ((float)elutionIndex / count));
         if (elutionIndex == 1 || number < 0) {
     number = 0;
-        } else {
-    number = number;
-    }
+        }
     color = System.Drawing.Color.FromArgb(number, number, 255);
     elutionIndex++;
     break;
@@ -234,9 +228,7 @@ using PDC;
     int number = (int)(150 * ((float)intWashIndex / count));
         if (intWashIndex == 1 || number < 0) {
     number = 0;
-        } else {
-    number = number;
-    }
+        }
     color = System.Drawing.Color.FromArgb(number, 150, number);
     intWashIndex++;
     break;
