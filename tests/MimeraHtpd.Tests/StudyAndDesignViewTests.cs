@@ -43,19 +43,26 @@ namespace Mimera.Htpd.Tests
             return ws;
         }
 
-        [Fact]
-        public void ChoosingStudyAndPlateInTheViewStoresThem()
+        // A new workspace whose Type of Study step was left with the given study and its first plate.
+        static Workspace ChooseStudy(int study)
         {
             Workspace ws;
             TypeOfStudyViewControl view;
             TypeOfStudyDataProvider p = StudyStep(out ws, out view);
             using (view)
             {
-                Find<StudyItemControl>(view)[2].Selected = true;
+                Find<StudyItemControl>(view)[study].Selected = true;
                 Find<PlateTypeSelectionControl>(view)[0].Controls.OfType<ListBox>().Single().SelectedIndex = 0;
                 // What MainControl does when the user leaves the step.
                 Assert.True(p.SaveToWorkspace());
             }
+            return ws;
+        }
+
+        [Fact]
+        public void ChoosingStudyAndPlateInTheViewStoresThem()
+        {
+            Workspace ws = ChooseStudy(2);
             Assert.Equal("Resin screening study", ws.Study.Name);
             Assert.Equal("RS96", ws.PlateType.Code);
             Assert.True(StateMachine.Instance.GetState(StateProperty.TypeOfStudyExists));
@@ -66,15 +73,7 @@ namespace Mimera.Htpd.Tests
         [Fact]
         public void IsothermStudyListsItsDesign()
         {
-            Workspace ws;
-            TypeOfStudyViewControl view;
-            TypeOfStudyDataProvider p = StudyStep(out ws, out view);
-            using (view)
-            {
-                Find<StudyItemControl>(view)[0].Selected = true;
-                Find<PlateTypeSelectionControl>(view)[0].Controls.OfType<ListBox>().Single().SelectedIndex = 0;
-                Assert.True(p.SaveToWorkspace());
-            }
+            Workspace ws = ChooseStudy(0);
             // The hidden plate factor Resin is no user factor, so the one-factor isotherm design fits.
             using (var d = new ExperimentalDesignSelectionDataProvider(ws))
                 Assert.Equal("Isotherm 4 x 6 resin volumes", d.Designs.Single().Name);
