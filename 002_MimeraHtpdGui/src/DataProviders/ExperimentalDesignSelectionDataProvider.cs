@@ -62,7 +62,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                 // plates only hidden root factors.
                 foreach (Factor f in factors)
                 {
-                    if (Workspace.PlateType.Type == PhysicalPlateTypes.ResinScreening || Workspace.PlateType.Type == PhysicalPlateTypes.AI)
+                    if (HidesEveryHiddenFactor)
                     {
                         if (f.Hidden)
                         {
@@ -81,6 +81,15 @@ namespace Mimera.Htpd.Gui.DataProviders
 
                 return factorNames.ToArray();
             }
+        }
+
+        /// <summary>
+        /// HT and isotherm plates hide every hidden factor from the design; other plates hide only
+        /// hidden root factors.
+        /// </summary>
+        private bool HidesEveryHiddenFactor
+        {
+            get { return Workspace.PlateType.Type == PhysicalPlateTypes.ResinScreening || Workspace.PlateType.Type == PhysicalPlateTypes.AI; }
         }
 
         public int SelectedDesign
@@ -173,7 +182,7 @@ namespace Mimera.Htpd.Gui.DataProviders
 
                 foreach (Factor factor in Workspace.ExperimentalDesign.Factors)
                 {
-                    if (Workspace.PlateType.Type == PhysicalPlateTypes.ResinScreening || Workspace.PlateType.Type == PhysicalPlateTypes.AI)
+                    if (HidesEveryHiddenFactor)
                     {
                         if (factor.Hidden)
                         {
