@@ -94,9 +94,8 @@ namespace Mimera.Htpd.PDC
                 word = "";
                 foreach (String str in ((List<String>)wells[key]))
                 {
-                    // Levels are joined with no separator, so "1"+"23" and "12"+"3" form the same
-                    // word.
-                    word += str;
+                    // Each level ends with a separator, so "1"+"23" and "12"+"3" form two words.
+                    word += str + ";";
                 }
 
                 if (!wordsCountTable.ContainsKey(word))

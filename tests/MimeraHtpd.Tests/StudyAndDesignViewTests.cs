@@ -1,4 +1,6 @@
 using System;
+using System.Data;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -146,6 +148,23 @@ namespace Mimera.Htpd.Tests
                 Assert.All(Enumerable.Range(0, 96), w => Assert.Equal(w / 12 / 2, after[w / 12][w % 12]));
                 Assert.True(StateMachine.Instance.GetState(StateProperty.PlateLayoutExists));
             }
+        }
+
+        [Fact]
+        public void ImportedLayoutFileIsCheckedAndItsLevelCombinationsListed()
+        {
+            string path = Path.GetTempFileName();
+            using (var p = new CustomDesignDataProvider { SourceFilePath = path, Factors = 2, Replicates = "1" })
+            {
+                File.WriteAllText(path, "Row\tColumn\tConc\tVol\r\n\t1\t1\t2\r\nA\t2\t2\t1\r\n");
+                Assert.Equal(new[] { "Row name  is invalid. Only A to H is valid row names." }, p.DoSetupValidation());
+                // Levels 1 and 23 in A1 and A3, 12 and 3 in A2: two combinations.
+                File.WriteAllText(path, "Row\tColumn\tConc\tVol\r\nA\t1\t1\t23\r\nA\t2\t12\t3\r\nA\t3\t1\t23\r\n");
+                Assert.Empty(p.DoSetupValidation());
+                p.SelectedViewIndex = Array.IndexOf(p.Views, CustomDesignDataProvider.ConditionsViewName);
+                Assert.Equal(new[] { 1, 2 }, p.ValidationDataTable.Rows.Cast<DataRow>().Select(r => (int)r["Number of wells"]).OrderBy(n => n));
+            }
+            File.Delete(path);
         }
     }
 }

@@ -285,10 +285,8 @@ namespace Mimera.Htpd.Gui.DataProviders
                             result.Add(rowErrorMessage);
                         }
                         // This is the character code of the first letter. Codes 65 to 72 are 'A'
-                        // to 'H' for the 8 rows of a 96-well plate. Lowercase letters fail. An
-                        // empty row throws, and the catch below drops the rest of that factor's
-                        // checks.
-                        int rowIndex = Convert.ToInt32(rowChars[0]);
+                        // to 'H' for the 8 rows of a 96-well plate. An empty row fails too.
+                        int rowIndex = rowChars.Length > 0 ? Convert.ToInt32(rowChars[0]) : 0;
                         if (rowIndex < 65 || rowIndex > 72)
                         {
                             if (!result.Contains(rowErrorMessage))
@@ -495,9 +493,8 @@ namespace Mimera.Htpd.Gui.DataProviders
                 string levelCombo = "";
                 foreach (string comboItem in (List<string>)designByWell[well])
                 {
-                    // The key is the levels run together with no separator, so levels "1","23" and
-                    // "12","3" both give "123" and are merged.
-                    levelCombo += comboItem;
+                    // Each level ends with a separator, so levels "1","23" and "12","3" stay apart.
+                    levelCombo += comboItem + ";";
                 }
                 if (!allCombos.ContainsKey(levelCombo))
                 {
