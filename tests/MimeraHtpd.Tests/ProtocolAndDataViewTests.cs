@@ -104,8 +104,11 @@ namespace Mimera.Htpd.Tests
             using (var view = new ExperimentalProtocolViewControl())
             {
                 view.Init(new ExperimentalProtocolDataProvider(ws));
+                PhaseControl oldStep = Find<PhaseControl>(view);
                 Find<PhaseSelectionControl>(view).ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => (string)i.Tag == "Wash").PerformClick();
                 Assert.Equal(new[] { "General information", "Equilibration", "Loading", "Wash 1", "Wash 2", "Elution" }, ws.ExperimentalProtocol.Steps.Select(s => s.Name));
+                // The redraw releases the step buttons it replaces.
+                Assert.True(oldStep.IsDisposed);
 
                 // The new step is selected: its required wash volume is the only editable field.
                 TextBox volume = Find<PropertyItemControl>(view).Controls.OfType<TextBox>().Single();

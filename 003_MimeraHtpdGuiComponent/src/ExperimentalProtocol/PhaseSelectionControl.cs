@@ -74,7 +74,11 @@ namespace Mimera.Htpd.Gui.Component.ExperimentalProtocol
 		/// </summary>
 		private void RedrawButtons()
 		{
-			pnlTop.Controls.Clear();
+			// Disposing a control also removes it from pnlTop.
+			while (pnlTop.Controls.Count > 0)
+			{
+				pnlTop.Controls[0].Dispose();
+			}
 
 			// Layout starts 10 px from the top, and each step sits 10 px below the one before it.
 			// With the default 50 px PhaseControl the steps land at y = 10, 70, 130 and so on.
