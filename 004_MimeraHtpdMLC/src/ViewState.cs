@@ -60,7 +60,8 @@ namespace Mimera.Htpd.MLC
         #region IXSerializable
         public void Serialize(XSerializeWriter writer)
         {
-            writer.CreateRootElement("ViewState");            
+            writer.CreateRootElement("ViewState");
+            writer.SetPreviousNode();
         }
 
         public void Deserialize(XSerializeReader reader)
