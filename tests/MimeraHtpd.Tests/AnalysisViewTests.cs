@@ -180,6 +180,8 @@ namespace Mimera.Htpd.Tests
             var provider = new ResponseCurveViewDataProvider(TwoFactors());
             provider.SelectedY = Array.IndexOf(provider.YAxisSelectionValues, MassTableService.COLNAME_BC_ELUTION);
             Assert.Equal("pH - Loading", provider.XAxisLabel);
+            // The Y axis holds a response, which has no levels to name.
+            Assert.Empty(provider.GetQualitativeColumnValues(false));
             var means = provider.GetDataSeries().Where(s => s.IsGroupMeanSeries).ToArray();
             Assert.Equal(new[] { "NaCl - Loading 0", "NaCl - Loading 100" }, means.Select(s => s.SeriesName));
             Assert.All(means, s => Assert.Equal(new[] { 5f, 7f }, s.XValues));

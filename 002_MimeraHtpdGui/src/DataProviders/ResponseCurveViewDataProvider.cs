@@ -1111,16 +1111,7 @@ namespace Mimera.Htpd.Gui.DataProviders
                 {
                     throw new InvalidOperationException();
                 }
-                // The Y branch indexes variables, not responses, with selectedY.
-                if (this.variables[this.selectedY].IsQualitative)
-                {
-                    for (int valueIndex = 0; valueIndex < this.variables[this.selectedY].Values.Length; valueIndex++)
-                    {
-                        qualitativeColumnValues.Add((valueIndex + 1), this.variables[this.selectedY].Values[valueIndex].ToString());
-                    }
-
-                    return qualitativeColumnValues;
-                }
+                // The Y axis holds a response, and a response is never qualitative.
             }
 
             return qualitativeColumnValues;
