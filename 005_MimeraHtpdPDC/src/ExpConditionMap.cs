@@ -336,7 +336,8 @@ namespace Mimera.Htpd.PDC
                     if (f.IsRoot && f.Hidden)
                         loadingFactor = true;
 
-                    // b) visible root factor, but none of the loading factors are visible
+                    // b) visible root factor that is not varied in loading itself: it joins when
+                    // another factor is, as that factor's levels are set per root level
                     if (f.IsRoot && !f.Hidden && !loadingFactor)
                     {
                         foreach (MLC.Factor factorDesc in expDesign.Factors)
